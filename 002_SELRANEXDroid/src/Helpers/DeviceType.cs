@@ -1,0 +1,11 @@
+namespace SELRANEX.Droid.Helpers
+{
+    /// <summary>
+    /// Distinguishes device form factors for layout decisions.
+    /// </summary>
+    public enum DeviceType
+    {
+        Phone,
+        Tablet
+    }
+}

@@ -1,0 +1,23 @@
+namespace SELRANEX.Net.Data.Enums
+{
+    /// <summary>
+    /// Enumeration containing the type of childcare.
+    /// </summary>
+    public enum KinderopvangType
+    {
+        /// <summary>
+        /// Childcare of type: Dagopvang
+        /// </summary>
+        Dagopvang = 0,
+
+        /// <summary>
+        /// Childcare of type: Buitenschoolseopvang
+        /// </summary>
+        BuitenschoolseOpvang = 1,
+
+        /// <summary>
+        /// Childcare of unknown type.
+        /// </summary>
+        Unknown = 2
+    }
+}

@@ -1,0 +1,7 @@
+namespace SELRANEX.Net.DependencyServices
+{
+    public interface IOpenPlayStore
+    {
+        void OpenPlayStore();
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace SELRANEX.Net.DependencyServices
+{
+    public interface ISafeAreaService
+    {
+        Thickness GetSafeArea();
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace SELRANEX.Net.Helpers
+{
+    public interface IStatusBarColorHelper
+    {
+        void SetStatusBarColor(Color color);
+    }
+}

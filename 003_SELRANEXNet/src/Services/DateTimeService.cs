@@ -1,0 +1,41 @@
+namespace SELRANEX.Net.Services
+{
+    using System;
+
+    /// <summary>
+    /// DateTimeService. Used to get the current time anywhere in the app, while being mockable for testing purposes.
+    /// </summary>
+    public class DateTimeService
+    {
+        private static DateTimeService _instance;
+
+        /// <summary>
+        /// Now is captured once here and does not advance. It changes only when a caller or test
+        /// assigns it.
+        /// </summary>
+        private DateTimeService()
+        {
+            Now = DateTime.Now;
+        }
+
+        /// <summary>
+        /// Gets an instance of this singleton.
+        /// </summary>
+        public static DateTimeService Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new DateTimeService();
+                }
+                return _instance;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the current DateTime. Use this instead of DateTime.Now!
+        /// </summary>
+        public DateTime Now { get; set; }
+    }
+}

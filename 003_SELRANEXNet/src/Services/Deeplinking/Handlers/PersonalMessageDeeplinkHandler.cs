@@ -1,0 +1,43 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using SELRANEX.Net.Services.Data;
+using SELRANEX.Net.Services.Navigation;
+
+
+namespace SELRANEX.Net.Services.Deeplinking.Handlers
+{
+    public class PersonalMessageDeeplinkHandler : IDeeplinkHandler
+    {
+        private const string _personalMessagePath = "/personal-messages/";
+
+        public bool CanHandle(string deeplink)
+        {
+            // Ordinal prefix match, so case must match exactly.
+            return deeplink.StartsWith(_personalMessagePath, StringComparison.Ordinal);
+        }
+
+        public async Task Handle(string deeplink)
+        {
+            // The text after the prefix must be an integer. Otherwise Convert.ToInt32 throws
+            // FormatException.
+            var messageId = Convert.ToInt32(deeplink.Replace(_personalMessagePath, string.Empty));
+
+            // Messages are loaded only when nothing has been loaded yet, so a message newer than
+            // the loaded list is not found.
+            if (BerichtenService.Instance.PersonalMessages is null)
+            {
+                await BerichtenService.Instance.GetOrRefreshMessages();
+            }
+
+            // SingleOrDefault throws if two messages share this id.
+            var message =
+                BerichtenService.Instance.PersonalMessages.SingleOrDefault(x => x.Id == messageId);
+
+            if (message != null)
+                await NavigationService.Instance.OpenPersonalMessage(message);
+            else
+                throw new ArgumentException("Bericht niet gevonden");
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SELRANEX.Net.Services
+{
+    public interface IDateTimeService
+    {
+        DateTime Now { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SELRANEX.Net.View.ViewModels.Toeslagen
+{
+    /// <summary>
+    /// Specialises the selector item base with an int value type.
+    /// </summary>
+    public class SelectorItemViewModel : SelectorItemViewModelBase<int>
+    {
+    }
+}
