@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.Resources.Styles
 {
-	[XamlFilePath("Resources/Styles/BaseStyles.xaml")]
 	public partial class BaseStyles : ResourceDictionary
     {
 		/// <summary>
