@@ -24,7 +24,7 @@ namespace BraroNix.Analytics
             // UpdateConfigurationAsync to change settings.
             if (_analytics != null)
             {
-                BraroNix.Logging.Logging.InternalLog(Logging.LogLevel.Warning,"Analytics has already been initialized, calling this method again will not do anything.");
+                Logging.Logging.InternalLog(Logging.LogLevel.Warning,"Analytics has already been initialized, calling this method again will not do anything.");
                 return;
             }
 

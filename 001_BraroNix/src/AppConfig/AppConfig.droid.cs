@@ -3,10 +3,7 @@ using System.Collections.Generic;
 
 using Android.App;
 using Android.Content;
-using Android.Content.Res;
 using Android.OS;
-using Android.Runtime;
-using Android.Widget;
 
 namespace BraroNix.AppConfig
 {

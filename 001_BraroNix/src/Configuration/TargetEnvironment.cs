@@ -7,6 +7,10 @@ namespace BraroNix.Configuration
     public enum TargetEnvironment
     {
         /// <summary>
+        /// Not set
+        /// </summary>
+        Undefined,
+        /// <summary>
         /// Development
         /// </summary>
         Dev,

@@ -150,9 +150,14 @@ namespace BraroNix.Database
         }
         /// <summary>
         /// Batteries_V2.Init selects the native SQLite provider and has to run before any
-        /// connection is created.
+        /// connection is created. sqlite-net's own static setup picks the plain provider, so it runs
+        /// first and the cipher provider is selected after it.
         /// </summary>
-        private static void PlatformInitialize() => SQLitePCL.Batteries_V2.Init();
+        private static void PlatformInitialize()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(SQLiteConnection).TypeHandle);
+            SQLitePCL.Batteries_V2.Init();
+        }
 
     }
 

@@ -62,7 +62,7 @@ namespace BraroNix.Lifecycle
                 endpoint,
                 requestModel,
                 configuration.LifecycleDataPower,
-                httpClient: httpClient ?? BraroNix.InternalHttpClient);
+                customHttpClient: httpClient ?? BraroNix.InternalHttpClient);
 
             // Take the SSLFailure into account first.
             if (!networkResponse.IsSuccess)

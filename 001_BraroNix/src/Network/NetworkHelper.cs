@@ -61,7 +61,7 @@ namespace BraroNix.Network
                 requestHeaders = request.Headers;
                 responseHeaders = result.Headers;
                 networkResponse = await ParseResponseMessageAsync<T>(result, jsonSerializerSettings);
-                if (BraroNixConfiguration.LogHttpResponseDetails)
+                if (BraroNix.Configuration.LogHttpResponseDetails)
                 {
                     // The body is kept for the log only when response logging is on, so large
                     // replies are not held otherwise.
@@ -311,7 +311,7 @@ namespace BraroNix.Network
         private static void LogRequest<T>(HttpMethod httpMethod, string url, NetworkResponse<T> networkResponse, HttpRequestHeaders requestHeaders, HttpResponseHeaders responseHeaders, string requestBody, string responseBody)
         {
             Logging.Logging.InternalLog(LogLevel.Info, $"Network Request ({httpMethod}). URL: '{url}'. IsSuccess: {networkResponse.IsSuccess}, Status: {networkResponse.StatusCode}");
-            if (BraroNixConfiguration.LogHttpRequestHeaders && requestHeaders != null)
+            if (BraroNix.Configuration.LogHttpRequestHeaders && requestHeaders != null)
             {
                 Logging.Logging.InternalLog(LogLevel.Info, "Request Headers:");
                 foreach (var header in requestHeaders) 
@@ -320,11 +320,11 @@ namespace BraroNix.Network
                     Logging.Logging.InternalLog(LogLevel.Info, header.Key + ": " + (IsAuthorizationHeader(header.Key) ? "***" : string.Join(", ", header.Value)));
                 }
             }
-            if (BraroNixConfiguration.LogHttpRequestDetails && !string.IsNullOrEmpty(requestBody))
+            if (BraroNix.Configuration.LogHttpRequestDetails && !string.IsNullOrEmpty(requestBody))
             {
                 Logging.Logging.InternalLog(LogLevel.Info, "Request Content:\n " + requestBody.ToReadableJson());
             }
-            if (BraroNixConfiguration.LogHttpResponseHeaders && responseHeaders != null)
+            if (BraroNix.Configuration.LogHttpResponseHeaders && responseHeaders != null)
             {
                 Logging.Logging.InternalLog(LogLevel.Info, "Response Headers:");
                 foreach (var header in responseHeaders)
@@ -332,7 +332,7 @@ namespace BraroNix.Network
                     Logging.Logging.InternalLog(LogLevel.Info, header.Key + ": " + string.Join(", ", header.Value));
                 }
             }
-            if (BraroNixConfiguration.LogHttpResponseDetails && !string.IsNullOrEmpty(responseBody))
+            if (BraroNix.Configuration.LogHttpResponseDetails && !string.IsNullOrEmpty(responseBody))
             {
                 Logging.Logging.InternalLog(LogLevel.Info, "Response Content:\n " + responseBody.ToReadableJson());
             }

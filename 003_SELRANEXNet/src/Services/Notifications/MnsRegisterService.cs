@@ -77,7 +77,7 @@ namespace SELRANEX.Net.Services.Notifications
         public async Task<bool> DeregisterAsync()
         {
             // No try/catch here, so exceptions reach the caller.
-            var unregisterAtMnsResult = await BraroNix.Notification.Notification.DeregisterAsync(DeregisterType.Device);
+            var unregisterAtMnsResult = await BraroNix.Notification.Notification.DeregisterAsync(DeregisterType.DeviceToken);
 
             if (!unregisterAtMnsResult)
             {

@@ -246,7 +246,7 @@ namespace SELRANEX.Net.Services.Security
 
             // Local key, biometric key and check file have all been written before this status is
             // tested.
-            return result.PincodeResultStatus == PincodeResultStatus.Success;
+            return result.PincodeResultStatus == PincodeResultStatus.PincodeSuccess;
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace SELRANEX.Net.Services.Security
 
             if (pincodeResult != null)
             {
-                if (pincodeResult.PincodeResultStatus == PincodeResultStatus.Success)
+                if (pincodeResult.PincodeResultStatus == PincodeResultStatus.PincodeSuccess)
                 {
                     LocalStorage.FileEncryptionKey = pincodeResult.DatabaseEncryptionKey;
 

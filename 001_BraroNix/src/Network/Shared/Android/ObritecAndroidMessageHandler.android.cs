@@ -27,7 +27,7 @@ namespace BraroNix.Network.Shared.Android
         public bool Verify(string hostname, ISSLSession session)
         {
             var certs = ExtractCertificates(session);
-            return PinHelper.ValidateCertificate(PinConfiguration.Pins, hostname, certs);
+            return PinHelper.ValidateCertificate(BraroNix.ActivePins, hostname, certs);
         }
 
         private static System.Collections.Generic.List<System.Security.Cryptography.X509Certificates.X509Certificate> ExtractCertificates(global::Javax.Net.Ssl.ISSLSession session)
