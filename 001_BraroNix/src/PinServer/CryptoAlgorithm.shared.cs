@@ -61,8 +61,9 @@ namespace BraroNix.PinServer
                         using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, aesDecrypt, CryptoStreamMode.Read))
                         {
                             value = new byte[value.Length];
-                            // A single Read is assumed to return the whole plaintext.
-                            decryptedByteCount = csDecrypt.Read(value, 0, value.Length);
+                            // Reads until the stream ends, since one Read may return only part of
+                            // the plaintext.
+                            decryptedByteCount = csDecrypt.ReadAtLeast(value, value.Length, false);
                         }
                     }
                 }

@@ -95,7 +95,7 @@ namespace BraroNix.PinServer
                             using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, aesDecrypt, CryptoStreamMode.Read))
                             {
                                 returnData = new byte[value.Length];
-                                decryptedByteCount = csDecrypt.Read(returnData, 0, returnData.Length);
+                                decryptedByteCount = csDecrypt.ReadAtLeast(returnData, returnData.Length, false);
                             }
                         }
                     }
