@@ -29,7 +29,7 @@ namespace SELRANEX.Tests.BraroNix
             var san = new SubjectAlternativeNameBuilder();
             san.AddDnsName(host);
             request.CertificateExtensions.Add(san.Build());
-            return request.Create(Root, DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30), new byte[] { 1, 2, 3, 4 });
+            return request.Create(Root, Root.NotBefore, Root.NotAfter.AddDays(-1), new byte[] { 1, 2, 3, 4 });
         }
 
         static string Pin(X509Certificate certificate) => Convert.ToBase64String(SHA256.HashData(certificate.GetPublicKey()));
