@@ -17,6 +17,7 @@ namespace Android.Security.Keystore
     public static class KeyProperties
     {
         public const string KeyAlgorithmEc = "EC";
+        public const string KeyAlgorithmRsa = "RSA";
         public const string DigestSha256 = "SHA-256";
     }
 
@@ -50,6 +51,11 @@ namespace Android.Security.Keystore
                 _digests = digests;
                 return this;
             }
+
+            // The device's RSA keys take the one padding and block mode its Cipher offers, whatever is asked.
+            public Builder SetEncryptionPaddings(params string[] paddings) => this;
+
+            public Builder SetBlockModes(params string[] blockModes) => this;
 
             public KeyGenParameterSpec Build() => new KeyGenParameterSpec(_keystoreAlias, _purposes, _digests);
         }

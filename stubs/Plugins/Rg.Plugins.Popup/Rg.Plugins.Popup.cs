@@ -1,7 +1,7 @@
 // Stand-in for the Rg.Plugins.Popup package (not served here): PopupPage, FadeAnimation and the popup stack
 // PopupNavigation.Instance, with the members the app calls. Pushing sets the page's parent to the application,
-// so its resources resolve, and sends Appearing; popping sends Disappearing. The screen shows PopupStack.
-// Rg.Plugins.Popup.Popup.Init(Activity) is not here yet: it needs the Android stand-in.
+// so its resources resolve, gives it a renderer on the activity Popup.Init was given (Popup.Android.cs) and sends
+// Appearing; popping sends Disappearing and takes the renderer away. The screen shows PopupStack.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -148,6 +148,7 @@ namespace Rg.Plugins.Popup.Services
                 }
 
                 page.Parent = Application.Current;
+                Popup.Attach(page);
                 page.SendAppearing();
                 if (animate && page.Animation != null)
                 {
@@ -179,6 +180,7 @@ namespace Rg.Plugins.Popup.Services
                     }
 
                     page.SendDisappearing();
+                    Popup.Detach(page);
                     page.Parent = null;
                 }));
             });
