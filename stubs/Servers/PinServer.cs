@@ -75,15 +75,12 @@ namespace SELRANEX.Stubs.Servers
                 return Reply.Json(new { Signature = Convert.ToBase64String(signature) });
             }
 
-            // LoginDataReponse, masked with the client's RandomBytesMask and encrypted with the request's key. The JSON is
-            // padded with spaces to whole AES blocks: the client decrypts with one CryptoStream.Read, which on .NET holds
-            // back the last block, so that block must hold padding only.
-            var json = JsonConvert.SerializeObject(new
+            // LoginDataReponse, masked with the client's RandomBytesMask and encrypted with the request's key.
+            var login = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new
             {
                 RandomValueData = Convert.ToBase64String(registration.RandomValueBytes),
                 RandomKeyData = Convert.ToBase64String(registration.RandomKeyBytes),
-            });
-            var login = Encoding.UTF8.GetBytes(json.PadRight((json.Length + 15) / 16 * 16));
+            }));
             var mask = Bytes(request, "RandomBytesMask");
             if (mask.Length < login.Length)
             {
