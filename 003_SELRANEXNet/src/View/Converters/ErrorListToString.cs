@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.WebUtilities;
 
 namespace SELRANEX.Net.View.Converters
 {
-    [ValueConversion(typeof(List<string>),typeof(string))]
     public class ErrorListToString : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

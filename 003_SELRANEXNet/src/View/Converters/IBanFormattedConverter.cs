@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.WebUtilities;
 
 namespace SELRANEX.Net.View.Converters
 {
-    [ValueConversion(typeof(string), typeof(string))]
     public class IBanFormattedConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

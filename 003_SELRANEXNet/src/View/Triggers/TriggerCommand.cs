@@ -41,7 +41,7 @@ namespace SELRANEX.Net.View.Triggers
                     throw new InvalidOperationException("Er bestaat geen " + BindingContextCommandName + " property op de class " + bindingContext.GetType().Name + " die de interface ICommand implementeerd");
 
                 var command = (ICommand)commandPropertyInfo.GetValue(bindingContext);
-                var parameter = sender;
+                object parameter = sender;
                 if (!string.IsNullOrWhiteSpace(SenderPropertyName))
                 {
                     PropertyInfo propertyInfo = null;

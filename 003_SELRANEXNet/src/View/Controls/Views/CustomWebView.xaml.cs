@@ -56,4 +56,19 @@ namespace SELRANEX.Net.View.Controls.Views
         public CookieCollection Cookies { get; set; }
         public CookieNavigationMode NavigationMode { get; set; }
     }
+
+    public delegate void WebViewNavigatedHandler(object sender, CookieNavigatedEventArgs args);
+
+    public delegate void WebViewNavigatingHandler(object sender, CookieNavigationEventArgs args);
+
+    /// <summary>
+    /// How the page of a navigation was reached.
+    /// </summary>
+    public enum CookieNavigationMode
+    {
+        Back,
+        Forward,
+        New,
+        Refresh
+    }
 }

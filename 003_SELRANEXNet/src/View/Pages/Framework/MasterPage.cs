@@ -1,5 +1,4 @@
 using System;
-using SELRANEX.Net.Helper;
 using Xamarin.Forms;
 
 namespace SELRANEX.Net.View.Pages.Framework

@@ -1,3 +1,5 @@
+using SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen;
+
 namespace SELRANEX.Net.View.ViewModels.Toeslagen
 {
     /// <summary>

@@ -1,11 +1,9 @@
 using System;
 using System.ComponentModel;
-using PropertyChanged;
 using Xamarin.Forms;
 
 namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen
 {
-    [AddINotifyPropertyChangedInterface]
     public abstract class SelectorItemViewModelBase<TOption> : INotifyPropertyChanged
     {
         private string subtekst;
