@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Rg.Plugins.Popup.Contracts;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

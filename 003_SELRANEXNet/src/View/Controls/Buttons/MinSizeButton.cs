@@ -1,4 +1,3 @@
-using DependencyInjectionExtension;
 using SELRANEX.Net.DependencyServices;
 using Xamarin.Forms;
 

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Windows.Input;
 using SELRANEX.Net.DependencyServices;
 using SELRANEX.Net.Helpers;
-using SELRANEX.Net.ViewModel.Opvang;
 using Xamarin.Forms;
 
 namespace SELRANEX.Net.View.Controls.Views

@@ -1,5 +1,4 @@
 using SELRANEX.Net.i18n;
-using SELRANEX.Net.Util.TargetDevice;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

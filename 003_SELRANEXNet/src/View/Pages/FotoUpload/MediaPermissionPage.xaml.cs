@@ -6,7 +6,6 @@ using SELRANEX.Net.View.Pages.Framework;
 
 namespace SELRANEX.Net.View.Pages.FotoUpload
 {
-    [XamlFilePath("View/Pages/FotoUpload/MediaPermissionPage.xaml")]
     public partial class MediaPermissionPage : MasterPage
     {
         private readonly GridLength _maxTabletContentWidth;

@@ -1,4 +1,3 @@
-using SELRANEX.Net.View.Interfaces.Framework;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Pages;
 using SELRANEX.Net.View.ViewModels.Framework;

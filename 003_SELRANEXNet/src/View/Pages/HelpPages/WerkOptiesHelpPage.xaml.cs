@@ -1,6 +1,4 @@
 using SELRANEX.Net.i18n;
-using SELRANEX.Net.ViewModel.Blocks;
-using SELRANEX.Net.ViewModel.HelpPage;
 using Microsoft.Extensions.DependencyInjection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Pages.Pincode
 {
-    [XamlFilePath("View/Pages/Pincode/PincodeHelpPage.xaml")]
     public partial class PincodeHelpPage : ContentPage
     {
         readonly GridLength _maxTabletContentWidth;
