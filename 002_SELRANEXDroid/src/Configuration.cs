@@ -5,7 +5,7 @@ using SELRANEX.Net.Helpers;
 using SELRANEX.Net.i18n;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Notifications;
-using SELRANEX.Net.ViewModels;
+using SELRANEX.Net.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace SELRANEX.Droid

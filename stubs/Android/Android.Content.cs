@@ -412,3 +412,26 @@ namespace Android.Content.Res
         public static ColorStateList ValueOf(int color) => new ColorStateList(new[] { new int[0] }, new[] { color });
     }
 }
+
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public const string ActionAppNotificationSettings = "android.settings.APP_NOTIFICATION_SETTINGS";
+        public const string ExtraAppPackage = "android.provider.extra.APP_PACKAGE";
+    }
+}
+
+namespace Android
+{
+    /// <summary>
+    /// The phone's own resources.
+    /// </summary>
+    public static class Resource
+    {
+        public static class Drawable
+        {
+            public const int IcDialogInfo = 17301659;
+        }
+    }
+}

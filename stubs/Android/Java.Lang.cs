@@ -1,5 +1,6 @@
 // Stand-in for the Java.Lang, Java.IO and Java.Util parts of Mono.Android: the base of every bound Java object
-// (with the handle the JNI stand-in knows it by), Java's exceptions and the VM's system properties.
+// (with the handle the JNI stand-in knows it by), Java's exceptions, the VM's system properties and the phone's
+// locale.
 using System;
 using System.Collections.Generic;
 
@@ -111,6 +112,23 @@ namespace Java.IO
 
 namespace Java.Util
 {
+    public sealed class Locale : Java.Lang.Object
+    {
+        readonly string _name;
+
+        Locale(string name)
+        {
+            _name = name;
+        }
+
+        /// <summary>
+        /// The phone's language setting.
+        /// </summary>
+        public static Locale Default => new Locale(StandIn.Device.Language);
+
+        public override string ToString() => _name;
+    }
+
     public interface IEnumeration
     {
         bool HasMoreElements { get; }

@@ -65,6 +65,12 @@ namespace SELRANEX.Stubs.Device
             {
                 screen.Line($"== {outside.Last()} ==");
                 screen.Line("   (another app is in front; back returns to the app)");
+                if (outside.Last().StartsWith("settings ", StringComparison.Ordinal))
+                {
+                    var allowed = StandIn.Device.IsGranted(StandIn.Device.PostNotifications);
+                    screen._active = true;
+                    screen.Add($"switch notifications {(allowed ? "on" : "off")}", () => StandIn.Device.SetGranted(StandIn.Device.PostNotifications, !allowed));
+                }
             }
             else if (StandIn.Device.ForegroundActivity == null)
             {

@@ -27,9 +27,9 @@ namespace SELRANEX.Droid.DependencyServices
         /// </summary>
         public string BiometricsTypeAsString {
             get {
-                if (BiometricsType == BiometricsTypeEnum.Face) {
+                if (BiometricsType == BiometricsTypeEnum.FaceID) {
                     return "gezichtsherkenning"; 
-                } else if (BiometricsType == BiometricsTypeEnum.Fingerprint) {
+                } else if (BiometricsType == BiometricsTypeEnum.FingerPrint) {
                     return "vingerafdruk";
                 } else { 
                     return BiometricsType.ToString(); 

@@ -4,6 +4,8 @@ using Xamarin.Forms;
 
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Dependency(typeof(SELRANEX.Droid.DependencyServices.StatusBarColorHelper))]
+
 namespace SELRANEX.Droid.DependencyServices
 {
     public class StatusBarColorHelper: IStatusBarColorHelper

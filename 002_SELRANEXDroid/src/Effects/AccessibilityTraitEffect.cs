@@ -10,6 +10,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 
+[assembly: ExportEffect(typeof(SELRANEX.Droid.Effects.AccessibilityTraitEffect), "AccessibilityTraitEffect")]
+
 namespace SELRANEX.Droid.Effects {
     /// <summary>
     /// Turns the element's accessibility trait into heading, button or link behaviour. It applies

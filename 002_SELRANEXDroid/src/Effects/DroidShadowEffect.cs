@@ -5,6 +5,9 @@ using Android.Widget;
 using SELRANEX.Net.View.Effects;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("SELRANEX")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(SELRANEX.Droid.Effects.DroidShadowEffect), "ShadowEffect")]
+
 namespace SELRANEX.Droid.Effects {
     public class DroidShadowEffect : PlatformEffect {
         protected override void OnAttached() {

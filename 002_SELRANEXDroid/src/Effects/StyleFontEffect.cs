@@ -3,6 +3,8 @@ using DroidTextView = Android.Widget.TextView;
 using Xamarin.Forms.Platform.Android;
 using SELRANEX.Net.View.Effects;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(SELRANEX.Droid.Effects.StyleFontEffect), "StyleFontEffect")]
+
 namespace SELRANEX.Droid.Effects {
     /// <summary>
     /// Applies the regular house font at 16 sp by default. A style name can pick a bold variant or

@@ -32,6 +32,11 @@ namespace StandIn
         public static string AppName { get; set; } = "SELRANEX";
         public static string AppVersion { get; set; } = "1.0.0";
 
+        /// <summary>
+        /// The phone's language setting, as Java names it.
+        /// </summary>
+        public static string Language { get; set; } = "nl_NL";
+
         // The screen in pixels, and pixels per density-independent pixel.
         public static int ScreenWidth { get; set; } = 1080;
         public static int ScreenHeight { get; set; } = 2400;
@@ -325,7 +330,7 @@ namespace StandIn
                 var outside = ResolveOutside(intent) ?? throw new ActivityNotFoundException($"No Activity found to handle {intent}");
                 lock (Task)
                 {
-                    OutsideApps.Add($"{outside} {intent.DataString}");
+                    OutsideApps.Add(outside == "settings" ? $"settings {intent.Action.Substring("android.settings.".Length)}" : $"{outside} {intent.DataString}");
                 }
                 Loop.Post(SendToBack);
                 return;
@@ -392,10 +397,15 @@ namespace StandIn
         }
 
         /// <summary>
-        /// The phone's own apps: a browser for web pages and a dialer for phone numbers. No app store is installed.
+        /// The phone's own apps: a browser for web pages, a dialer for phone numbers and the settings. No app
+        /// store is installed.
         /// </summary>
         static string ResolveOutside(Intent intent)
         {
+            if (intent.Action?.StartsWith("android.settings.", StringComparison.Ordinal) == true)
+            {
+                return "settings";
+            }
             var scheme = intent.Data?.Scheme?.ToLowerInvariant();
             if (intent.Action == Intent.ActionView && (scheme == "http" || scheme == "https"))
             {
@@ -675,10 +685,38 @@ namespace StandIn
         public static bool IsGranted(string permission) =>
             File.Exists(PermissionsFile) && File.ReadAllLines(PermissionsFile).Contains(permission);
 
-        static void Grant(string permission)
+        static void Grant(string permission) => SetGranted(permission, true);
+
+        /// <summary>
+        /// The user switches a permission in the phone's settings.
+        /// </summary>
+        public static void SetGranted(string permission, bool granted)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(PermissionsFile));
-            File.AppendAllLines(PermissionsFile, new[] { permission });
+            var granted_ = File.Exists(PermissionsFile) ? File.ReadAllLines(PermissionsFile).Where(p => p != permission).ToList() : new List<string>();
+            if (granted)
+            {
+                granted_.Add(permission);
+            }
+            File.WriteAllLines(PermissionsFile, granted_);
+        }
+
+        /// <summary>
+        /// The app's registration token with the phone's push service: made when first asked for, kept by the
+        /// phone (in its data folder).
+        /// </summary>
+        public static string PushToken
+        {
+            get
+            {
+                var path = Path.Combine(DataFolder, "system", "push-token");
+                if (!File.Exists(path))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    File.WriteAllText(path, Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(48)).TrimEnd('=').Replace('+', '-').Replace('/', '_'));
+                }
+                return File.ReadAllText(path);
+            }
         }
 
         /// <summary>
