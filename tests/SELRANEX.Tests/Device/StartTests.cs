@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using SELRANEX.Net.Resources;
+using SELRANEX.Stubs.Device;
+using SELRANEX.Tests.BraroNix;
+using Xunit;
+
+namespace SELRANEX.Tests.Device
+{
+    /// <summary>
+    /// The phone is one per process (Forms and the stand-in device are), so it shares the device collection.
+    /// </summary>
+    [Collection(DeviceCollection.Name)]
+    public class StartTests
+    {
+        [Fact]
+        public async Task A_fresh_phone_opens_the_app_on_the_welcome_page()
+        {
+            var previous = StandIn.Device.DataFolder;
+            var folder = Path.Combine(Path.GetTempPath(), "selranex-phone-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                await using var phone = await Phone.StartAsync(typeof(SELRANEX.Droid.MainActivity).Assembly, folder);
+                var screen = phone.Screen;
+
+                Assert.Empty(Phone.Loop.Crashes);
+                Assert.Contains(Resources.LA001, screen.Text);
+                Assert.NotEqual(0, screen.Find($"button \"{Resources.KN012}\""));
+                Assert.NotEqual(0, screen.Find($"button \"{Resources.KN007}\""));
+            }
+            finally
+            {
+                StandIn.Device.DataFolder = previous;
+            }
+        }
+    }
+}
