@@ -51,7 +51,11 @@ namespace Xamarin.Android.Net
             }));
             try
             {
-                return await invoker.SendAsync(request, cancellationToken).ConfigureAwait(false);
+                // The phone is busy while a request is out.
+                using (StandIn.Device.Loop.Busy())
+                {
+                    return await invoker.SendAsync(request, cancellationToken).ConfigureAwait(false);
+                }
             }
             catch (HttpRequestException) when (request.Options.TryGetValue(FailureKey, out var failure))
             {

@@ -176,6 +176,7 @@ namespace SELRANEX.Stubs.Device
 
         public async ValueTask DisposeAsync()
         {
+            StandIn.Device.PowerOff();
             if (Server != null)
             {
                 await Server.DisposeAsync();

@@ -87,6 +87,7 @@ namespace StandIn
         public static void PowerOn(string dataFolder = null)
         {
             DataFolder = dataFolder ?? DataFolder;
+            _loop?.Stop();
             _loop = new MainLoop();
             lock (Task)
             {
@@ -100,6 +101,11 @@ namespace StandIn
                 _inBackground = false;
             }
         }
+
+        /// <summary>
+        /// Switches the phone off: the app's main thread stops.
+        /// </summary>
+        public static void PowerOff() => _loop?.Stop();
 
         // ---------------------------------------------------------------- activities
 

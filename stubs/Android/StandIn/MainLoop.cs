@@ -17,6 +17,7 @@ namespace StandIn
         long _seq;
         long _lastWork;
         int _busyHandles;
+        bool _stopped;
 
         public MainLoop()
         {
@@ -51,6 +52,10 @@ namespace StandIn
         {
             lock (_gate)
             {
+                if (_stopped)
+                {
+                    return;
+                }
                 _queue.Add((Now + (long)Math.Max(0, delay.TotalMilliseconds), _seq++), action);
                 Monitor.PulseAll(_gate);
             }
@@ -93,6 +98,19 @@ namespace StandIn
         }
 
         public void Send(Action action) => Send<object>(() => { action(); return null; });
+
+        /// <summary>
+        /// The phone is switched off: what is queued is dropped, and so is what is posted from now on.
+        /// </summary>
+        public void Stop()
+        {
+            lock (_gate)
+            {
+                _stopped = true;
+                _queue.Clear();
+                Monitor.PulseAll(_gate);
+            }
+        }
 
         /// <summary>
         /// Marks work in progress outside the loop (a request on the network, a running animation) until the
@@ -145,6 +163,10 @@ namespace StandIn
                 {
                     while (true)
                     {
+                        if (_stopped)
+                        {
+                            return;
+                        }
                         if (_queue.Count > 0)
                         {
                             var first = FirstKey();

@@ -195,14 +195,15 @@ namespace StandIn
         /// </summary>
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
+            var loop = Loop;
             void Tick()
             {
                 if (callback())
                 {
-                    Loop.Post(Tick, interval);
+                    loop.Post(Tick, interval);
                 }
             }
-            Loop.Post(Tick, interval);
+            loop.Post(Tick, interval);
         }
 
         /// <summary>
@@ -252,13 +253,14 @@ namespace StandIn
         /// </summary>
         sealed class LoopTicker : Ticker
         {
+            readonly MainLoop _loop = Loop;
             int _generation;
             IDisposable _busy;
 
             protected override void EnableTimer()
             {
                 var generation = ++_generation;
-                _busy ??= Loop.Busy();
+                _busy ??= _loop.Busy();
                 void Tick()
                 {
                     if (generation == _generation)
@@ -266,11 +268,11 @@ namespace StandIn
                         SendSignals();
                         if (generation == _generation)
                         {
-                            Loop.Post(Tick, TimeSpan.FromMilliseconds(16));
+                            _loop.Post(Tick, TimeSpan.FromMilliseconds(16));
                         }
                     }
                 }
-                Loop.Post(Tick, TimeSpan.FromMilliseconds(16));
+                _loop.Post(Tick, TimeSpan.FromMilliseconds(16));
             }
 
             protected override void DisableTimer()
