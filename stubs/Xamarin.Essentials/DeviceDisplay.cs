@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials.DeviceDisplay: the device's screen.
+// Stand-in for Xamarin.Essentials.DeviceDisplay: the device's screen; wider than high is landscape.
 namespace Xamarin.Essentials
 {
     public static class DeviceDisplay
@@ -16,5 +16,14 @@ namespace Xamarin.Essentials
 
         public double Width { get; }
         public double Height { get; }
+
+        public DisplayOrientation Orientation => Width > Height ? DisplayOrientation.Landscape : DisplayOrientation.Portrait;
+    }
+
+    public enum DisplayOrientation
+    {
+        Unknown = 0,
+        Portrait = 1,
+        Landscape = 2,
     }
 }

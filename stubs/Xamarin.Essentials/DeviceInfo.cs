@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials.DeviceInfo and DevicePlatform: what the Android device reports about itself.
+// Stand-in for Xamarin.Essentials.DeviceInfo, DevicePlatform and DeviceType: what the Android device reports about itself.
 using System;
 
 namespace Xamarin.Essentials
@@ -15,6 +15,18 @@ namespace Xamarin.Essentials
         public static Version Version => Version.TryParse(VersionString, out var version) ? version : new Version(int.Parse(VersionString), 0);
 
         public static DevicePlatform Platform => DevicePlatform.Android;
+
+        /// <summary>
+        /// This device is not a physical phone.
+        /// </summary>
+        public static DeviceType DeviceType => DeviceType.Virtual;
+    }
+
+    public enum DeviceType
+    {
+        Unknown = 0,
+        Physical = 1,
+        Virtual = 2,
     }
 
     public readonly struct DevicePlatform : IEquatable<DevicePlatform>

@@ -12,7 +12,6 @@ using SELRANEX.Net.Configuration;
 using SELRANEX.Net.DependencyServices;
 using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Services;
-using SELRANEX.Net.Services.Backend.ApiModel.Klantbeeld;
 using SELRANEX.Net.Services.Backend.ApiModel.PVA;
 using SELRANEX.Net.Services.Data;
 using SELRANEX.Net.Services.Notifications;

@@ -101,7 +101,7 @@ namespace SELRANEX.Net.Configuration
         public virtual ObfuscatedConst AppCenterAppIdIOS => new ObfuscatedConst(new byte[] { 0x00 }, new byte[] { 0x00 });
         public virtual ObfuscatedConst SyncfusionLicense => new ObfuscatedConst(new byte[] { 0x00 }, new byte[] { 0x00 });
 
-        public virtual TargetEnvironment TargetEnvironment => TargetEnvironment.TST;
+        public virtual TargetEnvironment TargetEnvironment => TargetEnvironment.Tst;
 
         public static readonly bool DoExcludeFilesAndDBFromBackups = true;
 

@@ -50,7 +50,7 @@ namespace SELRANEX.Net.Configuration
 
         public override string MacAppId => "YOUR_MAC_APP_ID_ACC";
 
-        public override TargetEnvironment TargetEnvironment => TargetEnvironment.ACC;
+        public override TargetEnvironment TargetEnvironment => TargetEnvironment.Acc;
 
         public override ObfuscatedConst AagDataPowerUserName => new ObfuscatedConst(new byte[] { 0x00 }, new byte[] { 0x00 });
         public override ObfuscatedConst AagDataPowerPassword => new ObfuscatedConst(new byte[] { 0x00 }, new byte[] { 0x00 });

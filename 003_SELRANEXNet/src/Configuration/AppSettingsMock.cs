@@ -30,7 +30,7 @@ namespace SELRANEX.Net.Configuration
             }
         }
 
-        public override TargetEnvironment TargetEnvironment => TargetEnvironment.ProductionDummy;
+        public override TargetEnvironment TargetEnvironment => TargetEnvironment.Prd;
 
         public override ObfuscatedConst MnsAppId => new ObfuscatedConst(new byte[] { 0x00 /* placeholder */ }, new byte[] { 0x00 /* placeholder */ });
 

@@ -60,7 +60,7 @@ namespace SELRANEX.Net.Configuration
 		/// Must stay Production here; code that switches on TargetEnvironment would otherwise treat
 		/// this variant as test.
 		/// </summary>
-		public override TargetEnvironment TargetEnvironment => TargetEnvironment.Production;
+		public override TargetEnvironment TargetEnvironment => TargetEnvironment.Prd;
 
 		public override ObfuscatedConst MnsAppId => new ObfuscatedConst(new byte[32], new byte[3]);
 

@@ -54,7 +54,7 @@ namespace SELRANEX.Net.Configuration
 		/// Reports Acceptance, not a separate test value, to anything that branches on the
 		/// environment.
 		/// </summary>
-		public override TargetEnvironment TargetEnvironment => TargetEnvironment.Acceptance;
+		public override TargetEnvironment TargetEnvironment => TargetEnvironment.Acc;
 
 		/// <summary>
 		/// Lengths differ from production, so the two variants cannot share these values.

@@ -30,7 +30,7 @@ namespace SELRANEX.Net.DependencyServices
         /// Voiceover reads the text of this view in the future.
         /// </summary>
         /// <param name="xfView">The view that gets focus.</param>
-        void ChangeA11YFocus(View xfView);
+        void ChangeA11YFocus(Xamarin.Forms.View xfView);
 
         /// <summary>
         /// Set the focus to an element. Voiceover reads the text of this view in the future.
@@ -45,6 +45,6 @@ namespace SELRANEX.Net.DependencyServices
         /// <returns>
         ///   <c>true</c> if the specified view is focussed; otherwise, <c>false</c>.
         /// </returns>
-        bool IsFocussed(View xfView);
+        bool IsFocussed(Xamarin.Forms.View xfView);
     }
 }

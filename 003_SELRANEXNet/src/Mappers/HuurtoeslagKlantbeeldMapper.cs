@@ -134,7 +134,7 @@ namespace SELRANEX.Net.Mappers
                 ServiceKosten = deeljaar.huurlasten.opgegevenServicekosten == null ||
                                deeljaar.huurlasten.toegepasteServicekosten == null
                     ? null
-                    : new ServiceKosten
+                    : new Data.Models.Toeslagen.ServiceKosten
                     {
                         EnergiekostenOpgegeven = deeljaar.huurlasten.opgegevenServicekosten.energie,
                         EnergiekostenToegepast = deeljaar.huurlasten.toegepasteServicekosten.energie,

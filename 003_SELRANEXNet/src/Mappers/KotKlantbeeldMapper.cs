@@ -6,7 +6,6 @@ using SELRANEX.Net.Data.Models.Toeslagen;
 using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services.Backend.ApiModel.KBD;
-using SELRANEX.Net.Services.Backend.Responses.Xhr;
 using SELRANEX.Net.Services.Data;
 
 namespace SELRANEX.Net.Mappers

@@ -8,7 +8,6 @@ using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services.Data;
 using SELRANEX.Net.Services.Klantbeeld;
 using SELRANEX.Net.View.Pages.Framework;
-using SELRANEX.Net.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,6 +7,8 @@ namespace SELRANEX.Net.Data.Enums
         Inburgeringscursus = 8,
         TrjactNaarWerkViaGemeente = 9,
         TrajectNaarWerkViaUwv = 10,
-        TrajectNaarWerk = 11
+        TrajectNaarWerk = 11,
+        InDetermination,
+        Geen = None
     }
 }

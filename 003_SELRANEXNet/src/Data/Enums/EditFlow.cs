@@ -16,6 +16,10 @@ namespace SELRANEX.Net.Data.Enums
         OpvangStarten = 11,
         NieuweOpvangInBasisschoolFlow = 12,
         AdviserenOverKoiLeveringFlow = 13,
-        OpvangStartenVanuitAdviesFlow = 14
+        OpvangStartenVanuitAdviesFlow = 14,
+        Default = ActieberichtInkomenWijzigen,
+        Actiebericht = ActieberichtOpvanglasten,
+        Opvang = OpvangWijzigen,
+        OpvangToevoegen = OpvangStarten
     }
 }

@@ -19,5 +19,13 @@ namespace SELRANEX.Net.Data.Enums
         /// InstellingSoort is unknown.
         /// </summary>
         Unknown = 2,
+
+        Onbekend = Unknown,
+
+        Kinderopvanginstelling = Unknown,
+
+        Gastouder = Gastouderopvang,
+
+        Koinr = Gastouderopvang,
     }
 }

@@ -18,6 +18,12 @@ namespace SELRANEX.Net.Data.Enums
         /// <summary>
         /// Childcare of unknown type.
         /// </summary>
-        Unknown = 2
+        Unknown = 2,
+
+        Onbekend = Unknown,
+
+        Kdv = Dagopvang,
+
+        DagopvangPeuterspeelzaal = Dagopvang
     }
 }

@@ -174,13 +174,13 @@ namespace SELRANEX.Net
         public async global::System.Threading.Tasks.Task ResetAndRestartAppAsync()
         {
             await BusinessLayer.ResetAppAsync();
-            await BusinessLayer.Start(startFromOnCreate: false);
+            await BusinessLayer.Start(enableBiometricLogin: false);
         }
         public async global::System.Threading.Tasks.Task RestartAppAsync()
         {
             // Stops and starts again without the data reset done by ResetAndRestartAppAsync.
             BusinessLayer.OnStop();
-            await BusinessLayer.Start(startFromOnCreate: false);
+            await BusinessLayer.Start(enableBiometricLogin: false);
         }
         public async global::System.Threading.Tasks.Task ResetAppAsync()
         {
@@ -240,7 +240,7 @@ namespace SELRANEX.Net
             await CheckNotificationPermissionAsync();
             await InitalizePinServer();
             ServiceContainer.Resolve<SELRANEX.Net.Services.Security.ICertificatePinningCheckService>().StartCertificateCheck();
-            await BusinessLayer.Start(startFromOnCreate: true);
+            await BusinessLayer.Start(enableBiometricLogin: true);
         }
         protected override void OnSleep()
         {

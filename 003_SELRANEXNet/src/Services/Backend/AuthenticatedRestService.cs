@@ -69,7 +69,12 @@ namespace SELRANEX.Net.Services.Backend
                     new JsonSerializerSettings
                     {
                         ContractResolver = new CamelCasePropertyNamesContractResolver()
-                    })));
+                    }))
+                {
+                    // A failed send surfaces as its own HttpRequestException (which RetryPolicy
+                    // retries), not wrapped into an ApiRequestException or an ApiResponse.
+                    TransportExceptionFactory = (request, exception, cancellationToken) => exception
+                });
         }
 
         /// <summary>

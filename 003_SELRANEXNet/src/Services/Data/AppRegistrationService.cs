@@ -16,7 +16,6 @@ using SELRANEX.Net.Services.Backend.ApiModel.BAR;
 using Microsoft.Extensions.DependencyInjection;
 using Refit;
 using SELRANEX.Net.Services.Backend.ApiModel.ARB;
-using SELRANEX.Net.Services.Backend.ApiModel.ARB.Model;
 
 namespace SELRANEX.Net.Services.Data
 {

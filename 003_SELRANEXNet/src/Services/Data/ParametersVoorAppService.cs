@@ -80,12 +80,12 @@ namespace SELRANEX.Net.Services.Data
                     {
                         if (result.SelranexEndYear > oldResult.SelranexEndYear)
                         {
-                            await Dialogs.AlertAsync(string.Format(Resources.Resources.LA084, result.SelranexEndYear));
+                            await Dialogs.AlertAsync(string.Format(Resources.Resources.LA084, result.SelranexEndYear), null);
                         }
 
                         if (result.SelranexStartYear > oldResult.SelranexStartYear)
                         {
-                            await Dialogs.AlertAsync(string.Format(Resources.Resources.LA083, oldResult.SelranexStartYear));
+                            await Dialogs.AlertAsync(string.Format(Resources.Resources.LA083, oldResult.SelranexStartYear), null);
                         }
                     }
 

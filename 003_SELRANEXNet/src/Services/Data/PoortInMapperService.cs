@@ -77,7 +77,7 @@ namespace SELRANEX.Net.Services.Data
                 // An ApiException that leaves the retry policy is handled below and becomes a
                 // returned status, not a throw.
                 var setInkomenResponse = await RetryPolicy.ExecuteAsync(async () => await _dataService.SetInkomenAsync(request));
-                return setInkomenResponse.StatusCode;
+                return setInkomenResponse.StatusCode.GetValueOrDefault();
             }
             catch (ApiException e)
             {
@@ -109,7 +109,7 @@ namespace SELRANEX.Net.Services.Data
                 var setOpvangResponse =
                     await RetryPolicy.ExecuteAsync(async () => await _dataService.SetOpvangAsync(request));
 
-                return setOpvangResponse.StatusCode;
+                return setOpvangResponse.StatusCode.GetValueOrDefault();
             }
             catch (ApiException e)
             {
@@ -131,7 +131,7 @@ namespace SELRANEX.Net.Services.Data
 
                 var stopdoelgroepResponse = await RetryPolicy.ExecuteAsync(async () => await _dataService.StopDoelgroepAsync(request));
 
-                return stopdoelgroepResponse.StatusCode;
+                return stopdoelgroepResponse.StatusCode.GetValueOrDefault();
             }
             catch (ApiException e)
             {
@@ -155,7 +155,7 @@ namespace SELRANEX.Net.Services.Data
                 };
 
                 var startdagtakenResponse = await RetryPolicy.ExecuteAsync(async () => await _dataService.StartDagtakenAsync(request));
-                return startdagtakenResponse.StatusCode;
+                return startdagtakenResponse.StatusCode.GetValueOrDefault();
             }
             catch (ApiException e)
             {
@@ -176,7 +176,7 @@ namespace SELRANEX.Net.Services.Data
 
                 var stopDagtakenResponse = await RetryPolicy.ExecuteAsync(async () => await _dataService.StopDagtakenAsync(request));
 
-                return stopDagtakenResponse.StatusCode;
+                return stopDagtakenResponse.StatusCode.GetValueOrDefault();
             }
             catch (ApiException e)
             {

@@ -7,11 +7,12 @@ namespace SELRANEX.Net.Services.Klantbeeld
     public static class MonthExtensions
     {
         /// <summary>
-        /// Every Month value except Novemberuitkering, in the order of the underlying values.
+        /// Every Month value except Novemberuitkering and UnknownMonth, in the order of the underlying
+        /// values.
         /// </summary>
         public static IEnumerable<Month> GetExistingMonths()
         {
-            return ((Month[])Enum.GetValues(typeof(Month))).Where(x=> x !=Month.Novemberuitkering);
+            return ((Month[])Enum.GetValues(typeof(Month))).Where(x=> x !=Month.Novemberuitkering && x != Month.UnknownMonth);
         }
 
         /// <summary>

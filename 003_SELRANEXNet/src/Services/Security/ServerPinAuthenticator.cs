@@ -3,15 +3,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using BraroNix.Analytics;
 using BraroNix.PinServer;
-using BraroNix.PinServer.ServerCommunication;
 using BraroNix.Security;
 using Microsoft.Extensions.DependencyInjection;
 using SELRANEX.Net.Configuration;
 using SELRANEX.Net.Data;
 using SELRANEX.Net.DependencyServices;
 using SELRANEX.Net.Resources;
-using SELRANEX.Net.Services.ServerCommunication;
-using SELRANEX.Net.Services.Shared;
 
 namespace SELRANEX.Net.Services.Security
 {

@@ -1,10 +1,7 @@
-using SELRANEX.Services.Kbd;
-
 namespace SELRANEX.Net.Services.Backend.ApiModel.KBD
 {
     /// <summary>
-    /// Wrapper for a response whose only field is burger; Burger comes from the Kbd services
-    /// namespace.
+    /// Wrapper for a response whose only field is burger.
     /// </summary>
     public class KotKlantbeeldDto
     {
