@@ -7,7 +7,7 @@ namespace BraroNix.Configuration
     /// Hosts and credentials of the servers the library calls, per target environment. When SELRANEX_SERVER is
     /// set, every host keeps its path but takes that server's origin.
     /// </summary>
-    internal class Configuration
+    public class Configuration
     {
         /// <summary>
         /// The licence stays a placeholder: it grants nothing.
@@ -55,7 +55,7 @@ namespace BraroNix.Configuration
         /// <summary>
         /// Swaps the url's origin for SELRANEX_SERVER's, e.g. https://mns.example/ becomes http://127.0.0.1:5080/.
         /// </summary>
-        static string OnServer(string url) =>
+        public static string OnServer(string url) =>
             Server == null ? url : new Uri(Server).GetLeftPart(UriPartial.Authority) + new Uri(url).PathAndQuery;
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using BraroNix.Configuration;
+using static BraroNix.Configuration.Configuration;
 using BraroNix.Network;
 using BraroNix.Security;
 using SELRANEX.Net.Services;
@@ -81,7 +82,7 @@ namespace SELRANEX.Net.Configuration
         public virtual string MpoSupportPhoneNumber { get; set; } = "+31 20 5550100";
 
         public virtual string AnalyticsConfig => "TST";
-        public virtual string PiwikServiceUrl => "https://analytics.example/piwik/piwik.php";
+        public virtual string PiwikServiceUrl => OnServer("https://analytics.example/piwik/piwik.php");
         public virtual ObfuscatedConst PiwikServiceId => new ObfuscatedConst(new byte[] { 0x00 }, new byte[] { 0x00 });
 
         /// <summary>
@@ -92,10 +93,10 @@ namespace SELRANEX.Net.Configuration
         public ObfuscatedConst AppStoreId = new ObfuscatedConst(new byte[] { 0x00 }, new byte[] { 0x00 });
 
 		public virtual string MacAppId => "YOUR_MAC_APP_ID_TST";
-        public virtual string MacEndpointUrl => "https://test-api.example/api/";
+        public virtual string MacEndpointUrl => OnServer("https://test-api.example/api/");
 
 		public virtual string MijnToeslagenUrl => "https://mijn.benefits.example";
-        public virtual string AnaUrl => "http://mock.example/api/ANA/openapp";
+        public virtual string AnaUrl => OnServer("http://mock.example/api/ANA/openapp");
         public virtual ObfuscatedConst DBSubfolderName => new ObfuscatedConst(new byte[] { 0x00 }, new byte[] { 0x00 });
         public virtual ObfuscatedConst AppCenterAppIdDroid => new ObfuscatedConst(new byte[] { 0x00 }, new byte[] { 0x00 });
         public virtual ObfuscatedConst AppCenterAppIdIOS => new ObfuscatedConst(new byte[] { 0x00 }, new byte[] { 0x00 });
@@ -114,7 +115,7 @@ namespace SELRANEX.Net.Configuration
 
         public virtual string SchattenURL => "https://www.taxoffice.example/wps/wcm/connect/nl/toeslagen/content/wat-is-mijn-toetsingsinkomen";
 
-        public virtual string DatalabBaseUrl { get; set; } = $"https://datalab.example/SELRANEX";
+        public virtual string DatalabBaseUrl { get; set; } = OnServer($"https://datalab.example/SELRANEX");
         public virtual string KlantbeeldBaseUrl => $"{DatalabBaseUrl}/{DataSet}/{Scenario}/api/KBD";
         public virtual string BerichtenBaseUrl => $"{DatalabBaseUrl}/{DataSet}/{Scenario}/api/ARB";
         /// <summary>

@@ -1,4 +1,5 @@
 using BraroNix.Configuration;
+using static BraroNix.Configuration.Configuration;
 using BraroNix.Network;
 using BraroNix.Security;
 
@@ -23,30 +24,30 @@ namespace SELRANEX.Net.Configuration
             { }
         }
 
-        public override string KlantbeeldBaseUrl => "https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/KlantbeeldService";
+        public override string KlantbeeldBaseUrl => OnServer("https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/KlantbeeldService");
 
-        public override string KinderopvangOrganisatieBaseUrl => "https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/KinderOpvangOrganisaties";
+        public override string KinderopvangOrganisatieBaseUrl => OnServer("https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/KinderOpvangOrganisaties");
 
-        public override string BerichtenBaseUrl => "https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/ArbPersonalMessageGetMessages/api/v1";
+        public override string BerichtenBaseUrl => OnServer("https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/ArbPersonalMessageGetMessages/api/v1");
 
         /// <summary>
         /// Overridden separately because the base version would otherwise return KlantbeeldBaseUrl.
         /// </summary>
-        public override string PoortInMapperBaseUrl => "https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/PoortInMapperService";
+        public override string PoortInMapperBaseUrl => OnServer("https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/PoortInMapperService");
 
-        public override string PVABaseUrl => "https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/ParametersVoorApp/api/v2/parameters";
+        public override string PVABaseUrl => OnServer("https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/ParametersVoorApp/api/v2/parameters");
 
         /// <summary>
         /// The base returns an empty string, so this override is what gives this environment a real
         /// address.
         /// </summary>
-        public override string BarBaseUrl => "https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/BsnAppRegistratiePublic/api/v1";
+        public override string BarBaseUrl => OnServer("https://api-ota.taxoffice.example/aag-tst-xt/v1/selranex/BsnAppRegistratiePublic/api/v1");
 
-        public override string MPOBaseUrl => "https://api-ota.taxoffice.example/mpo-acc/mpo/api";
+        public override string MPOBaseUrl => OnServer("https://api-ota.taxoffice.example/mpo-acc/mpo/api");
 
-        public override string AnaUrl => "https://fed01.tst.benefits.example/AuthenticatieNaarApp/";
+        public override string AnaUrl => OnServer("https://fed01.tst.benefits.example/AuthenticatieNaarApp/");
 
-        public override string MacEndpointUrl => "https://api-ota.taxoffice.example/mac-acc/api";
+        public override string MacEndpointUrl => OnServer("https://api-ota.taxoffice.example/mac-acc/api");
 
         public override string MacAppId => "YOUR_MAC_APP_ID_ACC";
 

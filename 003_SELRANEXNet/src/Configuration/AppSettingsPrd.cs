@@ -1,4 +1,5 @@
 using BraroNix.Configuration;
+using static BraroNix.Configuration.Configuration;
 using BraroNix.Security;
 using System;
 namespace SELRANEX.Net.Configuration
@@ -30,21 +31,21 @@ namespace SELRANEX.Net.Configuration
 		/// All gateway services share one host and prefix, so a change in the gateway path must be
 		/// applied to every base URL below.
 		/// </summary>
-		public override string KlantbeeldBaseUrl => "https://api.gateway.example/aag/v1/selranex/KlantbeeldService";
+		public override string KlantbeeldBaseUrl => OnServer("https://api.gateway.example/aag/v1/selranex/KlantbeeldService");
 
-		public override string KinderopvangOrganisatieBaseUrl => "https://api.gateway.example/aag/v1/selranex/KinderOpvangOrganisaties";
+		public override string KinderopvangOrganisatieBaseUrl => OnServer("https://api.gateway.example/aag/v1/selranex/KinderOpvangOrganisaties");
 
-		public override string BerichtenBaseUrl => "https://api.gateway.example/aag/v1/selranex/ArbPersonalMessageGetMessages/api/v1";
+		public override string BerichtenBaseUrl => OnServer("https://api.gateway.example/aag/v1/selranex/ArbPersonalMessageGetMessages/api/v1");
 
-		public override string PoortInMapperBaseUrl => "https://api.gateway.example/aag/v1/selranex/PoortInMapperService";
+		public override string PoortInMapperBaseUrl => OnServer("https://api.gateway.example/aag/v1/selranex/PoortInMapperService");
 
-		public override string PVABaseUrl => "https://api.gateway.example/aag/v1/selranex/ParametersVoorApp/api/v2/parameters";
+		public override string PVABaseUrl => OnServer("https://api.gateway.example/aag/v1/selranex/ParametersVoorApp/api/v2/parameters");
 
-		public override string BarBaseUrl => "https://api.gateway.example/aag/v1/selranex/BsnAppRegistratiePublic/api/v1";
+		public override string BarBaseUrl => OnServer("https://api.gateway.example/aag/v1/selranex/BsnAppRegistratiePublic/api/v1");
 
-		public override string MPOBaseUrl => "https://api.gateway.example/mpo/mpo/api";
+		public override string MPOBaseUrl => OnServer("https://api.gateway.example/mpo/mpo/api");
 
-		public override string PiwikServiceUrl => "https://stats.analytics.example/piwik/piwik.php";
+		public override string PiwikServiceUrl => OnServer("https://stats.analytics.example/piwik/piwik.php");
 
 		public override ObfuscatedConst PiwikServiceId => new ObfuscatedConst(new byte[32], new byte[36]);
 
@@ -52,9 +53,9 @@ namespace SELRANEX.Net.Configuration
 		/// This host must match the pinned domain above, or the pins never apply to authentication
 		/// traffic.
 		/// </summary>
-		public override string AnaUrl => "https://fed01.portal.example/AuthenticatieNaarApp/";
+		public override string AnaUrl => OnServer("https://fed01.portal.example/AuthenticatieNaarApp/");
 
-		public override string MacEndpointUrl => "https://api.gateway.example/mac/api";
+		public override string MacEndpointUrl => OnServer("https://api.gateway.example/mac/api");
         public override string MacAppId => "MAC_APP_ID_PLACEHOLDER";
 		/// <summary>
 		/// Must stay Production here; code that switches on TargetEnvironment would otherwise treat

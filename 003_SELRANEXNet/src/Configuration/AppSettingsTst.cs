@@ -1,4 +1,5 @@
 using BraroNix.Configuration;
+using static BraroNix.Configuration.Configuration;
 using BraroNix.Security;
 using System;
 
@@ -27,27 +28,27 @@ namespace SELRANEX.Net.Configuration
             }
 		}
 
-		public override string KlantbeeldBaseUrl => "https://api-ota.gateway.example/aag-tst-ut/v1/selranex/KlantbeeldService";
+		public override string KlantbeeldBaseUrl => OnServer("https://api-ota.gateway.example/aag-tst-ut/v1/selranex/KlantbeeldService");
 
-		public override string KinderopvangOrganisatieBaseUrl => "https://api-ota.gateway.example/aag-tst-ut/v1/selranex/KinderOpvangOrganisaties";
+		public override string KinderopvangOrganisatieBaseUrl => OnServer("https://api-ota.gateway.example/aag-tst-ut/v1/selranex/KinderOpvangOrganisaties");
 
-		public override string BerichtenBaseUrl => "https://api-ota.gateway.example/aag-tst-ut/v1/selranex/ArbPersonalMessageGetMessages/api/v1";
+		public override string BerichtenBaseUrl => OnServer("https://api-ota.gateway.example/aag-tst-ut/v1/selranex/ArbPersonalMessageGetMessages/api/v1");
 
-		public override string PoortInMapperBaseUrl => "https://api-ota.gateway.example/aag-tst-ut/v1/selranex/PoortInMapperService";
+		public override string PoortInMapperBaseUrl => OnServer("https://api-ota.gateway.example/aag-tst-ut/v1/selranex/PoortInMapperService");
 
-		public override string PVABaseUrl => "https://api-ota.gateway.example/aag-tst-ut/v1/selranex/ParametersVoorApp/api/v2/parameters";
+		public override string PVABaseUrl => OnServer("https://api-ota.gateway.example/aag-tst-ut/v1/selranex/ParametersVoorApp/api/v2/parameters");
 
-		public override string BarBaseUrl => "https://api-ota.gateway.example/aag-tst-ut/v1/selranex/BsnAppRegistratiePublic/api/v1";
+		public override string BarBaseUrl => OnServer("https://api-ota.gateway.example/aag-tst-ut/v1/selranex/BsnAppRegistratiePublic/api/v1");
 
-		public override string MPOBaseUrl => "https://api-ota.gateway.example/mpo-tst/mpo/api";
+		public override string MPOBaseUrl => OnServer("https://api-ota.gateway.example/mpo-tst/mpo/api");
 
 		/// <summary>
 		/// Matches the pinned test host, so authentication traffic here is checked against the pin
 		/// above.
 		/// </summary>
-		public override string AnaUrl => "https://fed01.tst.portal.example/AuthenticatieNaarApp-UT/";
+		public override string AnaUrl => OnServer("https://fed01.tst.portal.example/AuthenticatieNaarApp-UT/");
 
-		public override string MacEndpointUrl => "https://api-ota.gateway.example/mac-tst/api";
+		public override string MacEndpointUrl => OnServer("https://api-ota.gateway.example/mac-tst/api");
 		public override string MacAppId => "MAC_APP_ID_PLACEHOLDER";
 
 		/// <summary>

@@ -204,7 +204,7 @@ namespace SELRANEX.Net.Mappers
                             ? x.inkomen.Value.ToEuroString()
                             : Resources.Resources.LA104,
                         VolledigeNaam = x.volledigeNaam.ToNameCase(),
-                        DoelgroepType = x.doelgroepType is null ? DoelgroepType.None : (DoelgroepType) x.doelgroepType,
+                        DoelgroepType = x.doelgroepType.MapDoelgroepType(),
                         DagtaakTypes = x.dagtaakTypes.Any()
                             ? x.dagtaakTypes.Select(y => (DagtaakType) y).ToList()
                             : new System.Collections.Generic.List<DagtaakType>()

@@ -64,8 +64,11 @@ namespace SELRANEX.Net
         }
         static void AddAppSettings(global::Microsoft.Extensions.DependencyInjection.IServiceCollection collection)
         {
-            collection.AddSingleton<global::SELRANEX.Net.Configuration.AppSettings, global::SELRANEX.Net.Configuration.AppSettingsPrd>();
-            collection.AddSingleton<global::SELRANEX.Net.Services.IAuthenticationService, global::SELRANEX.Net.Services.AuthenticationService>();
+            // SELRANEX_ENV (Tst, Acc, Prd or Mock) picks the settings variant; anything else keeps
+            // production. Mock goes with the mock authentication (datalab pages, no DigiD).
+            var environment = global::System.Environment.GetEnvironmentVariable("SELRANEX_ENV");
+            collection.AddSingleton(typeof(global::SELRANEX.Net.Configuration.AppSettings), environment == "Tst" ? typeof(global::SELRANEX.Net.Configuration.AppSettingsTst) : environment == "Acc" ? typeof(global::SELRANEX.Net.Configuration.AppSettingsAcc) : environment == "Mock" ? typeof(global::SELRANEX.Net.Configuration.AppSettingsMock) : typeof(global::SELRANEX.Net.Configuration.AppSettingsPrd));
+            collection.AddSingleton(typeof(global::SELRANEX.Net.Services.IAuthenticationService), environment == "Mock" ? typeof(global::SELRANEX.Net.Services.MockAuthenticationService) : typeof(global::SELRANEX.Net.Services.AuthenticationService));
             collection.AddSingleton<global::SELRANEX.Net.Services.IEnrollmentService, global::SELRANEX.Net.Services.EnrollmentService>();
         }
         static void AddAutoMapper(this global::Microsoft.Extensions.DependencyInjection.IServiceCollection collection)

@@ -36,7 +36,7 @@ namespace SELRANEX.Net.Services.Data
             set
             {
                 _isExperimental = value;
-                GlobalAppSettings.Settings.DatalabBaseUrl = _isExperimental ? DATALAB_BASE_URL_EXPERIMENTAL : DATALAB_BASE_URL;
+                GlobalAppSettings.Settings.DatalabBaseUrl = global::BraroNix.Configuration.Configuration.OnServer(_isExperimental ? DATALAB_BASE_URL_EXPERIMENTAL : DATALAB_BASE_URL);
                 _dataService = AuthenticatedRestService.Instance.For<IDatalab>(GlobalAppSettings.Settings.DatalabBaseUrl);
             }
         }

@@ -28,8 +28,8 @@ namespace SELRANEX.Net.Services.Deeplinking
         /// </summary>
         public async Task DeeplinkReceived(string deeplink)
         {
-            // See if mainapp is active, otherwise save deeplink for opening when main app is loaded
-            if (Application.Current.MainPage is MainPage)
+            // See if mainapp is active (shown in its NavigationPage, as ShowStartPage does), otherwise save deeplink for opening when main app is loaded
+            if (Application.Current.MainPage is NavigationPage { CurrentPage: MainPage })
             {
                 await OpenDeeplink(deeplink);
             }

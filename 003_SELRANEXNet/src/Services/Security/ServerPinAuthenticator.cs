@@ -284,7 +284,7 @@ namespace SELRANEX.Net.Services.Security
                 // so it throws. Remaining 1 shows the last-attempt warning.
                 var pinAttemptsRemaining = AppSettings.WipeDataAfterInvalidPinAttempts - InvalidPinAttemptsCounter;
 
-                if (pinAttemptsRemaining == 0)
+                if (pinAttemptsRemaining <= 0)
                 {
                     throw new TooManyInvalidPinAttemptsException();
                 }
