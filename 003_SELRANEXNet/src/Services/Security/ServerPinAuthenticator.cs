@@ -3,15 +3,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using BraroNix.Analytics;
 using BraroNix.PinServer;
-using BraroNix.PinServer.ServerCommunication;
 using BraroNix.Security;
 using Microsoft.Extensions.DependencyInjection;
 using SELRANEX.Net.Configuration;
 using SELRANEX.Net.Data;
 using SELRANEX.Net.DependencyServices;
 using SELRANEX.Net.Resources;
-using SELRANEX.Net.Services.ServerCommunication;
-using SELRANEX.Net.Services.Shared;
 
 namespace SELRANEX.Net.Services.Security
 {
@@ -287,7 +284,7 @@ namespace SELRANEX.Net.Services.Security
                 // so it throws. Remaining 1 shows the last-attempt warning.
                 var pinAttemptsRemaining = AppSettings.WipeDataAfterInvalidPinAttempts - InvalidPinAttemptsCounter;
 
-                if (pinAttemptsRemaining == 0)
+                if (pinAttemptsRemaining <= 0)
                 {
                     throw new TooManyInvalidPinAttemptsException();
                 }
