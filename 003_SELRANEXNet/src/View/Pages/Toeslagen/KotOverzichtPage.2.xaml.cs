@@ -12,6 +12,14 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
 {
     public partial class KotOverzichtPage : Framework.MasterPage
     {
+        private KotOverzichtPage Page;
+        private ScrollView ScrollView;
+        private ColumnDefinition LeftLandscapeSpace;
+        private ColumnDefinition LandscapeArea;
+        private ColumnDefinition RightLandscapeSpace;
+        private MinSizeButton WijzigInkomenId;
+        private MinSizeButton WijzigSituatie;
+
         private void InitializeComponent()
         {
             var rootStack = new StackLayout();
@@ -47,12 +55,12 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
 
             // Page
             SetDynamicResource(BackgroundColorProperty, "BackgroundColor");
-            SetBinding(NavigationProperty, new Binding("Navigation", BindingMode.TwoWay));
+            SetBinding(NavigationProperty, new Binding("Navigation", BindingMode.OneWayToSource));
             if (Device.RuntimePlatform == Device.Android)
                 SetValue(NavigationPage.BackButtonTitleProperty, Translate("AC023"));
             else if (Device.RuntimePlatform == Device.iOS)
                 SetValue(NavigationPage.BackButtonTitleProperty, "");
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
             SetValue(DebugRainbow.IsDebugProperty, false);
             var appearingTrigger = new EventTrigger { Event = "Appearing" };
             appearingTrigger.Actions.Add(new TriggerCommand { BindingContextCommandName = "AppearingCommand" });
@@ -139,7 +147,7 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
             kinderenStack.SetBinding(BindableLayout.ItemsSourceProperty, "Kinderen");
             kinderenStack.Spacing = 15;
             var kinderenTemplate = new DataTemplate();
-            var kinderenLoader = new KinderenTemplateLoader();
+            var kinderenLoader = new KindTemplate();
             kinderenLoader.parentValues = new object[] { kinderenTemplate, kinderenStack, kinderenBlock, content, grid, ScrollView, refreshView, rootStack, this };
             kinderenLoader.root = this;
             ((IDataTemplate)kinderenTemplate).LoadTemplate = kinderenLoader.LoadDataTemplate;
@@ -215,11 +223,7 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
 
             var personenStack = new StackLayout();
             personenStack.SetBinding(BindableLayout.ItemsSourceProperty, "Personen");
-            var personenTemplate = new DataTemplate();
-            var personenLoader = new PersonenTemplateLoader();
-            personenLoader.parentValues = new object[] { personenTemplate, personenStack, jaarinkomenBlock, content, grid, ScrollView, refreshView, rootStack, this };
-            personenLoader.root = this;
-            ((IDataTemplate)personenTemplate).LoadTemplate = personenLoader.LoadDataTemplate;
+            var personenTemplate = CreateInkomenTemplate();
             BindableLayout.SetItemTemplate(personenStack, personenTemplate);
             jaarinkomenBlock.Children.Add(personenStack);
 
@@ -265,11 +269,7 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
 
             var doelgroepTekstenStack = new StackLayout();
             doelgroepTekstenStack.SetBinding(BindableLayout.ItemsSourceProperty, "DoelgroeperTeksten");
-            var doelgroepTekstenTemplate = new DataTemplate();
-            var doelgroepTekstenLoader = new DoelgroeperTekstenTemplateLoader();
-            doelgroepTekstenLoader.parentValues = new object[] { doelgroepTekstenTemplate, doelgroepTekstenStack, doelgroepBlock, content, grid, ScrollView, refreshView, rootStack, this };
-            doelgroepTekstenLoader.root = this;
-            ((IDataTemplate)doelgroepTekstenTemplate).LoadTemplate = doelgroepTekstenLoader.LoadDataTemplate;
+            var doelgroepTekstenTemplate = CreateTekstTemplate();
             BindableLayout.SetItemTemplate(doelgroepTekstenStack, doelgroepTekstenTemplate);
             doelgroepBlock.Children.Add(doelgroepTekstenStack);
 

@@ -7,6 +7,9 @@ public partial class KotOverzichtPage : global::SELRANEX.Net.View.Pages.Framewor
 {
 private sealed partial class KindTemplate
 {
+	internal object[] parentValues;
+	internal KotOverzichtPage root;
+
 	internal object LoadDataTemplate()
 	{
 		var KindLayout = new StackLayout {StyleId="KindLayout"};
@@ -115,12 +118,7 @@ private sealed partial class KindTemplate
 		var row10 = new StackLayout {Margin=new Thickness(20,0,0,0),Spacing=0};
 		row10.SetBinding(VisualElement.IsVisibleProperty, new Binding("HeeftActueleKot"));
 		row10.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ActueleInstellingen"));
-		var instellingTemplate = new InstellingTemplate {root = root};
-		var row11 = new DataTemplate(instellingTemplate.LoadDataTemplate);
-		// parentValues is ordered innermost first: the item template, its host layout, the pilot
-		// wrapper, this card, then this template's own ancestors. Changing the order changes which
-		// dictionary wins when a key is defined at several levels.
-		instellingTemplate.parentValues = new object[] {row11, row10, row4, KindLayout}.Concat(parentValues).ToArray();
+		var row11 = root.LoadDataTemplate();
 		BindableLayout.SetItemTemplate(row10, row11);
 		row4.Children.Add(row10);
 
@@ -164,11 +162,8 @@ private sealed partial class KindTemplate
 		var row16 = new StackLayout {Margin=new Thickness(20,0,0,0),Spacing=0};
 		row16.SetBinding(VisualElement.IsVisibleProperty, new Binding("HeeftActueleKot"));
 		row16.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ActueleInstellingen"));
-		var mpoInstellingTemplate = new MpoInstellingTemplate {root = root};
-		var row17 = new DataTemplate(mpoInstellingTemplate.LoadDataTemplate);
-		// Same chain as the non-pilot template, but rooted in row16/row15, so resources resolve
-		// through the pilot branch.
-		mpoInstellingTemplate.parentValues = new object[] {row17, row16, row15, KindLayout}.Concat(parentValues).ToArray();
+		// Each row reads the child's BSN from this card's context.
+		var row17 = new DataTemplate(() => root.CreateActueleInstellingLayout(KindLayout));
 		BindableLayout.SetItemTemplate(row16, row17);
 		row15.Children.Add(row16);
 		KindLayout.Children.Add(row15);
@@ -213,16 +208,15 @@ private sealed partial class KindTemplate
 
 	/// <summary>
 	/// Resolves a StaticResource the way the XAML loader would. It walks parentValues from the
-	/// nearest element outward and returns the first dictionary that holds the key. Providers whose
-	/// Resources were never created are skipped, so a lookup does not force an empty dictionary
-	/// into existence. The last step falls back to the application dictionary, whose indexer throws
-	/// KeyNotFoundException when the key is missing.
+	/// nearest element outward and returns the first dictionary that holds the key. The last step
+	/// falls back to the application dictionary, whose indexer throws KeyNotFoundException when the
+	/// key is missing.
 	/// </summary>
 	private object FindStaticResource(string key)
 	{
-		foreach (var provider in parentValues.OfType<IResourcesProvider>())
+		foreach (var provider in parentValues.OfType<VisualElement>())
 		{
-			if (provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value))
+			if (provider.Resources.TryGetValue(key, out var value))
 				return value;
 		}
 		return Application.Current.Resources[key];

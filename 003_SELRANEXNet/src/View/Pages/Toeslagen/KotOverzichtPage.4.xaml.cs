@@ -1,5 +1,4 @@
-using SELRANEX.Net.Interface;
-using SELRANEX.Net.Service;
+using SELRANEX.Net.View.Effects;
 using SELRANEX.Net.View.Pages.Framework;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -57,7 +56,7 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
                 infoImage.SetBinding(AutomationProperties.NameProperty, new Binding("A11yMeerInfoNaam"));
                 // Marks the info icon as a button for screen readers, since it is the visible tap
                 // target for the row.
-                infoImage.SetValue(Effects.Accessibility.AccessibilityTraitsProperty, Effects.Accessibility.AccessibilityTrait.Button);
+                infoImage.SetValue(Accessibility.AccessibilityTraitsProperty, Accessibility.AccessibilityTrait.Button);
                 infoImage.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
 
                 var labelInfoStack = new StackLayout()

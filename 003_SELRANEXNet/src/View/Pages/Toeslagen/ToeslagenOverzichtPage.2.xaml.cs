@@ -12,15 +12,13 @@ using Xamarin.Forms.Xaml;
 namespace SELRANEX.Net.View.Pages.Toeslagen {
     [XamlFilePath("View/Pages/Toeslagen/ToeslagenOverzichtPage.xaml")]
     public partial class ToeslagenOverzichtPage : MasterPage {
+        private ToeslagenOverzichtPage Page;
+        private ColumnDefinition LeftLandscapeSpace;
+        private ColumnDefinition LandscapeArea;
+        private ColumnDefinition RightLandscapeSpace;
+
         [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent() {
-            if (ResourceLoader.IsEnabled && ResourceLoader.CanProvideContentFor(new ResourceLoader.ResourceLoadingQuery { AssemblyName = typeof(ToeslagenOverzichtPage).GetTypeInfo().Assembly.GetName(), ResourcePath = "View/Pages/Toeslagen/ToeslagenOverzichtPage.xaml", Instance = this })) {
-                __InitComponentRuntime(); return;
-            }
-            if (Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider != null && Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider(GetType()) != null) {
-                __InitComponentRuntime(); return;
-            }
-
             var leftLandscapeSpace = new ColumnDefinition { Width = GridLength.Star };
             var landscapeArea = new ColumnDefinition();
             var rightLandscapeSpace = new ColumnDefinition { Width = GridLength.Star };
@@ -315,12 +313,7 @@ namespace SELRANEX.Net.View.Pages.Toeslagen {
             };
             toeslagenList.SetBinding(BindableLayout.ItemsSourceProperty, "OntvangenToeslagen");
             toeslagenList.SetBinding(IsVisibleProperty, "HasToeslagenInChosenYear");
-            var toeslagTemplate = new DataTemplate();
-            var templateLoader = new ToeslagItemTemplate {
-                parentValues = new object[] { toeslagTemplate, toeslagenList, toeslagenBlock, mainStack, contentGrid, scrollView, refreshView, rootGrid, this },
-                root = this
-            };
-            ((IDataTemplate)toeslagTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
+            var toeslagTemplate = CreateToeslagTemplate();
             BindableLayout.SetItemTemplate(toeslagenList, toeslagTemplate);
             toeslagenBlock.Children.Add(toeslagenList);
             mainStack.Children.Add(toeslagenBlock);

@@ -2,7 +2,6 @@ using SELRANEX.Net.View.Converters;
 using SELRANEX.Net.View.Pages.Framework;
 using SELRANEX.Net.View.ViewModels.Framework;
 using SELRANEX.Net.View.ViewModels.Toeslagen;
-using SELRANEX.Net.View.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

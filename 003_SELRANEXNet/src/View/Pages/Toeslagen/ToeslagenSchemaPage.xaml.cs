@@ -33,8 +33,8 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
                 {
                     GenericPopupViewModel popupVM = new GenericPopupViewModel
                     {
-                        CloseButtonText = Resources.Resources.KN006,
-                        Text = Resources.Resources.IN012,
+                        CloseButtonText = SELRANEX.Net.Resources.Resources.KN006,
+                        Text = SELRANEX.Net.Resources.Resources.IN012,
                         Image = ImageSource.FromFile("icon_rotate.png"),
                         CloseCommand = new Command(async () =>
                         {
@@ -43,7 +43,7 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
                             Preferences.Set("ShowRotatePopupKey", false);
                             await PopupNavigation.Instance.PopAllAsync();
                         }),
-                        Title = Resources.Resources.LA067
+                        Title = SELRANEX.Net.Resources.Resources.LA067
                     };
                     Analytics.TrackPage("KantelApparaat");
                     await PopupNavigation.Instance.PushAsync(new GenericPopupPage(popupVM));

@@ -7,7 +7,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen
     using System.Windows.Input;
 
     using SELRANEX.Net.Configuration;
-    using SELRANEX.Net.Data.Models;
+    using SELRANEX.Net.Data.Models.Toeslagen;
     using SELRANEX.Net.Helpers;
     using SELRANEX.Net.Resources;
     using SELRANEX.Net.View.Controls.Views;
@@ -26,7 +26,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen
         /// <summary>
         /// The kind
         /// </summary>
-        private KlantbeeldKindModel kind;
+        private KotKlantbeeldKindModel kind;
 
         /// <summary>
         /// The infoText
@@ -42,7 +42,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen
         /// Initializes a new instance of the <see cref="ToeslagenSchemaViewModel"/> class.
         /// </summary>
         /// <param name="kind">The kind.</param>
-        public ToeslagenSchemaViewModel(KlantbeeldKindModel kind)
+        public ToeslagenSchemaViewModel(KotKlantbeeldKindModel kind)
             : base(null)
         {
             Kind = kind;
@@ -59,7 +59,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen
         /// <value>
         /// The kind.
         /// </value>
-        public KlantbeeldKindModel Kind
+        public KotKlantbeeldKindModel Kind
         {
             get
             {
@@ -212,7 +212,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen
         {
             // The tap parameter is the deeljaar model placed in Parameter by ConvertModelToVM, so
             // this cast relies on every range being built there.
-            var clickedDeeljaar = (KlantbeeldInstellingDeeljaarModel)deeljaarEntry.Parameter;
+            var clickedDeeljaar = (KotKlantbeeldInstellingDeeljaarModel)deeljaarEntry.Parameter;
             bool clickedDeeljaarIsRechterHelft = DeeljaarValtInRechterHelft(clickedDeeljaar);
             // Single throws when no institution, or more than one, has an Id equal to the tapped
             // period's Id.
@@ -256,7 +256,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen
         /// </summary>
         /// <param name="deeljaar">The deeljaar.</param>
         /// <returns>True/false to indicate of a deeljaar start in the right half of a month.</returns>
-        private bool DeeljaarValtInRechterHelft(KlantbeeldInstellingDeeljaarModel deeljaar)
+        private bool DeeljaarValtInRechterHelft(KotKlantbeeldInstellingDeeljaarModel deeljaar)
         {
             // A period counts as right half only when it starts on day 8 or later and ends on day
             // 16 or later. For example, 1–15 and 3–20 are left half (start before day 8), while
