@@ -139,8 +139,8 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen
                 // text as its first format argument.
                 return new Command<string>(async (toeslag) =>
                 {
-                    // nameof yields the member name as the category, not an enum value.
-                    Analytics.TrackEvent(nameof(CustomEventCategories.HelpInfo), "JaarinkomenInfo");
+                    // The category is the HelpInfo name itself.
+                    Analytics.TrackEvent(AnalyticsCategories.HelpInfo, "JaarinkomenInfo");
                     var viewModel = new GenericPopupViewModel
                     {
                         Title = Resources.Resources.LA336,

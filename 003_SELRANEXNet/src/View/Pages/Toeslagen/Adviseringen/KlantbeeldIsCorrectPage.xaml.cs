@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Pages.Toeslagen.Adviseringen
 {
-	[XamlFilePath("View/Pages/Toeslagen/KOT/Adviseringen/KlantbeeldIsCorrectPage.xaml")]
 	public partial class KlantbeeldIsCorrectPage : Pages.Framework.MasterPage
 	{
 		private readonly GridLength _maxTabletContentWidth;

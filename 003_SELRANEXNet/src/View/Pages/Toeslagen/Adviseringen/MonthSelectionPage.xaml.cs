@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Pages.Toeslagen.Adviseringen
 {
-    [XamlFilePath("View/Pages/Toeslagen/KOT/Adviseringen/MonthSelectionPage.xaml")]
     public partial class MonthSelectionPage : Pages.Framework.MasterPage
     {
         private readonly GridLength _maxTabletContentWidth;

@@ -1,13 +1,12 @@
-using SELRANEX.Net.View.Base;
 using SELRANEX.Net.View.Converters;
 using SELRANEX.Net.View.Pages.Framework;
-using SELRANEX.Net.View.Pages.Toeslagen.Huurtoeslag.Inkomen;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Pages.Toeslagen.Huurtoeslag
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HuurtoeslagOverzichtPage : MasterPage
     {
         /// <summary>
@@ -18,6 +17,8 @@ namespace SELRANEX.Net.View.Pages.Toeslagen.Huurtoeslag
 
         public HuurtoeslagOverzichtPage()
         {
+            // Named elements such as WijzigInkomenId and ScrollView stay null until this call
+            // builds the page.
             InitializeComponent();
         }
     }

@@ -1,4 +1,3 @@
-using SELRANEX.Net.ViewModel.Pages.Toeslagen.KGB;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -194,7 +194,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT
                 CloseCommand = new Command(async () => await PopupNavigation.Instance.PopAllAsync()),
                 CloseButtonText = Resources.Resources.KN010
             };
-            Analytics.TrackPage(nameof(AnalyticsPageNameKinderopvang.DetailsKinderopvang));
+            Analytics.TrackPage(AnalyticsCategories.DetailsKinderopvang);
             await PopupNavigation.Instance.PushAsync(new GenericPopupPage(viewModel));
         });
 
