@@ -182,22 +182,11 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen
             }
         }
 
-        /// <summary>
-        /// The reference date of a year: today in the current year, the last day of a past year,
-        /// the first day of a future one.
-        /// </summary>
-        public static DateTime PeildatumVoorJaar(int jaar)
-        {
-            var now = DateTimeService.Instance.Now;
-            if (jaar == now.Year) return now;
-            return jaar < now.Year ? new DateTime(jaar, 12, 31) : new DateTime(jaar, 1, 1);
-        }
-
         private async Task GetOntvangenToeslagen()
         {
             // The overview pages read the chosen year from the settings.
             GlobalAppSettings.Settings.ChosenYear = _chosenYear;
-            _peilDatum = PeildatumVoorJaar(_chosenYear);
+            _peilDatum = _chosenYear.YearToPeildatum();
 
             try
             {
