@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using SELRANEX.Net.Configuration;
 using SELRANEX.Net.Data.Enums;
 using SELRANEX.Net.Helpers;
+using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Backend.ApiModel.PVA;
 using SELRANEX.Net.View.ViewModels.Toeslagen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.Huurtoeslag;
