@@ -1,4 +1,3 @@
-using SELRANEX.Net.ViewModels.DoelgroepStatus;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SELRANEX.Net.View.Pages.Framework;

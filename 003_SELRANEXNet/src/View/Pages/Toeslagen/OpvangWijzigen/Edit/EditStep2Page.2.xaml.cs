@@ -1,5 +1,4 @@
 using SELRANEX.Net.Helpers;
-using SELRANEX.Net.View.Framework;
 using SELRANEX.Net.View.Pages.Framework;
 using Xamarin.Forms;
 

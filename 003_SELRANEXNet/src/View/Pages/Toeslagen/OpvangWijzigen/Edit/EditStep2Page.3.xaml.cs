@@ -8,11 +8,6 @@ namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Edit
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditStep2Page : MasterPage
     {
-        
-        public EditStep2Page()
-        {
-            InitializeComponent();
-        }
 
         private DataTemplate CreateBasisschoolItemTemplate()
         {

@@ -1,17 +1,10 @@
 using SELRANEX.Net.View.Pages.Framework;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Edit
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class EditStep2Page : MasterPage
     {
-        public EditStep2Page ()
-		{
-			InitializeComponent ();
-		}
-
         /// <summary>
         /// A new layout and triggers are built for each item the template creates.
         /// </summary>
@@ -77,21 +70,6 @@ namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Edit
 
                 return layout;
             });
-        }
-
-        /// <summary>
-        /// Looks in page resources first, then application resources; returns null when the key is
-        /// missing or the value is not a Style.
-        /// </summary>
-        private Style FindStyle(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value as Style;
-
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value as Style;
-
-            return null;
         }
     }
 }

@@ -1,13 +1,4 @@
-using BraroNix.Formatter.ViewModels;
-using AutoMapper;
-using SELRANEX.Net.Extensions;
-using SELRANEX.Net.Model.Constants;
-using SELRANEX.Net.Model.DTOs;
-using SELRANEX.Net.Model.Enums;
 using SELRANEX.Net.View.Pages.Framework;
-using SELRANEX.Net.ViewModel.Extensions;
-using SELRANEX.Net.ViewModel.ViewModels.Toeslagen;
-using SELRANEX.Net.ViewModel.ViewModels.Toeslagen.OpvangKortDurend;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -33,6 +24,11 @@ namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Edit
             _maxTabletContentWidth = (GridLength)Application.Current.Resources["TabletContentWidth"];
 
             InitializeComponent();
+
+            // The option lists get their rows from the templates built in code.
+            BindableLayout.SetItemTemplate(EinddatumOptions, CreateEinddatumOptionTemplate());
+            BindableLayout.SetItemTemplate(BasisschoolOptions, CreateBasisschoolItemTemplate());
+            BindableLayout.SetItemTemplate(BasisschoolOptionsDisabled, CreateSelectorItemTemplate());
         }
 
         #endregion

@@ -1,26 +1,11 @@
-using SELRANEX.Net.Mediators;
-using SELRANEX.Net.Model;
 using SELRANEX.Net.View.Effects;
 using SELRANEX.Net.View.Pages.Framework;
-using SELRANEX.Net.View.Views;
-using SELRANEX.Net.View.Views.Toeslagen.Kot.OpvangWijzigen;
-using SELRANEX.Net.ViewModel.Delegates;
-using SELRANEX.Net.ViewModel.Toeslagen.Kot;
-using SELRANEX.Net.ViewModel.Toeslagen.Kot.OpvangWijzigen;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.New
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("View/Pages/Toeslagen/KOT/OpvangWijzigen/New/NewStep1Page.xaml")]
     public partial class NewStep1Page : MasterPage
     {
-        public NewStep1Page ()
-        {
-            InitializeComponent ();
-        }
-
         /// <summary>
         /// Builds the template for one selectable country row: a radio image plus the name,
         /// tappable as a whole.

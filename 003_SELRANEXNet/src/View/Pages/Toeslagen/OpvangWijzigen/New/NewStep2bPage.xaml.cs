@@ -1,5 +1,3 @@
-using SELRANEX.Net.ViewModel;
-using SELRANEX.Net.ViewModel.Toeslagen.ChildCare.KOT.OpvangWijzigen.New;
 using SELRANEX.Net.View.Pages.Framework;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

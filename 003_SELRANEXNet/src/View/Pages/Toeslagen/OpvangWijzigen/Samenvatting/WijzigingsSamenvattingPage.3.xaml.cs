@@ -1,34 +1,5 @@
+using SELRANEX.Net.View.Templating;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using SELRANEX.Net.i18n;
-using SELRANEX.Net.Location;
-using SELRANEX.Net.Model.Client;
-using SELRANEX.Net.Model.Client.Enums;
-using SELRANEX.Net.Model.Client.Select_Options;
-using SELRANEX.Net.Model.Client.Toeslagen.OpvangKindvoorziening.Wijzigen;
-using SELRANEX.Net.ViewModel.Toeslagen.OpvangWijzigen.Samenvatting;
-using SELRANEX.Net.ViewModel.Toeslagen.OpvangWijzigen.StartRequest;
-using SELRANEX.Net.OBRITEC;
-using SELRANEX.Net.Util;
-using SELRANEX.Net.Util.ExportHelpers;
-using SELRANEX.Net.View.Controls.Views;
-using SELRANEX.Net.Client.Common;
-using SELRANEX.Net.Model.Enums;
-using SELRANEX.Net.Model.Client.Models;
-using SELRANEX.Net.Network.HttpClient;
-using SELRANEX.Net.Network.HttpClient.Client;
-using SELRANEX.Net.Util.ViewHelpers;
-using SELRANEX.Net.ViewModel.Toeslagen.OpvangWijzigen.StartRequest.Selecties;
-using SELRANEX.Net.Model.Client.Interfaces;
-using IconFonts;
-using SELRANEX.Net.Startup;
-using MethodTimer;
-using BraroNix;
-using SELRANEX.Net.Model.Client.NAW;
-using SELRANEX.Net.Network.WebAPI;
-using SELRANEX.Net.Cross.RestClient;
-using SELRANEX.Net.ClientServices;
-using SELRANEX.Net.Popups;
 
 namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Samenvatting
 {
@@ -37,6 +8,15 @@ namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Samenvatting
         public WijzigingsSamenvattingPage()
 		{
 			InitializeComponent();
+
+			// The rows of a change and the changes themselves are built by the templates in code.
+			var selector = (SamenvattingTemplateSelector)Resources["SamenvattingTemplateSelector"];
+			selector.FirstItemTemplate = CreateSamenvattingRegelTemplate();
+			selector.DefaultItemTemplate = CreateWijzigingRegelTemplate();
+			selector.ValueOnlyTemplate = new DataTemplate(new SamenvattingItemTemplate().LoadDataTemplate);
+			selector.InfoItemTemplate = CreateInfoBlokTemplate();
+			selector.WarningWithLabelItemTemplate = new DataTemplate(LoadDataTemplate);
+			BindableLayout.SetItemTemplate(WijzigingenLayout, new DataTemplate(CreateSamenvattingView));
 		}
 
 		// Template for one summary row: a label and its value between two divider lines.

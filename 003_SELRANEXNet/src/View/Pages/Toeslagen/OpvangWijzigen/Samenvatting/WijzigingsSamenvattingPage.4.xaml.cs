@@ -1,8 +1,6 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Samenvatting {
-    [XamlCompilation(XamlCompilationOptions.Compile, Skip = XamlStrictness.Enabled)]
     public partial class WijzigingsSamenvattingPage : ContentPage {
 
         /// <summary>
@@ -60,14 +58,14 @@ namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Samenvatting {
                     Binding = new Binding("IsLastListItem"),
                     Value = false
                 };
-                nietLaatsteTrigger.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(20, 0, 0, 0) });
+                nietLaatsteTrigger.Setters.Add(new Setter { Property = Xamarin.Forms.View.MarginProperty, Value = new Thickness(20, 0, 0, 0) });
                 scheidingslijn.Triggers.Add(nietLaatsteTrigger);
 
                 var laatsteTrigger = new DataTrigger(typeof(BoxView)) {
                     Binding = new Binding("IsLastListItem"),
                     Value = true
                 };
-                laatsteTrigger.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(0) });
+                laatsteTrigger.Setters.Add(new Setter { Property = Xamarin.Forms.View.MarginProperty, Value = new Thickness(0) });
                 scheidingslijn.Triggers.Add(laatsteTrigger);
 
                 var regel = new StackLayout {

@@ -1,15 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SELRANEX.Net.Services;
-using SELRANEX.Net.Services.Dagcommunicatie;
-using SELRANEX.Net.Services.Group;
-using SELRANEX.Net.Services.Login;
-using SELRANEX.Net.View.Popups;
-using SELRANEX.Net.View.ViewModels.Helpers;
-using SELRANEX.Net.View.ViewModels;
-using SELRANEX.Net.Net;
-
 namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Samenvatting
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -20,7 +11,7 @@ namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Samenvatting
         /// lines. Every binding resolves against the page's BindingContext, so the view model must
         /// expose ShowSubtitle, Subtitle and Regels.
         /// </summary>
-        private View CreateSamenvattingView()
+        private Xamarin.Forms.View CreateSamenvattingView()
         {
             var container = new StackLayout { Spacing = 0 };
 
@@ -61,22 +52,6 @@ namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Samenvatting
             container.Children.Add(regels);
 
             return container;
-        }
-
-        /// <summary>
-        /// Checks the page's own resources before the application's, so a page-level entry
-        /// overrides an application entry with the same key. Returns null when neither has the key.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-
-            var appResources = Application.Current?.Resources;
-            if (appResources != null && appResources.TryGetValue(key, out value))
-                return value;
-
-            return null;
         }
     }
 }

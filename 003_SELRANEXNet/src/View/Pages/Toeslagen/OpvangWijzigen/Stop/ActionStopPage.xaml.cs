@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Stop
 {
-	[XamlFilePath("View/Pages/Toeslagen/KOT/OpvangWijzigen/Stop/ActionStopPage.xaml")]
 	public partial class ActionStopPage : MasterPage
 	{
 		readonly GridLength _maxTabletContentWidth;

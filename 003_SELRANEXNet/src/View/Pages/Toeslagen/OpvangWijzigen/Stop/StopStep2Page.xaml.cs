@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Stop
 {
-    [XamlFilePath("View/Pages/Toeslagen/KOT/OpvangWijzigen/Stop/StopStep2Page.xaml")]
     public partial class StopStep2Page : Framework.MasterPage
     {
         private readonly GridLength _maxTabletContentWidth;

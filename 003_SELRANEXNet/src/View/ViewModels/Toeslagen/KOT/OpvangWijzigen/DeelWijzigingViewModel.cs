@@ -18,6 +18,8 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen
 
         public string Subtitle { get; set; }
 
+        public bool ShowSubtitle => !string.IsNullOrEmpty(Subtitle);
+
         public List<WijzigingsRegel> Regels { get; set; } = new List<WijzigingsRegel>();
 
         /// <summary>

@@ -12,7 +12,6 @@ using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Data;
 using SELRANEX.Net.View.Pages.Framework;
-using SELRANEX.Net.View.Pages.Framework.Dialogs;
 using SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.BasisschoolFlow;
 using SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Edit;
 using SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.New;
@@ -555,21 +554,21 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.BasisschoolF
         /// </summary>
         private async Task ShowDialog(HttpStatusCode statusCode)
         {
-            Analytics.TrackEvent(nameof(Context.Wijzigingen), nameof(EditFlow.GaatNaarBasisschool), statusCode.ToString());
+            Analytics.TrackEvent(nameof(AnalyticsCategories.Wijzigingen), nameof(EditFlow.GaatNaarBasisschool), statusCode.ToString());
 
             switch (statusCode)
             {
                 case HttpStatusCode.OK:
                 case HttpStatusCode.Created:
-                    Analytics.TrackEvent(nameof(ButtonAction.WijzigingVerstuurd), nameof(ButtonAction.VersturenGelukt));
+                    Analytics.TrackEvent(nameof(AnalyticsCategories.WijzigingVerstuurd), nameof(AnalyticsActions.VersturenGelukt));
                     await Next();
                     break;
                 case HttpStatusCode.PartialContent:
-                    Analytics.TrackEvent(nameof(ButtonAction.WijzigingVerstuurd), nameof(ButtonAction.VersturenMislukt));
+                    Analytics.TrackEvent(nameof(AnalyticsCategories.WijzigingVerstuurd), nameof(AnalyticsActions.VersturenMislukt));
                     await Dialogs.AlertAsync(Resources.Resources.FO025, Resources.Resources.FO006, Resources.Resources.KN010, null);
                     break;
                 default:
-                    Analytics.TrackEvent(nameof(ButtonAction.WijzigingVerstuurd), nameof(ButtonAction.VersturenMislukt));
+                    Analytics.TrackEvent(nameof(AnalyticsCategories.WijzigingVerstuurd), nameof(AnalyticsActions.VersturenMislukt));
                     await Dialogs.AlertAsync(Resources.Resources.FO008, Resources.Resources.FO006, Resources.Resources.KN005, null);
                     break;
             }

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using BraroNix;
+using BraroNix.Analytics;
 using SELRANEX.Net.Configuration;
 using SELRANEX.Net.Data.Enums;
 using SELRANEX.Net.Data.Models.Toeslagen;
@@ -14,6 +14,8 @@ using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Data;
 using SELRANEX.Net.View.Pages.Framework;
+using SELRANEX.Net.View.Pages.HelpPages;
+using SELRANEX.Net.View.ViewModels.Framework;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -231,7 +233,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit
 
         public ICommand BasisschoolSelectionChangedCommand => new Command<SelectorItemViewModel>(e =>
         {
-            Analytics.Analytics.TrackEvent("RadioButtons", "KindNaarBasisschhool?", (e.Option == YesNo.Ja).ConvertToJaNee());
+            Analytics.TrackEvent("RadioButtons", "KindNaarBasisschhool?", (e.Option == YesNo.Ja).ConvertToJaNee());
             BasisschoolSelectorOptions.ForEach(x => x.Selected = false);
             e.Selected = true;
             GaatNaarBasisschool = e.Option == YesNo.Ja;
@@ -240,7 +242,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit
 
         public ICommand EinddatumSelectionChangedCommand => new Command<SelectorItemViewModel>(e =>
         {
-            Analytics.Analytics.TrackEvent("RadioButtons", "EinddatumOpgeven?", e.Naam);
+            Analytics.TrackEvent("RadioButtons", "EinddatumOpgeven?", e.Naam);
             YesNoOptions.ForEach(x => x.Selected = false);
             e.Selected = true;
             WilEinddatumOpgeven = e.Option == YesNo.Ja;
@@ -254,6 +256,12 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit
         });
 
         public ICommand NaarRekenhulpCommand => AnalyticsCommandFromTask("Naar max aantal uren rekenhulp", Rekenhulp, null, "Button");
+
+        public ICommand UrenPerMaandHelpCommand => AnalyticsCommandFromTask("OpvangUrenPerMaand", () =>
+            Navigation.PushModalAsync(new NavigationPage(new UrenPerMaandHelpPage { BindingContext = new HelpViewModel(Resources.Resources.LA023) })), null, "HelpInfo");
+
+        public ICommand EinddatumHelpCommand => AnalyticsCommandFromTask("Einddatum", () =>
+            Navigation.PushModalAsync(new NavigationPage(new EinddatumHelpPage { BindingContext = new HelpViewModel(Resources.Resources.LA028) })), null, "HelpInfo");
         #endregion
 
         public bool ValidateInput()

@@ -9,6 +9,8 @@ using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Data;
+using SELRANEX.Net.View.Pages.HelpPages;
+using SELRANEX.Net.View.ViewModels.Framework;
 using Xamarin.Forms;
 
 namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit
@@ -201,6 +203,9 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit
                     : (Color)Application.Current.Resources["ErrorBorderColor"];
 
         public ICommand NextCommand => new Command(obj => NextStep(), arg => ValidateInput());
+
+        public ICommand HelpCommand => AnalyticsCommandFromTask("WiltUEinddatumOpgeven", () =>
+            Navigation.PushModalAsync(new NavigationPage(new EinddatumOpgevenHelpPage { BindingContext = new HelpViewModel(Resources.Resources.LA028) })), null, "HelpInfo");
 
         public bool ValidateInput()
         {

@@ -9,6 +9,7 @@ using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Data;
+using SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.Edit;
 using SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen.New;
 using SELRANEX.Net.View.ViewModels.Framework;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit;
@@ -275,7 +276,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.New
                 {
                     // Submits the stop for this child's BSN with no end date, starting on the stop
                     // date.
-                    return await PoortInMapperService.Instance.UpdateOpvang(0, _lastKinderopvang.BSN, _stopDatumHuidigeOpvang, null,  instelling.Id);
+                    return await PoortInMapperService.Instance.UpdateOpvang(0, _lastKinderopvang.BSN, _stopDatumHuidigeOpvang, null,  instelling.Id, null, 0);
                 }
             };
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using SELRANEX.Net.Configuration;
 using SELRANEX.Net.Data.Enums;
-using SELRANEX.Net.Extensions;
 using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Data;

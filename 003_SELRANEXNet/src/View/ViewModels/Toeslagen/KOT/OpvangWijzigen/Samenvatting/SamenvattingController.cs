@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 
-namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
+namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Samenvatting
 {
     /// <summary>
     /// Chooses the path after the summary: finish directly in the pre-MAC year, otherwise ask
@@ -14,15 +14,38 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
     /// </summary>
     public class SamenvattingController : BaseController
     {
-        public Page Start(string title, string subtitle, int jaar, EditFlow flow,
+        // A fresh controller (WiltUWachtenBasisschool) ends the childcare way.
+        private EditFlow _flow = EditFlow.GaatNaarBasisschool;
+        private Action _finish;
+
+        public SamenvattingController()
+        {
+            _finish = Finish;
+        }
+
+        /// <summary>
+        /// The action-message flows end at their message, the other childcare flows at the
+        /// childcare overview.
+        /// </summary>
+        public Page StartKotSamenvatting(string title, string subtitle, int jaar, EditFlow flow,
             List<DeelWijzigingViewModel> wijzigingen, Action cancel = null)
         {
+            var actiebericht = flow == EditFlow.ActieberichtOpvanglasten || flow == EditFlow.ActieberichtOpvanglocatie ||
+                               flow == EditFlow.ActieberichtOpvangStoppen || flow == EditFlow.ActieberichtDoelgroepStoppen;
+            return StartInkomenSamenvatting(title, subtitle, jaar, flow, wijzigingen, actiebericht ? FinishActieberichtWijziging : (Action)Finish, cancel);
+        }
+
+        public Page StartInkomenSamenvatting(string title, string subtitle, int jaar, EditFlow flow,
+            List<DeelWijzigingViewModel> wijzigingen, Action finishAction, Action cancel = null)
+        {
+            _flow = flow;
+            _finish = finishAction;
             Action finish;
             // Same condition as PreMacPeriodActive in the summary view model; both must change
             // together.
             if (GlobalAppSettings.Settings.PreMacPeriodActive && jaar == GlobalAppSettings.Settings.ParametersVoorApp.SelranexEndYear + 1)
             {
-                finish = Finish;
+                finish = _finish;
             }
             else
             {
@@ -45,7 +68,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
         /// Overload for multi-page flows: the caller supplies finish, and cancel is always this
         /// controller's Cancel.
         /// </summary>
-        public Page Start(string title, string subtitle, int jaar, List<DeelWijzigingViewModel> wijzigingen, EditFlow flow, Action finish, bool isLastPage)
+        public Page StartBasisschoolFlowSamenvatting(string title, string subtitle, int jaar, List<DeelWijzigingViewModel> wijzigingen, EditFlow flow, Action finish, bool isLastPage)
         {
             return new WijzigingsSamenvattingPage()
             {
@@ -60,31 +83,33 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
         {
             WiltUWachtenPage page = new WiltUWachtenPage
             {
-                BindingContext = new WiltUWachtenViewModel(BijwerkenGegevens, Finish)
+                BindingContext = new WiltUWachtenViewModel(BijwerkenGegevens, _finish)
             };
 
             await GetCurrentPage().Navigation.PushAsync(page);
         }
 
+        public void WiltUWachtenBasisschool() => WiltUWachten();
+
         public async void BijwerkenGegevens()
         {
             BijwerkenGegevensPage page = new BijwerkenGegevensPage()
             {
-                BindingContext = new BijwerkenGegevensViewModel(CheckToeslagWijziging)
+                BindingContext = new BijwerkenGegevensViewModel(CheckToeslagWijziging, _flow)
             };
 
             await GetCurrentPage().Navigation.PushAsync(page);
         }
 
         /// <summary>
-        /// Receives the yearly amount captured before the refresh and shows it next to the
-        /// refreshed one.
+        /// Receives the yearly amounts captured before the refresh and shows them next to the
+        /// refreshed ones.
         /// </summary>
-        public async void CheckToeslagWijziging(int oudJaarbedrag)
+        public async void CheckToeslagWijziging(List<JaarbedragViewModel> oudeJaarbedragen)
         {
             WijzigingBevestigingPage page = new WijzigingBevestigingPage()
             {
-                BindingContext = new WijzigingBevestigingViewModel(oudJaarbedrag, Finish)
+                BindingContext = new WijzigingBevestigingViewModel(oudeJaarbedragen, _finish, _flow)
             };
 
             await GetCurrentPage().Navigation.PushAsync(page);

@@ -1,5 +1,6 @@
 using SELRANEX.Net.Configuration;
-using SELRANEX.Net.Data.Models;
+using SELRANEX.Net.Data.Enums;
+using SELRANEX.Net.Data.Models.Toeslagen;
 using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services;
@@ -7,15 +8,18 @@ using SELRANEX.Net.Services.Data;
 using SELRANEX.Net.View.Pages.Framework;
 using SELRANEX.Net.View.ViewModels.Framework;
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Input;
 using Xamarin.Forms;
 
-namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
+namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Samenvatting
 {
     /// <summary>
     /// Progress screen shown while the data refreshes; OK is enabled only after the fixed countdown
-    /// ends, then reloads the customer view and hands back the old yearly amount.
+    /// ends, then reloads the customer view and hands back the old yearly amounts. The income flows
+    /// read the amounts of every allowance from the income data, the other flows the childcare
+    /// amount from the childcare customer view.
     /// </summary>
     public class BijwerkenGegevensViewModel : AbstractViewModel
     {
@@ -29,19 +33,24 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
         int _interval = 1000;
 
         Timer _dispatcherTimer;
-        int _oudBedrag;
-        private Action<int> _finish;
+        List<JaarbedragViewModel> _oudeJaarbedragen;
+        private Action<List<JaarbedragViewModel>> _finish;
+        private bool _inkomenFlow;
 
         private double _progress;
         
         #endregion
 
-        public BijwerkenGegevensViewModel(Action<int> finish)
+        public BijwerkenGegevensViewModel(Action<List<JaarbedragViewModel>> finish, EditFlow flow)
         {
             _finish = finish;
-            // Captured before any refresh so the confirmation screen can compare it with the
-            // amount loaded after OK.
-            _oudBedrag = KlantbeeldService.Instance.Klantbeeld.Burger.Beschikking.JaarbedragToeslag;
+            // Same flows as the income branch of the confirmation screen.
+            _inkomenFlow = flow == EditFlow.Default || flow == EditFlow.InkomenWijzigen;
+            // Captured before any refresh so the confirmation screen can compare them with the
+            // amounts loaded after OK.
+            _oudeJaarbedragen = _inkomenFlow
+                ? MapJaarbedragen(InkomenService.Instance.Inkomens.JaarbedragenToeslagen)
+                : new List<JaarbedragViewModel> { MapJaarbedrag(Toeslag.Kinderopvangtoeslag, KotKlantbeeldService.Instance.KotKlantbeeld.Burger.Beschikking.JaarbedragToeslag) };
             ProgressA11y = Resources.Resources.AC033;
             StartProgressBar();
         }
@@ -117,15 +126,41 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
                 // refreshed amount from the same service.
                 using (await LongRunningOperation.Start())
                 {
-                    await KlantbeeldService.Instance.GetOrRefreshKlantbeeld(peildatum.ToAppDateFormat());
+                    if (_inkomenFlow)
+                        await InkomenService.Instance.GetInkomens(peildatum);
+                    else
+                        await KotKlantbeeldService.Instance.GetOrRefreshKotKlantbeeld(peildatum.ToAppDateFormat());
                 }
 
-                _finish.Invoke(_oudBedrag);
+                _finish.Invoke(_oudeJaarbedragen);
             }, e => LoadingComplete); }
 
         #endregion
 
         #region functions
+
+        /// <summary>
+        /// One line per allowance that has an amount.
+        /// </summary>
+        private static List<JaarbedragViewModel> MapJaarbedragen(JaarbedragenToeslagen jaarbedragen)
+        {
+            var result = new List<JaarbedragViewModel>();
+            if (jaarbedragen.Zorgtoeslag.HasValue) result.Add(MapJaarbedrag(Toeslag.Zorgtoeslag, jaarbedragen.Zorgtoeslag.Value));
+            if (jaarbedragen.Huurtoeslag.HasValue) result.Add(MapJaarbedrag(Toeslag.Huurtoeslag, jaarbedragen.Huurtoeslag.Value));
+            if (jaarbedragen.Kinderopvangtoeslag.HasValue) result.Add(MapJaarbedrag(Toeslag.Kinderopvangtoeslag, jaarbedragen.Kinderopvangtoeslag.Value));
+            if (jaarbedragen.KindgebondenBudget.HasValue) result.Add(MapJaarbedrag(Toeslag.KindgebondenBudget, jaarbedragen.KindgebondenBudget.Value));
+            return result;
+        }
+
+        private static JaarbedragViewModel MapJaarbedrag(Toeslag toeslag, int jaarbedrag)
+        {
+            return new JaarbedragViewModel
+            {
+                Toeslag = toeslag,
+                ToeslagString = $"{toeslag.ToString().CamelCaseToSentenceCase()} {GlobalAppSettings.Settings.ChosenYear}",
+                OudJaarbedrag = jaarbedrag.ToEuroString()
+            };
+        }
 
         private void StartProgressBar()
         {
