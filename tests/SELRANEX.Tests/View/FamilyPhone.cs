@@ -1,0 +1,154 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Rg.Plugins.Popup.Services;
+using SELRANEX.Net.Configuration;
+using SELRANEX.Net.Helpers;
+using SELRANEX.Net.Services;
+using SELRANEX.Net.Services.Data;
+using SELRANEX.Net.View.ViewModels.Toeslagen.KOT;
+using SELRANEX.Stubs.Device;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SELRANEX.Tests.View
+{
+    /// <summary>
+    /// A fresh phone with the app on the datalab settings, showing the family scenario (Koos; his partner Sanne, who
+    /// follows a course; Daan at day care, Emma at out-of-school care) on 1 March 2025. The childcare overview's view
+    /// model is at the bottom of the stack, as it is when a change is started from that overview.
+    /// </summary>
+    sealed class FamilyPhone : IAsyncDisposable
+    {
+        public const string Koos = "554449201", Sanne = "554449213", Daan = "554449225", Emma = "554449237";
+        public static readonly DateTime Peildatum = new DateTime(2025, 3, 1);
+        const string Scenario = "demo.user@example.example/554449201_KOOS_BASIS_01";
+
+        readonly string _previousFolder = StandIn.Device.DataFolder;
+        readonly string _previousEnv = Environment.GetEnvironmentVariable("SELRANEX_ENV");
+
+        Phone _phone;
+
+        public KotOverzichtViewModel Overzicht { get; private set; }
+
+        public static async Task<FamilyPhone> StartAsync()
+        {
+            var family = new FamilyPhone();
+            Environment.SetEnvironmentVariable("SELRANEX_ENV", "Mock");
+            family._phone = await Phone.StartAsync(typeof(SELRANEX.Droid.MainActivity).Assembly,
+                Path.Combine(Path.GetTempPath(), "selranex-phone-" + Guid.NewGuid().ToString("N")));
+            await On(async () =>
+            {
+                // One process holds every phone of the tests: the services' clients of an earlier phone point at its
+                // servers, so they start afresh as in a new app process.
+                PoortInMapperService.Instance.Reset();
+                InkomenService.Instance.Reset();
+                KotKlantbeeldService.Instance.Reset();
+                ParametersVoorAppService.Instance.Reset();
+                AfgenomenOpvangDataService.Instance.Reset();
+                var settings = GlobalAppSettings.Settings;
+                settings.DataSet = Scenario.Split('/')[0];
+                settings.Scenario = Scenario.Split('/')[1];
+                settings.CurrentBSN = Koos;
+                DateTimeService.Instance.Now = Peildatum;
+                settings.ParametersVoorApp = await ParametersVoorAppService.Instance.GetParametersAsync();
+                settings.ChosenYear = Peildatum.Year;
+                await KotKlantbeeldService.Instance.GetOrRefreshKotKlantbeeld(Peildatum.ToAppDateFormat());
+                await PopupNavigation.Instance.PopAllAsync();
+                family.Overzicht = new KotOverzichtViewModel(Peildatum);
+                Application.Current.MainPage = new NavigationPage(new ContentPage { BindingContext = family.Overzicht });
+            });
+            family._phone.Settle();
+            return family;
+        }
+
+        /// <summary>
+        /// Runs the code on the phone's main thread, as the app's own code runs.
+        /// </summary>
+        public static Task On(Func<Task> action) => Phone.Loop.Send(action);
+
+        /// <summary>
+        /// Pushes the first page of a change, as the page that starts it does.
+        /// </summary>
+        public async Task Open(Func<Page> start)
+        {
+            await On(() => Application.Current.MainPage.Navigation.PushAsync(start()));
+            _phone.Settle();
+        }
+
+        public string Screen => _phone.Show();
+
+        /// <summary>
+        /// The view model of the page on top.
+        /// </summary>
+        public static object Top() => Phone.Loop.Send(() => NavigationHelper.GetCurrentPage().BindingContext);
+
+        /// <summary>
+        /// Taps what the screen shows with this text (the first match).
+        /// </summary>
+        public string Tap(string text)
+        {
+            var n = _phone.Screen.Find(text);
+            Assert.True(n != 0, $"No \"{text}\" on the screen:\n{_phone.Screen.Text}");
+            return _phone.Execute($"tap {n}");
+        }
+
+        public string Type(string field, string text)
+        {
+            var n = _phone.Screen.Find(field);
+            Assert.True(n != 0, $"No \"{field}\" on the screen:\n{_phone.Screen.Text}");
+            return _phone.Execute($"type {n} {text}");
+        }
+
+        public string Execute(string line) => _phone.Execute(line);
+
+        /// <summary>
+        /// Waits (at most the given seconds) until the screen shows the text.
+        /// </summary>
+        public string WaitFor(string text, int seconds)
+        {
+            for (var i = 0; i < seconds && !_phone.Screen.Text.Contains(text); i++)
+            {
+                _phone.Execute("wait 1");
+            }
+
+            Assert.Contains(text, _phone.Screen.Text);
+            return _phone.Screen.Text;
+        }
+
+        /// <summary>
+        /// Picks the date in the date field with this description (the first match).
+        /// </summary>
+        public string PickDate(string field, DateTime date)
+        {
+            Tap(field);
+            _phone.Execute($"type 1 {date:dd-MM-yyyy}");
+            return Tap("button \"Gereed\"");
+        }
+
+        /// <summary>
+        /// The family's data on the server, with the changes it received (Meldingen) applied.
+        /// </summary>
+        public SELRANEX.Stubs.Servers.Scenario Data => _phone.Server.State.Scenario(Scenario);
+
+        /// <summary>
+        /// What the server now holds for the family, as the app reads it (KBD path, peildatum).
+        /// </summary>
+        public async Task<JObject> Read(string path)
+        {
+            using var http = new HttpClient();
+            return JObject.Parse(await http.GetStringAsync($"{_phone.Server.Url}SELRANEX/{Scenario}/api/KBD/{path}"));
+        }
+
+        public async ValueTask DisposeAsync()
+        {
+            Assert.Empty(Phone.Loop.Crashes);
+            await _phone.DisposeAsync();
+            StandIn.Device.DataFolder = _previousFolder;
+            Environment.SetEnvironmentVariable("SELRANEX_ENV", _previousEnv);
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System.Linq;
+using System.Threading.Tasks;
+using SELRANEX.Net.Data.Entities;
+using SELRANEX.Net.Data.Enums;
+using SELRANEX.Net.Helpers;
+using SELRANEX.Net.Resources;
+using SELRANEX.Net.Services.Data;
+using SELRANEX.Net.View.ViewModels.Inkomen;
+using SELRANEX.Tests.BraroNix;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace SELRANEX.Tests.View
+{
+    /// <summary>
+    /// Issue 10: changing an income, through the summary, the submit to PIM, the wait and the confirmation.
+    /// </summary>
+    [Collection(DeviceCollection.Name)]
+    public class IncomeChangeTests
+    {
+        [Fact]
+        public async Task Partner_income_from_the_childcare_overview_is_sent_and_the_confirmation_shows_it_pending()
+        {
+            await using var family = await FamilyPhone.StartAsync();
+            await FamilyPhone.On(() => new InkomenWijzigenController().StartFromSpecificToeslagOverzicht(Toeslag.Kinderopvangtoeslag, FamilyPhone.Peildatum));
+            family.Execute("wait 1");
+
+            Assert.Contains(Resources.LA007, family.Tap("Sanne"));
+            var amount = family.Tap("button \"Volgende\"");
+            Assert.Contains(string.Format(Resources.LA008, "Sanne De Vries-Jansen", 2025), amount);
+            Assert.Contains("button \"Volgende\" (disabled)", amount);
+            Assert.Contains("button \"Volgende\" (disabled)", family.Type("entry", "abc"));
+
+            var summary = family.Type("entry", "12.500") + family.Tap("button \"Volgende\"");
+            Assert.Contains(Resources.LA009, summary);
+            Assert.Contains("Sanne De Vries-Jansen", summary);
+            Assert.Contains(12500.ToEuroString(), summary);
+
+            Assert.Contains(Resources.LA262, family.Tap("button \"Versturen\""));
+            var inkomens = (await family.Read("inkomens?peildatum=2025-12-31"))["inkomens"];
+            Assert.True((bool)inkomens["heeftMeldingenInBehandeling"]);
+            Assert.Equal(12500, (int)inkomens["betrokkenenOpPeildatum"].Single(p => (string)p["bsn"] == FamilyPhone.Sanne)["inkomen"]);
+
+            Assert.Contains(Resources.LA259, family.Tap("button \"Ja\""));
+            family.WaitFor("button \"Volgende\"\n", 20);
+            Assert.Contains(Resources.IN108, family.Tap("button \"Volgende\""));
+            family.Tap("button \"Sluiten\"");
+            Assert.Same(family.Overzicht, FamilyPhone.Top());
+        }
+
+        [Fact]
+        public async Task Income_from_the_allowances_tab_and_from_a_message_and_the_second_change_asks_for_feedback()
+        {
+            await using var family = await FamilyPhone.StartAsync();
+            // Opened three times on two days: the second successful change asks what the user thinks of the app.
+            await FamilyPhone.On(() =>
+            {
+                Preferences.Set("AppOpenedCounter", 3);
+                Preferences.Set("UniqueDaysCounter", 2);
+                return Task.CompletedTask;
+            });
+
+            await family.Open(() => new InkomenWijzigenController().StartFromToeslagenOverzicht(FamilyPhone.Peildatum));
+            family.Tap("button \"Wijzigen\"");
+            family.Tap("Uzelf");
+            family.Tap("button \"Volgende\"");
+            family.Type("entry", "36000");
+            family.Tap("button \"Volgende\"");
+            family.Tap("button \"Versturen\"");
+            Assert.DoesNotContain(Resources.LA115, family.Tap("button \"Nee\""));
+
+            await FamilyPhone.On(() => new InkomenWijzigenController().StartFromActieBericht(
+                new Selector { BSN = FamilyPhone.Sanne, Naam = "Sanne De Vries-Jansen", Jaar = 2025, Inkomen = 9000 }));
+            family.Execute("wait 1");
+            Assert.Contains("\"9.000\"", family.Screen);
+            family.Tap("button \"Volgende\"");
+            Assert.Contains(Resources.LA115, family.Tap("button \"Versturen\""));
+
+            var inkomens = (await family.Read("inkomens?peildatum=2025-12-31"))["inkomens"]["betrokkenenOpPeildatum"];
+            Assert.Equal(36000, (int)inkomens.Single(p => (string)p["bsn"] == FamilyPhone.Koos)["inkomen"]);
+            Assert.Equal(9000, (int)inkomens.Single(p => (string)p["bsn"] == FamilyPhone.Sanne)["inkomen"]);
+        }
+    }
+}
