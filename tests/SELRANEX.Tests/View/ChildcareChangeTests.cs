@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using SELRANEX.Net.Data.Models.Toeslagen;
 using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services.Data;
-using SELRANEX.Net.View.Pages.Toeslagen.OpvangWijzigen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Stop;
@@ -28,12 +27,12 @@ namespace SELRANEX.Tests.View
         static KotKlantbeeldKindModel Kind(string bsn) => KotKlantbeeldService.Instance.KotKlantbeeld.Burger.Beschikking.Kinderen.Single(k => k.BSN == bsn);
 
         /// <summary>
-        /// The overview's "change childcare" for the child: the start date, then the kind of change.
+        /// The overview's "Wijzigen" at the child: the start date, then the kind of change.
         /// </summary>
         static async Task<FamilyPhone> StartChange(string kind, DateTime ingangsdatum, string changeType)
         {
             var family = await FamilyPhone.StartAsync();
-            await family.Open(() => new SelectStartDatePage { BindingContext = new SelectStartDateViewModel(Kind(kind), null) });
+            family.TapAfter(Kind(kind).VolledigeNaam, "button \"Wijzigen\"");
             family.PickDate("date", ingangsdatum);
             Assert.Contains(Resources.LA018, family.Tap("button \"Volgende\""));
             family.Tap(changeType);
@@ -60,7 +59,8 @@ namespace SELRANEX.Tests.View
             Assert.Contains(Resources.LA262, family.Tap("button \"Versturen\""));
             var boomhut = Opvang(family, FamilyPhone.Daan).Last(o => o.IdKoi == Boomhut);
             Assert.Equal((Juni, 130, 9.4), (boomhut.Van, boomhut.Uren, boomhut.Uurprijs));
-            Assert.True((bool)(await family.Read("kot?peildatum=01-06-2025"))["burger"]["meldingenInBehandeling"]);
+            family.Tap("button \"Nee\"");
+            family.WaitFor(Resources.IN030, 5);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ using SELRANEX.Net.Configuration;
 using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Data;
+using SELRANEX.Net.View.Pages.Toeslagen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT;
 using SELRANEX.Stubs.Device;
 using Xamarin.Forms;
@@ -17,9 +18,8 @@ using Xunit;
 namespace SELRANEX.Tests.View
 {
     /// <summary>
-    /// A fresh phone with the app on the datalab settings, showing the family scenario (Koos; his partner Sanne, who
-    /// follows a course; Daan at day care, Emma at out-of-school care) on 1 March 2025. The childcare overview's view
-    /// model is at the bottom of the stack, as it is when a change is started from that overview.
+    /// A fresh phone with the app on the datalab settings, showing the childcare overview of the family scenario
+    /// (Koos; his partner Sanne, who follows a course; Daan at day care, Emma at out-of-school care) on 1 March 2025.
     /// </summary>
     sealed class FamilyPhone : IAsyncDisposable
     {
@@ -59,7 +59,7 @@ namespace SELRANEX.Tests.View
                 await KotKlantbeeldService.Instance.GetOrRefreshKotKlantbeeld(Peildatum.ToAppDateFormat());
                 await PopupNavigation.Instance.PopAllAsync();
                 family.Overzicht = new KotOverzichtViewModel(Peildatum);
-                Application.Current.MainPage = new NavigationPage(new ContentPage { BindingContext = family.Overzicht });
+                Application.Current.MainPage = new NavigationPage(new KotOverzichtPage { BindingContext = family.Overzicht });
             });
             family._phone.Settle();
             return family;
@@ -94,6 +94,17 @@ namespace SELRANEX.Tests.View
             var n = _phone.Screen.Find(text);
             Assert.True(n != 0, $"No \"{text}\" on the screen:\n{_phone.Screen.Text}");
             return _phone.Execute($"tap {n}");
+        }
+
+        /// <summary>
+        /// Taps the first target with this text below the line with the heading.
+        /// </summary>
+        public string TapAfter(string heading, string text)
+        {
+            var lines = _phone.Screen.Text.Split('\n');
+            var target = lines.SkipWhile(l => !l.Contains(heading)).FirstOrDefault(l => l.Contains(text) && l.TrimStart().StartsWith("["));
+            Assert.True(target != null, $"No \"{text}\" below \"{heading}\" on the screen:\n{_phone.Screen.Text}");
+            return _phone.Execute("tap " + target.TrimStart().Substring(1, target.TrimStart().IndexOf(']') - 1));
         }
 
         public string Type(string field, string text)

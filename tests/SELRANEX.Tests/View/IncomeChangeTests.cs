@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using SELRANEX.Net.Data.Entities;
-using SELRANEX.Net.Data.Enums;
 using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services.Data;
@@ -19,13 +18,12 @@ namespace SELRANEX.Tests.View
     public class IncomeChangeTests
     {
         [Fact]
-        public async Task Partner_income_from_the_childcare_overview_is_sent_and_the_confirmation_shows_it_pending()
+        public async Task Partner_income_changed_from_the_childcare_overview_is_sent_confirmed_and_shown_pending()
         {
             await using var family = await FamilyPhone.StartAsync();
-            await FamilyPhone.On(() => new InkomenWijzigenController().StartFromSpecificToeslagOverzicht(Toeslag.Kinderopvangtoeslag, FamilyPhone.Peildatum));
-            family.Execute("wait 1");
 
-            Assert.Contains(Resources.LA007, family.Tap("Sanne"));
+            Assert.Contains(Resources.LA007, family.TapAfter(Resources.LA336, "button \"Wijzigen\""));
+            family.Tap("Sanne");
             var amount = family.Tap("button \"Volgende\"");
             Assert.Contains(string.Format(Resources.LA008, "Sanne De Vries-Jansen", 2025), amount);
             Assert.Contains("button \"Volgende\" (disabled)", amount);
@@ -46,6 +44,7 @@ namespace SELRANEX.Tests.View
             Assert.Contains(Resources.IN108, family.Tap("button \"Volgende\""));
             family.Tap("button \"Sluiten\"");
             Assert.Same(family.Overzicht, FamilyPhone.Top());
+            Assert.Contains(12500.ToEuroString(), family.WaitFor(Resources.IN030, 5));
         }
 
         [Fact]
