@@ -11,15 +11,14 @@ namespace SELRANEX.Net.View.Controls.Entries
 	public class NullableDatePicker : DatePicker
 	{
 		/// <summary>
-		/// OneWay by default, so a date the user picks reaches the source only through a binding
-		/// set to TwoWay.
+		/// TwoWay by default, so a date the user picks reaches the source.
 		/// </summary>
 		public static readonly BindableProperty NullableDateProperty = BindableProperty.Create(
 			nameof(NullableDate),
 			typeof(DateTime?),
 			typeof(NullableDatePicker),
 			defaultValue: default(DateTime?),
-			defaultBindingMode: BindingMode.OneWay
+			defaultBindingMode: BindingMode.TwoWay
 		);
 
 		public static readonly BindableProperty BorderErrorColorProperty = BindableProperty.Create(
@@ -224,7 +223,7 @@ namespace SELRANEX.Net.View.Controls.Entries
 			}
 			else
 			{
-				Format = " ";
+				Format = "  ";
 			}
 		}
 	}
