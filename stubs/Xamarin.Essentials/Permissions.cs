@@ -31,6 +31,15 @@ namespace Xamarin.Essentials
             public abstract Task<PermissionStatus> RequestAsync();
         }
 
+        /// <summary>
+        /// Reading the phone's shared storage (pictures).
+        /// </summary>
+        public class StorageRead : BasePlatformPermission
+        {
+            public override (string androidPermission, bool isRuntime)[] RequiredPermissions =>
+                new[] { ("android.permission.READ_EXTERNAL_STORAGE", true) };
+        }
+
         public abstract class BasePlatformPermission : BasePermission
         {
             public virtual (string androidPermission, bool isRuntime)[] RequiredPermissions => new (string, bool)[0];

@@ -758,7 +758,7 @@ namespace StandIn
         }
 
         static string Describe(string permission) =>
-            permission == PostNotifications ? "je meldingen te sturen" : permission.Substring(permission.LastIndexOf('.') + 1);
+            permission == PostNotifications ? "je meldingen te sturen" : permission == "android.permission.READ_EXTERNAL_STORAGE" ? "foto's en media op je apparaat te openen" : permission.Substring(permission.LastIndexOf('.') + 1);
 
         /// <summary>
         /// The dialogs open over the activity, the front one last.
