@@ -148,7 +148,7 @@ namespace SELRANEX.Stubs.Device
             }
 
             var depth = chain.OfType<NavigationPage>().Select(n => n.StackDepth).DefaultIfEmpty(1).Max();
-            Line($"== {(depth > 1 ? "< " : "")}{page.Title} ==");
+            Line($"== {(depth > 1 ? "< " : "")}{(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ==");
             foreach (var item in chain.SelectMany(p => p.ToolbarItems).Where(i => i.IsEnabled || i.Text != null).Distinct())
             {
                 Add($"toolbar \"{item.Text ?? item.IconImageSource?.ToString()}\"", () => ((IMenuItemController)item).Activate());
