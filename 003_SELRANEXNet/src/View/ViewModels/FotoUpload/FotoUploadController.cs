@@ -3,6 +3,7 @@ using SELRANEX.Net.Data.Enums;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.View.Pages.FotoUpload;
 using SELRANEX.Net.View.ViewModels.Framework;
+using SELRANEX.Net.View.ViewModels.Toeslagen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
@@ -17,10 +18,10 @@ namespace SELRANEX.Net.View.ViewModels.FotoUpload
     public class FotoUploadController : BaseController
     {
         private readonly MediaService _mediaService = new MediaService();
-        private KotKindViewModel _kind;
+        private KindViewModel _kind;
         private Toeslag _toeslag;
 
-        public async Task<Page> Start(KotKindViewModel kind, Toeslag toeslag)
+        public async Task<Page> Start(KindViewModel kind, Toeslag toeslag)
         {
             _kind = kind;
             _toeslag = toeslag;

@@ -8,6 +8,7 @@ using SELRANEX.Net.Data.Enums;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Security;
 using SELRANEX.Net.View.ViewModels.Framework;
+using SELRANEX.Net.View.ViewModels.Toeslagen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT;
 using Xamarin.Forms;
 
@@ -27,7 +28,7 @@ namespace SELRANEX.Net.View.ViewModels.FotoUpload
         private bool _imageAvailable;
         private bool _imageDeleted;
 
-        public FotoUploadViewModel(KotKindViewModel kind, Toeslag toeslag, MediaService mediaService) : base(null)
+        public FotoUploadViewModel(KindViewModel kind, Toeslag toeslag, MediaService mediaService) : base(null)
         {
             _mediaService = mediaService;
             _toeslag = toeslag;
