@@ -13,7 +13,8 @@ namespace SELRANEX.Stubs.Device
 {
     public sealed class Phone : IAsyncDisposable
     {
-        static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
+        // Quiet for longer than the app's own pauses (half a second after a PIN is entered) before the screen is read.
+        static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(600);
         static readonly TimeSpan Limit = TimeSpan.FromSeconds(30);
 
         int _crashesSeen;

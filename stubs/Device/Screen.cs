@@ -22,6 +22,9 @@ namespace SELRANEX.Stubs.Device
         readonly Dictionary<int, Target> _targets = new Dictionary<int, Target>();
         bool _active;
 
+        // Inside a tappable area, whose texts its line already shows.
+        bool _summarized;
+
         Screen()
         {
         }
@@ -151,7 +154,7 @@ namespace SELRANEX.Stubs.Device
             Line($"== {(depth > 1 ? "< " : "")}{(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ==");
             foreach (var item in chain.SelectMany(p => p.ToolbarItems).Where(i => i.IsEnabled || i.Text != null).Distinct())
             {
-                Add($"toolbar \"{item.Text ?? item.IconImageSource?.ToString()}\"", () => ((IMenuItemController)item).Activate());
+                Add($"toolbar \"{item.Text ?? ImageName(item.IconImageSource)}\"", () => ((IMenuItemController)item).Activate());
             }
             if (FormsPlatform.GetRenderer(page) == null)
             {
@@ -175,7 +178,8 @@ namespace SELRANEX.Stubs.Device
                     Label(label);
                     return;
                 case Button button:
-                    Add($"button \"{button.Text}\"{Disabled(button)}", () => Click(button));
+                    var text = string.IsNullOrEmpty(button.Text) ? AutomationProperties.GetName(button) ?? ImageName(button.ImageSource) : button.Text;
+                    Add($"button \"{text}\"{Disabled(button)}", () => Click(button));
                     return;
                 case Entry entry:
                     Add($"entry \"{entry.Placeholder}\": \"{(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}\"{Disabled(entry)}",
@@ -232,14 +236,17 @@ namespace SELRANEX.Stubs.Device
                     return;
             }
 
+            var summarized = _summarized;
             if (element is View view && Tappable(view) is Action tap)
             {
                 Add($"{(IsItem(view) ? "item" : "tap")} \"{Summary(view)}\"", tap);
+                _summarized = true;
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
                 Element(child);
             }
+            _summarized = summarized;
         }
 
         void Label(Label label)
@@ -249,7 +256,7 @@ namespace SELRANEX.Stubs.Device
             {
                 Add($"{(IsItem(label) ? "item" : "link")} \"{text}\"", tap);
             }
-            else if (!string.IsNullOrWhiteSpace(text))
+            else if (!string.IsNullOrWhiteSpace(text) && !_summarized)
             {
                 Line("   " + text.Trim().Replace("\n", "\n   "));
             }
@@ -288,6 +295,8 @@ namespace SELRANEX.Stubs.Device
                 Add($"button \"{text}\"", () => dialog.Click(which));
             }
         }
+
+        static string ImageName(ImageSource source) => (source as FileImageSource)?.File ?? source?.ToString();
 
         static string Disabled(VisualElement element) => element.IsEnabled ? "" : " (disabled)";
 

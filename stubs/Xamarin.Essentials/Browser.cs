@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Essentials.Browser: the device's browser shows the page it is asked to open (the page's
-// address is written to the device's output).
+// Stand-in for Xamarin.Essentials.Browser: the phone's browser opens the page (StandIn.Device.OpenUrl: an app link
+// goes to the app itself).
 using System;
 using System.Threading.Tasks;
 
@@ -13,9 +13,11 @@ namespace Xamarin.Essentials
 
     public static class Browser
     {
+        public static Task OpenAsync(string uri) => OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
+
         public static Task OpenAsync(string uri, BrowserLaunchMode launchMode)
         {
-            Console.WriteLine($"[browser] {uri}");
+            StandIn.Device.OpenUrl(uri);
             return Task.CompletedTask;
         }
     }

@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Essentials.Launcher: the device hands the address to the app that opens it, here the
-// device's browser, which writes the address to the device's output.
+// Stand-in for Xamarin.Essentials.Launcher: the phone hands the address to the app that opens it (the app itself
+// for an app link, else the phone's browser or dialer, which comes to the front).
 using System;
 using System.Threading.Tasks;
 
@@ -11,7 +11,10 @@ namespace Xamarin.Essentials
 
         public static Task OpenAsync(Uri uri)
         {
-            Console.WriteLine($"[launcher] {uri}");
+            if (!StandIn.Device.OpenUrl(uri.AbsoluteUri))
+            {
+                throw new FeatureNotSupportedException($"No app on the phone opens {uri}");
+            }
             return Task.CompletedTask;
         }
     }

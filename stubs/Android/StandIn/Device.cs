@@ -87,6 +87,9 @@ namespace StandIn
         public static void PowerOn(string dataFolder = null)
         {
             DataFolder = dataFolder ?? DataFolder;
+            // On the phone the app's personal folder (MyDocuments) is its files folder; .NET here takes it from
+            // XDG_DOCUMENTS_DIR.
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(DataFolder, "files")).FullName);
             _loop?.Stop();
             _loop = new MainLoop();
             lock (Task)
@@ -334,11 +337,17 @@ namespace StandIn
             if (target == null)
             {
                 var outside = ResolveOutside(intent) ?? throw new ActivityNotFoundException($"No Activity found to handle {intent}");
+                int index;
                 lock (Task)
                 {
                     OutsideApps.Add(outside == "settings" ? $"settings {intent.Action.Substring("android.settings.".Length)}" : $"{outside} {intent.DataString}");
+                    index = OutsideApps.Count - 1;
                 }
                 Loop.Post(SendToBack);
+                if (outside == "browser")
+                {
+                    Browse(intent.DataString, index);
+                }
                 return;
             }
 
@@ -424,6 +433,68 @@ namespace StandIn
             return null;
         }
 
+        /// <summary>
+        /// The phone's browser loads the page: it follows redirects, and a redirect to an app link goes to the app
+        /// (as after a DigiD login). Only the replacement servers on this machine are reached; a page elsewhere
+        /// is shown by its address alone.
+        /// </summary>
+        static void Browse(string url, int index)
+        {
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var start) || !start.IsLoopback)
+            {
+                return;
+            }
+            var busy = Loop.Busy();
+            void Show(string text)
+            {
+                lock (Task)
+                {
+                    if (index < OutsideApps.Count && OutsideApps[index].StartsWith("browser ", StringComparison.Ordinal))
+                    {
+                        OutsideApps[index] = "browser " + text;
+                    }
+                }
+            }
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                try
+                {
+                    using var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false });
+                    var current = start;
+                    for (var hops = 0; hops < 10; hops++)
+                    {
+                        using var response = await http.GetAsync(current);
+                        var status = (int)response.StatusCode;
+                        if (status >= 300 && status < 400 && response.Headers.Location != null)
+                        {
+                            current = new Uri(current, response.Headers.Location);
+                            if (IsAppLink(current.AbsoluteUri))
+                            {
+                                StartActivity(ViewIntent(current.AbsoluteUri));
+                                return;
+                            }
+                            Show(current.AbsoluteUri);
+                            if (!current.IsLoopback)
+                            {
+                                return;
+                            }
+                            continue;
+                        }
+                        Show($"{current.AbsoluteUri} ({status} {response.ReasonPhrase})");
+                        return;
+                    }
+                }
+                catch (System.Net.Http.HttpRequestException e)
+                {
+                    Show($"{url} (not reached: {e.Message})");
+                }
+                finally
+                {
+                    busy.Dispose();
+                }
+            });
+        }
+
         static bool Matches(IntentFilterAttribute filter, Intent intent)
         {
             if (!filter.Actions.Contains(intent.Action))
@@ -457,7 +528,7 @@ namespace StandIn
 
         /// <summary>
         /// The phone opens the URL as a link tapped elsewhere: an app link goes to the app's activity (a new
-        /// intent for the running one), any other URL to the phone's app for it (the browser shows a web page),
+        /// intent for the running one), any other URL to the phone's app for it (the browser loads a web page),
         /// which comes to the front. False when no app on the phone opens it.
         /// </summary>
         public static bool OpenUrl(string url)

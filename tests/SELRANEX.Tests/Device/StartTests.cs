@@ -15,19 +15,25 @@ namespace SELRANEX.Tests.Device
     public class StartTests
     {
         [Fact]
-        public async Task A_fresh_phone_opens_the_app_on_the_welcome_page()
+        public async Task A_fresh_phone_opens_the_app_on_the_welcome_page_after_the_lifecycle_notice()
         {
             var previous = StandIn.Device.DataFolder;
             var folder = Path.Combine(Path.GetTempPath(), "selranex-phone-" + Guid.NewGuid().ToString("N"));
             try
             {
                 await using var phone = await Phone.StartAsync(typeof(SELRANEX.Droid.MainActivity).Assembly, folder);
-                var screen = phone.Screen;
 
+                // The servers' lifecycle check answers with a notice, shown once over the start page.
+                var notice = phone.Screen;
+                Assert.Contains(Resources.LA137, notice.Text);
+                Assert.Contains((string)phone.Server.State.Lifecycle["message"], notice.Text);
+                phone.Execute($"tap {notice.Find($"button \"{Resources.KN010}\"")}");
+
+                var welcome = phone.Screen;
+                Assert.Contains(Resources.LA001, welcome.Text);
+                Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN012}\""));
+                Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN007}\""));
                 Assert.Empty(Phone.Loop.Crashes);
-                Assert.Contains(Resources.LA001, screen.Text);
-                Assert.NotEqual(0, screen.Find($"button \"{Resources.KN012}\""));
-                Assert.NotEqual(0, screen.Find($"button \"{Resources.KN007}\""));
             }
             finally
             {

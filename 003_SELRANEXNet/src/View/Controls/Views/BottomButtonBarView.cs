@@ -3,9 +3,12 @@ using System.Windows.Input;
 using SELRANEX.Net.DependencyServices;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SELRANEX.Net.View.Controls.Views
 {
+    // Compiled XAML sets the named fields before the properties, which OnSizeAllocated reads while the XAML loads.
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BottomButtonBarView : ContentView
     {
         /// <summary>
