@@ -8,6 +8,9 @@ using BraroNix.Configuration;
 using BraroNix.Network;
 using Xunit;
 
+// The app keeps process-wide state too (settings, the Forms application, the phone): no two tests run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SELRANEX.Tests.BraroNix
 {
     /// <summary>

@@ -21,6 +21,11 @@ namespace SELRANEX.Tests.View
     {
         private static readonly DateTime Ingangsdatum = new DateTime(2021, 3, 1);
 
+        public ChangeStepRuleTests()
+        {
+            GlobalAppSettings.Settings = new AppSettingsTst { ParametersVoorApp = new NamedParametersVoorApp { MinimumLeeftijdKindBSO = 3, MaximumLeeftijdKindDagopvang = 5 } };
+        }
+
         private static EditStep2ViewModel Step2(InstellingSoort soort = InstellingSoort.Kindercentrum, DateTime? geboortedatum = null, DateTime? uitschrijving = null)
         {
             var instelling = new KotKlantbeeldInstellingModel
@@ -102,8 +107,6 @@ namespace SELRANEX.Tests.View
         [InlineData(2016, 2, 1, false)] // 5: too old for day care
         public void School_question_is_open_only_at_an_age_where_both_kinds_of_care_fit(int year, int month, int day, bool open)
         {
-            GlobalAppSettings.Settings = new AppSettingsTst { ParametersVoorApp = new NamedParametersVoorApp { MinimumLeeftijdKindBSO = 3, MaximumLeeftijdKindDagopvang = 5 } };
-
             var step = Step2(InstellingSoort.Gastouderopvang, new DateTime(year, month, day));
 
             Assert.True(step.ShowBasisschoolVraag);
