@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using SELRANEX.Droid.DependencyServices;
+using SELRANEX.Net.Services;
 
 namespace SELRANEX.Droid
 {
@@ -49,7 +50,7 @@ namespace SELRANEX.Droid
 
                     // Dates whose reminder time has passed are skipped but still advance count, so
                     // each date keeps its index as the notification id.
-                    if (when > DateTime.Now)
+                    if (when > DateTimeService.Instance.Now)
                     {
                         // Only the first future reminder gets the first-time-applicant text, and
                         // only when the stored flag says this is the first launch.

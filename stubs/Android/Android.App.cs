@@ -99,6 +99,19 @@ namespace Android.App
         public static Context Context { get; } = new Application();
     }
 
+    /// <summary>
+    /// A component the phone starts without a screen (the app's manifest names it with [Service]).
+    /// </summary>
+    public class Service : Context
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute
+    {
+        public bool Exported { get; set; }
+    }
+
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {

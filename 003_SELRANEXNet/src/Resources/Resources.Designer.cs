@@ -3480,7 +3480,7 @@ namespace SELRANEX.Net.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Morgen ontvangt u uw toeslag voor {0}..
+        ///   Looks up a localized string similar to We betalen morgen uw toeslag voor {0} uit. Het bedrag staat voor morgenavond 24.00 uur op uw rekening..
         /// </summary>
         internal static string NO001 {
             get {
@@ -3489,7 +3489,7 @@ namespace SELRANEX.Net.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Morgen ontvangt u uw toeslag voor {0} en {1}..
+        ///   Looks up a localized string similar to We betalen morgen uw toeslag voor {0} uit. Hebt u kortgeleden voor het eerst kinderopvangtoeslag aangevraagd? Dan is de kans groot dat wij deze pas in {1} voor het eerst uitbetalen..
         /// </summary>
         internal static string NO002 {
             get {

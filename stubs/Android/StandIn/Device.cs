@@ -45,6 +45,7 @@ namespace StandIn
         static MainLoop _loop;
         static readonly List<(Type Type, ActivityAttribute Activity, IntentFilterAttribute[] Filters)> ManifestActivities = new List<(Type, ActivityAttribute, IntentFilterAttribute[])>();
         static readonly List<(Type Type, IntentFilterAttribute[] Filters)> ManifestReceivers = new List<(Type, IntentFilterAttribute[])>();
+        static readonly List<Type> MessagingServices = new List<Type>();
         static readonly List<Activity> Task = new List<Activity>();
         static readonly List<string> OutsideApps = new List<string>();
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new List<(BroadcastReceiver, IntentFilter)>();
@@ -76,6 +77,11 @@ namespace StandIn
                 else if (typeof(BroadcastReceiver).IsAssignableFrom(type) && type.GetCustomAttribute<BroadcastReceiverAttribute>() != null)
                 {
                     ManifestReceivers.Add((type, filters));
+                }
+                else if (typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(type) && type.GetCustomAttribute<ServiceAttribute>() != null
+                    && filters.Any(f => f.Actions.Contains("com.google.firebase.MESSAGING_EVENT")))
+                {
+                    MessagingServices.Add(type);
                 }
             }
         }
@@ -155,7 +161,8 @@ namespace StandIn
         }
 
         /// <summary>
-        /// A tap on the app's icon: the launcher activity starts, or the app comes back to the front.
+        /// A tap on the app's icon: the launcher activity starts (as the app's process starts, the push service
+        /// makes the app's token if it has none yet), or the app comes back to the front.
         /// </summary>
         public static void Launch()
         {
@@ -171,6 +178,7 @@ namespace StandIn
                     return;
                 }
             }
+            _ = PushToken;
             StartActivity(intent);
         }
 
@@ -780,7 +788,7 @@ namespace StandIn
 
         /// <summary>
         /// The app's registration token with the phone's push service: made when first asked for, kept by the
-        /// phone (in its data folder).
+        /// phone (in its data folder); a new one goes to the app's messaging services (OnNewToken).
         /// </summary>
         public static string PushToken
         {
@@ -790,7 +798,12 @@ namespace StandIn
                 if (!File.Exists(path))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
-                    File.WriteAllText(path, Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(48)).TrimEnd('=').Replace('+', '-').Replace('/', '_'));
+                    var token = Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(48)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+                    File.WriteAllText(path, token);
+                    foreach (var service in MessagingServices.Distinct())
+                    {
+                        Loop.Post(() => ((Firebase.Messaging.FirebaseMessagingService)Activator.CreateInstance(service)).OnNewToken(token));
+                    }
                 }
                 return File.ReadAllText(path);
             }

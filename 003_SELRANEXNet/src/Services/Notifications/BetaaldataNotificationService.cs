@@ -123,7 +123,7 @@ namespace SELRANEX.Net.Services.Notifications
                         // Only future reminders are scheduled and counted, so the first future
                         // date becomes the first reminder even when earlier dates in the list have
                         // passed.
-                        if (date > DateTime.Now) // NIET LATER UITVOEREN DAN NU
+                        if (date > DateTimeService.Instance.Now) // NIET LATER UITVOEREN DAN NU
                         {
                             // Only the first scheduled reminder on the very first launch names two
                             // months, e.g. for the 20 Jan payment it mentions February and March.

@@ -85,6 +85,8 @@ namespace SELRANEX.Net.View.ViewModels.Info
             await ((App)Application.Current).RestartAppAsync();
         });
 
+        public ICommand PushNotificationsCommand => new Command(async () => await Navigation.PushAsync(new PushNotificationsPage()));
+
         public ICommand ResetAppCommand => new Command(async () => await Navigation.PushAsync(new AppDeactivatiePage()));
 
         public ICommand OverDezeAppCommand => new Command(async () => await Navigation.PushAsync(new OverdezeappPage()));
