@@ -146,7 +146,7 @@ namespace SELRANEX.Net.Business
 
             var startApp = await authenticationService.StartEnrollment(code);
 
-            if (startApp.State == SELRANEX.Net.Data.Enums.EnrollmentStatus.Ok)
+            if (startApp?.State == SELRANEX.Net.Data.Enums.EnrollmentStatus.Ok)
             {
                 Preferences.Set("EnrollmentStatus", (int)AppEnrollmentStatus.EnrollmentCompleted);  // Onboarding volledig afgerond
                 Preferences.Set("KeyOnboardingVoltooid", true);
@@ -156,8 +156,8 @@ namespace SELRANEX.Net.Business
             }
             else
             {
-                // Every non-Ok enrolment state is reported as 500, so "500" is the only code ever
-                // passed in from here.
+                // Every non-Ok enrolment state, and no answer at all, is reported as 500, so "500" is
+                // the only code ever passed in from here.
                 RegistrationError(((int)HttpStatusCode.InternalServerError).ToString());
             }
         }
