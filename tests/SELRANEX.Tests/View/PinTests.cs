@@ -1,0 +1,80 @@
+using System.Threading;
+using System.Threading.Tasks;
+using SELRANEX.Net.Resources;
+using SELRANEX.Tests.BraroNix;
+using Xunit;
+
+namespace SELRANEX.Tests.View
+{
+    /// <summary>
+    /// Issue 7: the PIN is chosen on first use (registered at the pin server stand-in) and asked on every later
+    /// start; wrong PINs count towards the reset.
+    /// </summary>
+    [Collection(DeviceCollection.Name)]
+    public class PinTests
+    {
+        [Fact]
+        public async Task A_pin_is_chosen_on_first_use_and_opens_the_app_on_the_next_start()
+        {
+            await using var steps = await AppSteps.StartServerAsync();
+            var phone = await steps.StartPhoneAsync();
+            var registrations = steps.Server.State.Pins.Count;
+            AppSteps.TapButton(phone, Resources.KN007);
+            Assert.Contains(Resources.PI001, phone.Screen.Text);
+
+            AppSteps.TypePin(phone, "11111");
+            Assert.Contains(Resources.PI006, phone.Screen.Text);
+
+            AppSteps.TypePin(phone, AppSteps.Pin);
+            Assert.Contains(Resources.PI003, phone.Screen.Text);
+            AppSteps.TypePin(phone, "13578");
+            Assert.Contains(Resources.PI008, phone.Screen.Text);
+            // The mismatch stays on the screen for a while before the choice starts over.
+            Thread.Sleep(3500);
+            phone.Settle();
+            Assert.Contains(Resources.PI001, phone.Screen.Text);
+
+            AppSteps.TypePin(phone, AppSteps.Pin);
+            AppSteps.TypePin(phone, AppSteps.Pin);
+            Assert.NotEqual(0, phone.Screen.Find($"button \"{Resources.KN016}\""));
+            Assert.Equal(registrations + 1, steps.Server.State.Pins.Count);
+
+            steps.LogInWithDigid(phone);
+            AppSteps.TapButton(phone, Resources.KN013);
+            AppSteps.Tap(phone, phone.Screen.Find("button \"Toestaan\""));
+
+            phone = await steps.StartPhoneAsync();
+            Assert.Contains(Resources.PI010, phone.Screen.Text);
+            AppSteps.TypePin(phone, "24680");
+            Assert.Contains(Resources.PI012, phone.Screen.Text);
+
+            AppSteps.TypePin(phone, AppSteps.Pin);
+            Assert.NotEqual(0, phone.Screen.Find($"tab \"{Resources.LA003}\""));
+        }
+
+        [Fact]
+        public async Task The_last_try_is_announced_and_the_fifth_wrong_pin_resets_the_app()
+        {
+            await using var steps = await AppSteps.StartServerAsync();
+            await steps.StartEnrolledPhoneAsync();
+            var registrations = steps.Server.State.Pins.Count;
+
+            var phone = await steps.StartPhoneAsync();
+            for (var i = 0; i < 3; i++)
+            {
+            AppSteps.TypePin(phone, "24680");
+            Assert.Contains(Resources.PI013, phone.Screen.Text);
+            }
+            AppSteps.TypePin(phone, "24680");
+            Assert.Contains(Resources.PI014, phone.Screen.Text);
+
+            AppSteps.TypePin(phone, "24680");
+            Assert.Contains(Resources.PI016, phone.Screen.Text);
+            AppSteps.TapButton(phone, Resources.KN017);
+            // The app starts over as on a fresh phone: the update notice, then the welcome page.
+            AppSteps.TapButton(phone, Resources.KN010);
+            Assert.Contains(Resources.LA001, phone.Screen.Text);
+            Assert.Equal(registrations - 1, steps.Server.State.Pins.Count);
+        }
+    }
+}
