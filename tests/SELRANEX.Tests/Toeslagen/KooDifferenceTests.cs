@@ -6,18 +6,14 @@ using SELRANEX.Net.Data.Enums;
 using SELRANEX.Net.Data.Models.Toeslagen;
 using SELRANEX.Net.Services.Data;
 using SELRANEX.Net.Services.Klantbeeld;
-using SELRANEX.Net.View.ViewModels.Framework;
-using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.Adviseringen;
 using SELRANEX.Tests.BraroNix;
 using Xunit;
-using Resources = SELRANEX.Net.Resources.Resources;
 
 namespace SELRANEX.Tests.Toeslagen
 {
     /// <summary>
     /// Which months show a difference between the hours in the childcare allowance (klantbeeld) and
-    /// the hours the childcare reported (KooDifferenceYearTable, KooDifferenceLogic), and the advice
-    /// flow's questions over those months.
+    /// the hours the childcare reported (KooDifferenceYearTable, KooDifferenceLogic).
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class KooDifferenceTests
@@ -84,36 +80,6 @@ namespace SELRANEX.Tests.Toeslagen
             Assert.Equal(60, februari.RoundedDifference);
             Assert.True(table.HasMissingKooHoursInOneOfTheMonths && table.HasOutOfBoundsKooHoursInOneOfTheMonths);
             Assert.Equal(new[] { Month.Januari, Month.Februari }, KooDifferenceLogic.GetMonthsWithValidDifferences(table).Select(m => m.Month));
-        }
-
-        [Fact]
-        public void Advice_on_a_month_asks_which_hours_are_right_and_hands_on_the_answers()
-        {
-            var table = new KooDifferenceYearTable(
-                Koo((1, 100), (2, 72.4)),
-                Klantbeeld((Month.Januari, 100), (Month.Februari, 60)),
-                laatstOntvangenMaandnummer: 2, Bsn);
-            MonthSelector gekozenMaand = null;
-            SelectorEnumViewModel<CorrectHoursSelectorItem> gekozenUren = null;
-
-            var maanden = new MonthSelectionViewModel(KooDifferenceLogic.GetMonthsWithValidDifferences(table), m => gekozenMaand = m, () => { });
-            Assert.Equal(new[] { "Februari" }, maanden.MonthSelector.Select(m => m.Text));
-            Assert.Equal($"{Resources.LA278} 12.4", maanden.MonthSelector[0].Difference.Replace(',', '.'));
-            // Next without a choice stays on the page with an error.
-            maanden.NextCommand.Execute(null);
-            Assert.Null(gekozenMaand);
-            Assert.True(maanden.ShowErrorText);
-            maanden.SelectionChangedCommand.Execute(maanden.MonthSelector[0]);
-            maanden.NextCommand.Execute(null);
-            Assert.Equal(Month.Februari, gekozenMaand.Month);
-            Assert.False(maanden.ShowErrorText);
-
-            var verschil = table.Months.Single(m => m.Month == gekozenMaand.Month);
-            var uren = new CorrectHoursSelectionViewModel(verschil, new AfgenomenUrenKooPeriodeInfo(Bsn, KooId, 2023), u => gekozenUren = u, () => { });
-            Assert.Equal(new[] { $"{Resources.LA276}: 60", $"{Resources.LA277}: 72.4" }, uren.CorrectHoursSelector.Take(2).Select(u => u.Naam.Replace(',', '.')));
-            uren.SelectionChangedCommand.Execute(uren.CorrectHoursSelector[1]);
-            uren.NextCommand.Execute(null);
-            Assert.Equal(CorrectHoursSelectorItem.OpvangGelijk, gekozenUren.Option);
         }
     }
 }

@@ -1,139 +1,160 @@
 using System;
+using System.Globalization;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
 using System.Threading.Tasks;
-using SELRANEX.Net.Configuration;
-using SELRANEX.Net.Data.Enums;
+using Newtonsoft.Json.Linq;
 using SELRANEX.Net.Helpers;
-using SELRANEX.Net.Services;
-using SELRANEX.Net.Services.Backend.ApiModel.PVA;
-using SELRANEX.Net.View.ViewModels.Toeslagen;
-using SELRANEX.Net.View.ViewModels.Toeslagen.Huurtoeslag;
-using SELRANEX.Net.View.ViewModels.Toeslagen.KGB;
+using SELRANEX.Net.Resources;
 using SELRANEX.Tests.BraroNix;
-using SELRANEX.Tests.Core;
+using SELRANEX.Tests.View;
+using Xamarin.Forms;
 using Xunit;
 
 namespace SELRANEX.Tests.Toeslagen
 {
     /// <summary>
-    /// The allowance overviews show the figures the backend's klantbeelden (KBD) hold: the list of all
-    /// allowances with their yearly amounts and the year switch, the rent allowance and the child budget.
+    /// Issue 9: the main tabs, the list of all allowances with the year switch, each allowance's overview and the
+    /// payment schedule, on the phone with the family scenario; the figures shown are those of the server's data.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class OverzichtTests
     {
-        static readonly int Jaar = DateTimeService.Instance.Now.Year;
+        static readonly CultureInfo Nl = CultureInfo.GetCultureInfo("nl-NL");
+        static readonly DateTime Nu = FamilyPhone.Peildatum, EindVorigJaar = new DateTime(2023, 12, 31);
 
-        static string Persoon(string bsn, string naam, int? inkomen = null) =>
-            $$"""{ "bsn": "{{bsn}}", "volledigeNaam": "{{naam}}" {{(inkomen == null ? "" : $", \"inkomen\": {inkomen}")}} }""";
-
-        static HttpResponseMessage Answer(HttpRequestMessage request, int zorgtoeslagVorigJaar = 1200)
+        /// <summary>
+        /// The yearly amount of an allowance as the server's klantbeeld (KBD) gives it on the reference date.
+        /// </summary>
+        static async Task<int> Jaarbedrag(FamilyPhone family, string pad, DateTime peildatum)
         {
-            var path = request.RequestUri.AbsolutePath;
-            var vorigJaar = request.RequestUri.Query.Contains($"{Jaar - 1}-12-31");
-            if (path.EndsWith("/ontvangentoeslagen"))
-                return CoreSetup.Json($$"""
-                    { "burgerToeslagenInfo": { "heeftMeldingenInBehandeling": false, "isMedebewonerBijHuurtoeslag": false,
-                      "afgenomenToeslagen": { "heeftZorgtoeslag": true, "heeftHuurtoeslag": {{(vorigJaar ? "false" : "true")}},
-                                              "heeftKinderopvangtoeslag": false, "heeftKindgebondenBudget": false } } }
-                    """);
-            if (path.EndsWith("/zorgtoeslag"))
-                return CoreSetup.Json($$"""
-                    { "klantbeeldZorgtoeslag": { "heeftMeldingenInBehandeling": false, "beschikking": { "jaarbedrag": {{(vorigJaar ? zorgtoeslagVorigJaar : 1500)}},
-                      "aanvrager": {{Persoon("100", "JAN JANSEN", 30000)}},
-                      "deeljaren": [ { "datumIngang": "{{Jaar}}-01-01", "datumEinde": "{{Jaar}}-12-31", "maandbedrag": 125 } ] } } }
-                    """);
-            if (path.EndsWith("/huurtoeslag"))
-                return CoreSetup.Json($$"""
-                    { "klantbeeldHuurtoeslag": { "heeftMeldingenInBehandeling": true, "beschikking": { "jaarbedrag": 2400,
-                      "aanvrager": {{Persoon("100", "JAN JANSEN", 30000)}},
-                      "medebewonersOpPeildatum": [ {{Persoon("300", "KEES BAKKER", 12000)}} ],
-                      "deeljaren": [ { "datumIngang": "{{Jaar}}-01-01", "datumEinde": "{{Jaar}}-12-31", "maandbedrag": 200,
-                        "adres": { "straatEnHuisnrEnToevoeging": "Laan 1", "postcodeEnWoonplaats": "1234 AB Stad" },
-                        "huurlasten": { "rekenhuur": 700, "kaleHuur": 650,
-                          "opgegevenServicekosten": { "energie": 40, "schoonmaak": 20 },
-                          "toegepasteServicekosten": { "energie": 0, "schoonmaak": 15, "totaal": 15 } } } ] } } }
-                    """);
-            if (path.EndsWith("/kindgebondenbudget"))
-                return CoreSetup.Json($$"""
-                    { "klantbeeldKindgebondenBudget": { "beschikking": { "jaarbedrag": 3000,
-                      "aanvrager": {{Persoon("100", "JAN JANSEN", 30000)}},
-                      "kinderenOpPeildatum": [ { "bsn": "200000001", "volledigeNaam": "ANNA JANSEN", "geboortedatum": "2020-03-04" },
-                                               { "bsn": "200000002", "volledigeNaam": "BOB JANSEN", "geboortedatum": "2022-05-06" } ],
-                      "deeljaren": [ { "datumIngang": "{{Jaar}}-01-01", "datumEinde": "{{Jaar}}-12-31", "maandbedrag": 250 } ] } } }
-                    """);
-            return new HttpResponseMessage(HttpStatusCode.NotFound);
+            var klantbeeld = await family.Read($"{pad}?peildatum={peildatum:yyyy-MM-dd}");
+            return (int)klantbeeld.SelectToken("$..beschikking.jaarbedrag");
         }
 
-        static async Task Until(Func<bool> done)
+        static async Task AssertListed(FamilyPhone family, string screen, DateTime peildatum)
         {
-            for (int i = 0; i < 200 && !done(); i++) await Task.Delay(25);
-            Assert.True(done());
-        }
-
-        [Fact]
-        public async Task All_allowances_of_the_chosen_year_are_listed_with_their_yearly_amount()
-        {
-            using var setup = new CoreSetup(new AppSettingsMock
+            foreach (var (titel, pad) in new[] { ("Zorgtoeslag", "zorgtoeslag"), ("Kindgebonden budget", "kindgebondenbudget"), ("Huurtoeslag", "huurtoeslag"), ("Kinderopvangtoeslag", "kot") })
             {
-                ParametersVoorApp = new NamedParametersVoorApp { SelranexStartYear = Jaar - 1, SelranexEndYear = Jaar }
-            }, request => Answer(request));
-            var vm = new ToeslagenOverzichtViewModel();
+                Assert.Contains($"tap \"{titel} / {(await Jaarbedrag(family, pad, peildatum)).ToEuroString()}\"", screen);
+            }
+        }
 
-            vm.RefreshCommand.Execute(null);
-            await Until(() => vm.HasLoadedForFirstTime);
+        /// <summary>
+        /// A pull on the list, as the platform's refresh view reports one.
+        /// </summary>
+        static Task Pull() => FamilyPhone.On(() =>
+        {
+            Find<RefreshView>(NavigationHelper.GetCurrentPage()).IsRefreshing = true;
+            return Task.CompletedTask;
+        });
 
-            Assert.True(vm.ShowYearSelector);
-            Assert.Equal((Jaar - 1, Jaar, 1), (vm.FirstYear, vm.LastYear, vm.SelectedSegment));
-            Assert.Equal(new[] { ("Zorgtoeslag", 1500.ToEuroString()), ("Huurtoeslag", 2400.ToEuroString()) },
-                vm.OntvangenToeslagen.Select(t => (t.Title, t.SubTitle)));
-            Assert.Contains($"peildatum={DateTimeService.Instance.Now:yyyy-MM-dd}", setup.Requests.First(r => r.Contains("ontvangentoeslagen")));
+        static T Find<T>(Element element) where T : Element =>
+            element as T ?? ((IElementController)element).LogicalChildren.Select(Find<T>).FirstOrDefault(e => e != null);
 
-            // The other year: its reference date is 31 December, and its allowances are listed.
-            vm.SelectSegmentCommand.Execute(Jaar - 1);
-            Assert.Equal(0, vm.SelectedSegment);
-            vm.RefreshCommand.Execute(null);
-            await Until(() => !vm.IsBusy && vm.OntvangenToeslagen.Count == 1);
-            Assert.Equal(("Zorgtoeslag", 1200.ToEuroString()), (vm.OntvangenToeslagen[0].Title, vm.OntvangenToeslagen[0].SubTitle));
-            Assert.Equal(Jaar - 1, GlobalAppSettings.Settings.ChosenYear);
-            Assert.True(vm.ShowDifferentYearMessage);
+        static string Income(FamilyPhone family, int jaar, string bsn) => family.Data.Inkomens[jaar][bsn].ToEuroString();
+
+        [Fact]
+        public async Task The_tab_lists_each_allowance_with_its_yearly_amount_for_both_years_and_a_pull_reloads_it()
+        {
+            await using var family = await FamilyPhone.StartAsync(tabs: true);
+
+            var screen = family.Screen;
+            Assert.Contains("tab \"Toeslagen\" *", screen);
+            await AssertListed(family, screen, Nu);
+
+            screen = family.Tap("button \"2023\"");
+            Assert.Contains(string.Format(Resources.LA108, "31-12-2023"), screen);
+            await AssertListed(family, screen, EindVorigJaar);
+
+            family.Data.Zorgtoeslag.Single(p => p.Van.Year == 2023).Maandbedrag = 250;
+            await Pull();
+            Assert.Contains($"tap \"Zorgtoeslag / {3000.ToEuroString()}\"", family.Execute("wait 1"));
+
+            Assert.Contains("tap \"Welkom in de app", family.Tap("tab \"Berichten\""));
         }
 
         [Fact]
-        public async Task The_rent_allowance_shows_its_amount_the_incomes_counted_the_dwelling_and_its_service_costs()
+        public async Task Health_care_and_child_budget_show_amount_incomes_children_and_the_monthly_schedule_with_its_popup()
         {
-            using var setup = new CoreSetup(new AppSettingsMock { ChosenYear = Jaar }, request => Answer(request));
-            var vm = new HuurtoeslagOverzichtViewModel(DateTimeService.Instance.Now);
+            await using var family = await FamilyPhone.StartAsync(tabs: true);
 
-            vm.OnAppearing();
-            await Until(() => vm.HasLoadedForFirstTime);
+            var zorg = family.Tap("tap \"Zorgtoeslag");
+            Assert.Contains("Zorgtoeslag 2025", zorg);
+            Assert.Contains((await Jaarbedrag(family, "zorgtoeslag", Nu)).ToEuroString() + "\n", zorg);
+            Assert.Contains($"Koos De Vries\n   {Income(family, 2025, FamilyPhone.Koos)}\n   Sanne De Vries-Jansen\n   {Income(family, 2025, FamilyPhone.Sanne)}", zorg);
 
-            Assert.Equal((2400, true), (vm.Totaalbedrag, vm.HasOpenstaandeMeldingen));
-            Assert.Equal(new[] { ("JAN JANSEN".ToNameCase(), 30000.0.ToEuroString()), ("KEES BAKKER".ToNameCase(), 12000.0.ToEuroString()) },
-                vm.Personen.Select(p => (p.VolledigeNaam, p.Inkomen)));
-            Assert.Equal(("Laan 1", "1234 AB Stad"), (vm.HuurObject.StraatEnHuisnrEnToevoeging, vm.HuurObject.PostcodeEnWoonplaats));
-            Assert.Equal(15m.ToEuroString(), vm.ServiceKosten);
+            Assert.Contains(Resources.LA067, family.Tap($"tap \"{Resources.LA077}\""));
+            var maandbedrag = family.Data.Zorgtoeslag.Single(p => p.Van.Year == 2025).Maandbedrag;
+            Assert.Contains($"[1] tap \"{maandbedrag}\"", family.Tap("button \"Begrepen\""));
+            var popup = family.Tap($"tap \"{maandbedrag}\"");
+            Assert.Contains("-- popup --\n   01-01-2025 t/m 31-12-2025\n   € " + maandbedrag + " per maand", popup);
+            family.Tap("button \"Sluiten\"");
+            family.Execute("back");
+            family.Execute("back");
 
-            var servicekosten = new ServiceKostenInfoViewModel(vm.HuurObject.ServiceKosten).Servicekosten;
-            Assert.Equal(new[] { ("Energiekosten", 40m.ToEuroString(), 0m.ToEuroString()), ("Schoonmaakkosten", 20m.ToEuroString(), 15m.ToEuroString()) },
-                servicekosten.Select(s => (s.TypeName, s.OpgegevenBedrag, s.ToegepastBedrag)));
+            var kgb = family.Tap("tap \"Kindgebonden budget");
+            Assert.Contains((await Jaarbedrag(family, "kindgebondenbudget", Nu)).ToEuroString() + "\n", kgb);
+            // The youngest child first.
+            Assert.Contains("Daan De Vries\n   ******225\n   [4] tap \"\"\n   Emma De Vries\n   ******237", kgb);
         }
 
         [Fact]
-        public async Task The_child_budget_shows_its_amount_and_the_children_youngest_first()
+        public async Task Rent_allowance_of_the_other_year_shows_the_dwelling_and_its_service_costs_counted()
         {
-            using var setup = new CoreSetup(new AppSettingsMock { ChosenYear = Jaar }, request => Answer(request));
-            var vm = new KgbOverzichtViewModel(DateTimeService.Instance.Now);
+            await using var family = await FamilyPhone.StartAsync(tabs: true);
+            family.Tap("button \"2023\"");
 
-            vm.RefreshCommand.Execute(null);
-            await Until(() => vm.HasLoadedForFirstTime);
+            var huur = family.Tap("tap \"Huurtoeslag");
+            var periode = family.Data.Huurtoeslag.Single(p => p.Van.Year == 2023);
+            Assert.Contains((await Jaarbedrag(family, "huurtoeslag", EindVorigJaar)).ToEuroString() + "\n", huur);
+            Assert.Contains($"{periode.Adres["straatEnHuisnrEnToevoeging"]}\n   {periode.Adres["postcodeEnWoonplaats"]}", huur);
+            var toegepast = (JObject)periode.Huurlasten["toegepasteServicekosten"];
+            Assert.Contains($"tap \"{Resources.LA363} / {((decimal)toegepast["totaal"]).ToEuroString()}\"", huur);
 
-            Assert.Equal(3000, vm.Totaalbedrag);
-            Assert.Equal(new[] { ("BOB JANSEN".ToNameCase(), "******002"), ("ANNA JANSEN".ToNameCase(), "******001") }, vm.Kinderen.Select(k => (k.VolledigeNaam, k.StarredBSN)));
-            Assert.Equal(new[] { "JAN JANSEN".ToNameCase() }, vm.Personen.Select(p => p.VolledigeNaam));
-            Assert.Equal($"{Toeslag.KindgebondenBudget.ToString().CamelCaseToSentenceCase()} {Jaar}", vm.PageTitle);
+            var servicekosten = family.Tap($"tap \"{Resources.LA363}");
+            var opgegeven = (JObject)periode.Huurlasten["opgegevenServicekosten"];
+            foreach (var (soort, naam) in new[] { ("energie", "Energiekosten"), ("huismeester", "Huismeesterkosten") })
+            {
+                Assert.Contains($"{naam}\n   Opgegeven bedrag\n   {((decimal)opgegeven[soort]).ToEuroString()}\n   Meegeteld bedrag\n   {((decimal)toegepast[soort]).ToEuroString()}", servicekosten);
+            }
+
+            Assert.Contains("Huurtoeslag 2023", family.Tap("toolbar"));
+        }
+
+        [Fact]
+        public async Task Childcare_shows_amount_children_providers_and_incomes_with_the_schedules_info_and_photo_pages()
+        {
+            await using var family = await FamilyPhone.StartAsync(tabs: true);
+
+            var kot = family.Tap("tap \"Kinderopvangtoeslag");
+            var klantbeeld = await family.Read($"kot?peildatum={Nu:yyyy-MM-dd}");
+            Assert.Contains(((int)klantbeeld["burger"]["beschikking"]["jaarbedrag"]).ToEuroString() + "\n", kot);
+            Assert.Contains("Daan De Vries\n   ******225\n   [3] tap \"Kinderdagverblijf De Boomhut\"\n   [4] tap \"Maandoverzicht 2025\"", kot);
+            Assert.Contains("Emma De Vries\n   ******237\n   [7] tap \"BSO Het Speelkwartier\"", kot);
+            Assert.Contains($"Koos De Vries\n   {Income(family, 2025, FamilyPhone.Koos)}\n   Sanne De Vries-Jansen\n   {Income(family, 2025, FamilyPhone.Sanne)}", kot);
+
+            // The month amounts of the year, from the allowance's parts.
+            var maandbedrag = (int)klantbeeld["burger"]["beschikking"]["deeljaren"].Single()["maandbedrag"];
+            family.Tap($"tap \"{Resources.LA077}\"");
+            Assert.Contains($"[1] tap \"{maandbedrag.ToString("N0", Nl)}\"", family.Tap("button \"Begrepen\""));
+            family.Execute("back");
+
+            // One child's schedule: hours and hourly rate of its care, the popup with the period.
+            var opvang = family.Data.Opvang.Single(o => o.Kind == FamilyPhone.Daan && o.Op(Nu));
+            var schema = family.TapAfter("Daan De Vries", "Maandoverzicht 2025");
+            Assert.Contains(string.Format(Resources.LA022, "Daan De Vries"), schema);
+            Assert.Contains($"tap \"{opvang.Uurprijs.ToString("N3", Nl)}\"", schema);
+            Assert.Contains($"01-01-2025 t/m 31-12-2025\n   {opvang.Uren} uur per maand, € {opvang.Uurprijs.ToString("N3", Nl)} per uur",
+                family.Tap($"tap \"{opvang.Uren}\""));
+            family.Tap("button \"Sluiten\"");
+            family.Execute("back");
+
+            var info = family.Tap("tap \"Kinderdagverblijf De Boomhut\"");
+            Assert.Contains("-- popup --\n   Kinderdagverblijf De Boomhut\n   Dorpsstraat 12\n   Utrecht", info);
+            Assert.Contains($"{Resources.LA033} 123456789", info);
+            family.Tap("button \"Sluiten\"");
+
+            Assert.Contains(Resources.KN026, family.Tap("tap \"\""));
         }
     }
 }

@@ -9,6 +9,7 @@ using SELRANEX.Net.Configuration;
 using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Data;
+using SELRANEX.Net.View.Pages;
 using SELRANEX.Net.View.Pages.Toeslagen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT;
 using SELRANEX.Stubs.Device;
@@ -19,7 +20,8 @@ namespace SELRANEX.Tests.View
 {
     /// <summary>
     /// A fresh phone with the app on the datalab settings, showing the childcare overview of the family scenario
-    /// (Koos; his partner Sanne, who follows a course; Daan at day care, Emma at out-of-school care) on 1 March 2025.
+    /// (Koos; his partner Sanne, who follows a course; Daan at day care, Emma at out-of-school care) on 1 March 2025,
+    /// or the app's main tabs as its start shows them.
     /// </summary>
     sealed class FamilyPhone : IAsyncDisposable
     {
@@ -34,7 +36,7 @@ namespace SELRANEX.Tests.View
 
         public KotOverzichtViewModel Overzicht { get; private set; }
 
-        public static async Task<FamilyPhone> StartAsync()
+        public static async Task<FamilyPhone> StartAsync(bool tabs = false)
         {
             var family = new FamilyPhone();
             Environment.SetEnvironmentVariable("SELRANEX_ENV", "Mock");
@@ -58,6 +60,12 @@ namespace SELRANEX.Tests.View
                 settings.ChosenYear = Peildatum.Year;
                 await KotKlantbeeldService.Instance.GetOrRefreshKotKlantbeeld(Peildatum.ToAppDateFormat());
                 await PopupNavigation.Instance.PopAllAsync();
+                if (tabs)
+                {
+                    Application.Current.MainPage = new NavigationPage(new MainPage());
+                    return;
+                }
+
                 family.Overzicht = new KotOverzichtViewModel(Peildatum);
                 Application.Current.MainPage = new NavigationPage(new KotOverzichtPage { BindingContext = family.Overzicht });
             });

@@ -36,11 +36,24 @@ namespace SELRANEX.Net.Services.Data
         public AfgenomenOpvangGegevensModel AfgenomenOpvangGegevens { get; set; }
 
         /// <summary>
-        /// Always returns false.
+        /// Asks MPO whether the user takes part in the pilot of the reported childcare hours.
         /// </summary>
         public async Task<bool> IsPilotDeelnemerAsync()
         {
-            return false;
+            if (!ConnectivityHelper.IsConnectedToInternet())
+            {
+                throw new NoConnectionException("No internet connectivity");
+            }
+
+            var response = await _authenticatedRestService.For<IAfgenomenOpvangGegevens>(
+                GlobalAppSettings.Settings.MPOBaseUrl,
+                $"{GlobalAppSettings.Settings.MPODataPowerUserName}:{GlobalAppSettings.Settings.MPODataPowerPassword}").GetIsDeelnemerPilotAsync();
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+            {
+                throw new UnauthorizedAccessException();
+            }
+
+            return response.IsSuccessStatusCode ? response.Content : throw new Exception($"API returned StatusCode: {response.StatusCode}");
         }
 
         /// <summary>
