@@ -51,6 +51,7 @@ namespace SELRANEX.Tests.View
                 KotKlantbeeldService.Instance.Reset();
                 ParametersVoorAppService.Instance.Reset();
                 AfgenomenOpvangDataService.Instance.Reset();
+                BerichtenService.Instance.Reset();
                 var settings = GlobalAppSettings.Settings;
                 settings.DataSet = Scenario.Split('/')[0];
                 settings.Scenario = Scenario.Split('/')[1];
