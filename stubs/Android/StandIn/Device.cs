@@ -63,10 +63,13 @@ namespace StandIn
 
         /// <summary>
         /// Puts the app's package on the phone: its activities and receivers as its manifest declares them
-        /// (the [Activity], [BroadcastReceiver] and [IntentFilter] attributes).
+        /// (the [Activity], [BroadcastReceiver] and [IntentFilter] attributes), in place of an earlier install.
         /// </summary>
         public static void Install(Assembly app)
         {
+            ManifestActivities.Clear();
+            ManifestReceivers.Clear();
+            MessagingServices.Clear();
             foreach (var type in app.GetTypes().Where(t => !t.IsAbstract))
             {
                 var filters = type.GetCustomAttributes<IntentFilterAttribute>().ToArray();

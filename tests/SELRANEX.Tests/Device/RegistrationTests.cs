@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading.Tasks;
 using SELRANEX.Net;
 using SELRANEX.Net.Business;
@@ -150,46 +149,13 @@ namespace SELRANEX.Tests.Device
         });
 
         /// <summary>
-        /// A fresh phone (own data folder) with the app on the given settings variant. The data services start afresh,
-        /// as in a new app process: one process holds every phone of the tests.
+        /// A fresh phone (own data folder and servers) with the app on the given settings variant.
         /// </summary>
         static async Task Run(string environment, Func<Phone, Task> test)
         {
-            var previousFolder = StandIn.Device.DataFolder;
-            var previousEnvironment = Environment.GetEnvironmentVariable("SELRANEX_ENV");
-            Environment.SetEnvironmentVariable("SELRANEX_ENV", environment);
-            // The pin server client is set up once per app process, for the servers and the device of that moment.
-            typeof(global::BraroNix.PinServer.PinServer).GetField("_pinServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            try
-            {
-                await using var phone = await Phone.StartAsync(typeof(SELRANEX.Droid.MainActivity).Assembly,
-                    Path.Combine(Path.GetTempPath(), "selranex-phone-" + Guid.NewGuid().ToString("N")));
-                Phone.Loop.Send(() =>
-                {
-                    DatalabService.Instance.Reset();
-                    if (environment != "Mock")
-                    {
-                        // Mock settings have no BAR host: the service cannot be made there (nor is it used).
-                        AppRegistrationService.Instance.Reset();
-                    }
-
-                    BerichtenService.Instance.Reset();
-                    ParametersVoorAppService.Instance.Reset();
-                    PoortInMapperService.Instance.Reset();
-                    KotKlantbeeldService.Instance.Reset();
-                    InkomenService.Instance.Reset();
-                    AfgenomenOpvangDataService.Instance.Reset();
-                    DateTimeService.Instance.Now = DateTime.Now;
-                    BusinessLogic.OpeningFromAppLink = false;
-                });
-                await test(phone);
-                Assert.Empty(Phone.Loop.Crashes);
-            }
-            finally
-            {
-                StandIn.Device.DataFolder = previousFolder;
-                Environment.SetEnvironmentVariable("SELRANEX_ENV", previousEnvironment);
-            }
+            await using var phone = await AppProcess.StartAsync(environment);
+            await test(phone);
+            Assert.Empty(Phone.Loop.Crashes);
         }
 
         /// <summary>

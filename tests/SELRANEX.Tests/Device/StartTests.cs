@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Threading.Tasks;
 using SELRANEX.Net.Resources;
 using SELRANEX.Stubs.Device;
@@ -17,28 +15,19 @@ namespace SELRANEX.Tests.Device
         [Fact]
         public async Task A_fresh_phone_opens_the_app_on_the_welcome_page_after_the_lifecycle_notice()
         {
-            var previous = StandIn.Device.DataFolder;
-            var folder = Path.Combine(Path.GetTempPath(), "selranex-phone-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                await using var phone = await Phone.StartAsync(typeof(SELRANEX.Droid.MainActivity).Assembly, folder);
+            await using var phone = await AppProcess.StartAsync(null);
 
-                // The servers' lifecycle check answers with a notice, shown once over the start page.
-                var notice = phone.Screen;
-                Assert.Contains(Resources.LA137, notice.Text);
-                Assert.Contains((string)phone.Server.State.Lifecycle["message"], notice.Text);
-                phone.Execute($"tap {notice.Find($"button \"{Resources.KN010}\"")}");
+            // The servers' lifecycle check answers with a notice, shown once over the start page.
+            var notice = phone.Screen;
+            Assert.Contains(Resources.LA137, notice.Text);
+            Assert.Contains((string)phone.Server.State.Lifecycle["message"], notice.Text);
+            phone.Execute($"tap {notice.Find($"button \"{Resources.KN010}\"")}");
 
-                var welcome = phone.Screen;
-                Assert.Contains(Resources.LA001, welcome.Text);
-                Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN012}\""));
-                Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN007}\""));
-                Assert.Empty(Phone.Loop.Crashes);
-            }
-            finally
-            {
-                StandIn.Device.DataFolder = previous;
-            }
+            var welcome = phone.Screen;
+            Assert.Contains(Resources.LA001, welcome.Text);
+            Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN012}\""));
+            Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN007}\""));
+            Assert.Empty(Phone.Loop.Crashes);
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Net.Http;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using SELRANEX.Net;
@@ -10,43 +8,33 @@ using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services;
 using SELRANEX.Stubs.Device;
 using SELRANEX.Stubs.Servers;
+using SELRANEX.Tests.Device;
 using Xunit;
 
 namespace SELRANEX.Tests.View
 {
     /// <summary>
     /// The steps a person takes on the phone to get into the app (test settings), shared by the job tests. The
-    /// servers are one for the test process: the libraries the app starts (pin server, MNS, analytics) keep the
-    /// hosts of their first start, as a phone's process would. Each test ends with the app's own reset, so the
-    /// next fresh phone finds no PIN registration left in those libraries.
+    /// servers are the test's own; each start of the phone is a new app process on the same device.
     /// </summary>
     sealed class AppSteps : IAsyncDisposable
     {
         public const string Pin = "13579";
 
-        static readonly Lazy<Task<Server>> SharedServer = new Lazy<Task<Server>>(() => Server.StartAsync());
-
-        readonly string _previousFolder = StandIn.Device.DataFolder;
+        readonly string _folder = AppProcess.NewDevice();
         Phone _phone;
 
         AppSteps(Server server)
         {
             Server = server;
-            Folder = Path.Combine(Path.GetTempPath(), "selranex-phone-" + Guid.NewGuid().ToString("N"));
         }
 
         public Server Server { get; }
 
-        /// <summary>The phone's data folder: a fresh phone, kept over restarts.</summary>
-        public string Folder { get; }
-
-        public static Assembly App => typeof(SELRANEX.Droid.MainActivity).Assembly;
-
         public static async Task<AppSteps> StartServerAsync()
         {
-            var server = await SharedServer.Value;
+            var server = await Server.StartAsync();
             Environment.SetEnvironmentVariable("SELRANEX_SERVER", server.Url);
-            Environment.SetEnvironmentVariable("SELRANEX_ENV", "Tst");
             return new AppSteps(server);
         }
 
@@ -57,7 +45,7 @@ namespace SELRANEX.Tests.View
             {
                 await _phone.DisposeAsync();
             }
-            var phone = _phone = await Phone.StartAsync(App, Folder);
+            var phone = _phone = await AppProcess.StartAsync("Tst", _folder);
             var close = phone.Screen.Find($"button \"{Resources.KN010}\"");
             if (close != 0 && phone.Screen.Text.Contains(Resources.LA137))
             {
@@ -134,12 +122,10 @@ namespace SELRANEX.Tests.View
         {
             if (_phone != null)
             {
-                await Phone.Loop.Send(() => SELRANEX.Net.App.Instance.ResetAppAsync()).WaitAsync(TimeSpan.FromSeconds(30));
                 await _phone.DisposeAsync();
             }
+            await Server.DisposeAsync();
             Environment.SetEnvironmentVariable("SELRANEX_SERVER", null);
-            Environment.SetEnvironmentVariable("SELRANEX_ENV", null);
-            StandIn.Device.DataFolder = _previousFolder;
         }
     }
 }

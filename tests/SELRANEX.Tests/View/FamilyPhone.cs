@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -13,6 +12,7 @@ using SELRANEX.Net.View.Pages;
 using SELRANEX.Net.View.Pages.Toeslagen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT;
 using SELRANEX.Stubs.Device;
+using SELRANEX.Tests.Device;
 using Xamarin.Forms;
 using Xunit;
 
@@ -29,9 +29,6 @@ namespace SELRANEX.Tests.View
         public static readonly DateTime Peildatum = new DateTime(2025, 3, 1);
         const string Scenario = "demo.user@example.example/554449201_KOOS_BASIS_01";
 
-        readonly string _previousFolder = StandIn.Device.DataFolder;
-        readonly string _previousEnv = Environment.GetEnvironmentVariable("SELRANEX_ENV");
-
         Phone _phone;
 
         public KotOverzichtViewModel Overzicht { get; private set; }
@@ -39,19 +36,9 @@ namespace SELRANEX.Tests.View
         public static async Task<FamilyPhone> StartAsync(bool tabs = false)
         {
             var family = new FamilyPhone();
-            Environment.SetEnvironmentVariable("SELRANEX_ENV", "Mock");
-            family._phone = await Phone.StartAsync(typeof(SELRANEX.Droid.MainActivity).Assembly,
-                Path.Combine(Path.GetTempPath(), "selranex-phone-" + Guid.NewGuid().ToString("N")));
+            family._phone = await AppProcess.StartAsync("Mock");
             await On(async () =>
             {
-                // One process holds every phone of the tests: the services' clients of an earlier phone point at its
-                // servers, so they start afresh as in a new app process.
-                PoortInMapperService.Instance.Reset();
-                InkomenService.Instance.Reset();
-                KotKlantbeeldService.Instance.Reset();
-                ParametersVoorAppService.Instance.Reset();
-                AfgenomenOpvangDataService.Instance.Reset();
-                BerichtenService.Instance.Reset();
                 var settings = GlobalAppSettings.Settings;
                 settings.DataSet = Scenario.Split('/')[0];
                 settings.Scenario = Scenario.Split('/')[1];
@@ -167,8 +154,6 @@ namespace SELRANEX.Tests.View
         {
             Assert.Empty(Phone.Loop.Crashes);
             await _phone.DisposeAsync();
-            StandIn.Device.DataFolder = _previousFolder;
-            Environment.SetEnvironmentVariable("SELRANEX_ENV", _previousEnv);
         }
     }
 }
