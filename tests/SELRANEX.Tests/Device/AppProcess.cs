@@ -95,3 +95,4 @@ namespace SELRANEX.Tests.Device
             ((IList)value).Clear();
         }
     }
+}
