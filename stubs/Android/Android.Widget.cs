@@ -146,9 +146,22 @@ namespace Android.Widget
         public DateTime DateTime { get; set; } = DateTime.Today;
 
         /// <summary>
-        /// Month is 0-based, as Android counts it.
+        /// The first and last date the picker offers, in milliseconds since 1-1-1970 (Android's defaults: 1900 to 2100).
         /// </summary>
-        public void UpdateDate(int year, int month, int dayOfMonth) => DateTime = new DateTime(year, month + 1, dayOfMonth);
+        public long MinDate { get; set; } = new DateTimeOffset(1900, 1, 1, 0, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds();
+
+        public long MaxDate { get; set; } = new DateTimeOffset(2100, 12, 31, 0, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds();
+
+        /// <summary>
+        /// Month is 0-based, as Android counts it. A date outside MinDate..MaxDate becomes the nearest one offered.
+        /// </summary>
+        public void UpdateDate(int year, int month, int dayOfMonth)
+        {
+            var date = new DateTime(year, month + 1, dayOfMonth);
+            var min = DateTimeOffset.FromUnixTimeMilliseconds(MinDate).Date;
+            var max = DateTimeOffset.FromUnixTimeMilliseconds(MaxDate).Date;
+            DateTime = date < min ? min : date > max ? max : date;
+        }
     }
 }
 

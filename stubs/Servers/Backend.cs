@@ -1,8 +1,8 @@
 // Stands in for the app's backends: the datalab (dataset list and, per dataset/scenario, the APIs below) and the
 // gateway services of the Tst/Acc/Prd settings: KBD (klantbeeld), KOO (childcare registry), ARB (personal messages),
 // PVA (parameters), PIM (changes) and MPO (childcare hours the providers report). Every answer is computed from the
-// files under data/ and the changes kept in State: a PIM change is applied to the person's data and stays pending
-// ("meldingen in behandeling") for its year.
+// files under data/ and the changes kept in State: a PIM change is applied to the person's data at once and stays
+// pending ("meldingen in behandeling") for its year until it is processed, Verwerkingstijd after it came in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +24,7 @@ namespace SELRANEX.Stubs.Servers
         public List<int> DagtaakTypes = new List<int>();
         public DateTime? DagtakenVan;
         public DateTime? DagtakenTot;
+        public DateTime? Tot;
     }
 
     /// <summary>Childcare of one child at one provider for a period, hours per month.</summary>
@@ -87,6 +88,7 @@ namespace SELRANEX.Stubs.Servers
         public int Jaar;
         public string Bsn;
         public string Body;
+        public DateTime Ontvangen;
     }
 
     public class Scenario
@@ -95,6 +97,8 @@ namespace SELRANEX.Stubs.Servers
         public bool MedebewonerBijHuurtoeslag;
         public Persoon Aanvrager;
         public Persoon Partner;
+        /// <summary>Partners of earlier in a year, each up to and including its Tot: their income counts for that year.</summary>
+        public List<Persoon> EerderePartners = new List<Persoon>();
         public List<Persoon> Kinderen = new List<Persoon>();
         /// <summary>Year → BSN → income.</summary>
         public Dictionary<int, Dictionary<string, int>> Inkomens = new Dictionary<int, Dictionary<string, int>>();
@@ -144,6 +148,9 @@ namespace SELRANEX.Stubs.Servers
 
     static class Backend
     {
+        /// <summary>How long a change stays pending before the new amounts are final (the app offers to wait 15 s).</summary>
+        internal static readonly TimeSpan Verwerkingstijd = TimeSpan.FromSeconds(10);
+
         static readonly Regex Datalab = new Regex("/SELRANEX/([^/]+)/([^/]+)/api/(KBD|KOO|ARB|PVA|PIM|MPO)(/|$)");
 
         /// <summary>
@@ -282,7 +289,7 @@ namespace SELRANEX.Stubs.Servers
                     parameters = Parameters(s, peil),
                     heeftMeldingenInBehandeling = InBehandeling(s, jaar),
                     betrokkenenOpPeildatum = s.Ouders.Select(p => PersoonDto(s, p, jaar)),
-                    betrokkenenNietOpPeildatum = new object[0],
+                    betrokkenenNietOpPeildatum = s.EerderePartners.Where(p => p.Tot?.Year == jaar && p.Tot < peil).Select(p => PersoonDto(s, p, jaar)),
                     jaarbedragen = new
                     {
                         huurtoeslag = Jaarbedrag(s.Huurtoeslag, jaar),
@@ -408,11 +415,11 @@ namespace SELRANEX.Stubs.Servers
             return Gemeld(c, s, "dagtaken stoppen", persoon.DagtakenTot.Value.Year, persoon.Bsn);
         }
 
-        static Persoon Ouder(Scenario s, string bsn) => s.Ouders.FirstOrDefault(p => p.Bsn == bsn) ?? throw new Refuse(400);
+        static Persoon Ouder(Scenario s, string bsn) => s.Ouders.Concat(s.EerderePartners).FirstOrDefault(p => p.Bsn == bsn) ?? throw new Refuse(400);
 
         static Reply Gemeld(Call c, Scenario s, string soort, int jaar, string bsn)
         {
-            s.Meldingen.Add(new Melding { Soort = soort, Jaar = jaar, Bsn = bsn, Body = c.Body });
+            s.Meldingen.Add(new Melding { Soort = soort, Jaar = jaar, Bsn = bsn, Body = c.Body, Ontvangen = DateTime.UtcNow });
             return Reply.Code(201);
         }
 
@@ -578,7 +585,7 @@ namespace SELRANEX.Stubs.Servers
             return (int)Math.Round(bedrag);
         }
 
-        static bool InBehandeling(Scenario s, int jaar) => s.Meldingen.Any(m => m.Jaar == jaar);
+        static bool InBehandeling(Scenario s, int jaar) => s.Meldingen.Any(m => m.Jaar == jaar && DateTime.UtcNow - m.Ontvangen < Verwerkingstijd);
 
         static object Parameters(Scenario s, DateTime peil) => new { bsn = s.Aanvrager.Bsn, peildatum = Iso(peil) };
 

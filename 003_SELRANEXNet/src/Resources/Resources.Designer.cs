@@ -2391,7 +2391,7 @@ namespace SELRANEX.Net.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Stopt de opvang van {0} helemaal?.
+        ///   Looks up a localized string similar to Gaat de opvang van {0} na de einddatum door?.
         /// </summary>
         internal static string LA138 {
             get {
@@ -3435,7 +3435,7 @@ namespace SELRANEX.Net.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Meegeteld inkomen op {0}.
+        ///   Looks up a localized string similar to Eerder in het jaar meegeteld, niet meer op {0}.
         /// </summary>
         internal static string LA364 {
             get {

@@ -611,7 +611,11 @@ namespace Xamarin.Forms.Platform.Android
             }
             ((IElementController)Element).SetValueFromRenderer(VisualElement.IsFocusedProperty, true);
             var date = Element.Date;
-            CreateDatePickerDialog(date.Year, date.Month - 1, date.Day).Show();
+            var dialog = CreateDatePickerDialog(date.Year, date.Month - 1, date.Day);
+            // The dialog offers only the element's range, as the platform renderer sets it.
+            dialog.DatePicker.MinDate = new DateTimeOffset(Element.MinimumDate.Date, TimeSpan.Zero).ToUnixTimeMilliseconds();
+            dialog.DatePicker.MaxDate = new DateTimeOffset(Element.MaximumDate.Date, TimeSpan.Zero).ToUnixTimeMilliseconds();
+            dialog.Show();
         }
     }
 

@@ -9,6 +9,7 @@ using SELRANEX.Net.Services.Backend.ApiModel.PVA;
 using SELRANEX.Net.View.ViewModels.Inkomen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit;
+using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Stop;
 using Xunit;
 
 namespace SELRANEX.Tests.View
@@ -99,6 +100,22 @@ namespace SELRANEX.Tests.View
             step.EindDatum = new DateTime(year, month, day);
 
             Assert.Equal(valid, step.EinddatumIsValid());
+        }
+
+        [Theory]
+        [InlineData(2021, 3, 1, true, false)]
+        [InlineData(2021, 7, 1, true, false)]
+        [InlineData(2021, 2, 28, false, false)] // before the start of the change: the picker does not offer it
+        [InlineData(2021, 7, 2, false, true)]   // after the provider's deregistration: said so
+        public void Care_stops_from_the_start_of_the_change_at_the_earliest_and_while_the_provider_is_registered(int year, int month, int day, bool valid, bool error)
+        {
+            var instelling = new KotKlantbeeldInstellingModel { Id = "123456789", DatumUitschrijving = new DateTime(2021, 7, 1) };
+            var step = new StopStep2ViewModel(new KotKlantbeeldKindModel(), new List<KotKlantbeeldInstellingModel> { instelling }, Ingangsdatum, datum => { }, () => { });
+
+            step.EindDatum = new DateTime(year, month, day);
+
+            Assert.Equal(valid, step.ValidateInput());
+            Assert.Equal(error, step.ShowErrorText);
         }
 
         [Theory]

@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using SELRANEX.Net.Data.Models.Toeslagen;
 using SELRANEX.Net.Resources;
 using SELRANEX.Net.Services.Data;
+using SELRANEX.Net.View.Pages.Berichten;
+using SELRANEX.Net.View.ViewModels.Berichten;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit;
 using SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Stop;
@@ -21,7 +23,7 @@ namespace SELRANEX.Tests.View
     [Collection(DeviceCollection.Name)]
     public class ChildcareChangeTests
     {
-        const string Boomhut = "123456789", Vlieger = "555666773";
+        const string Boomhut = "123456789", Vlieger = "555666773", Speelkwartier = "987654329";
         static readonly DateTime Juni = new DateTime(2025, 6, 1), Augustus = new DateTime(2025, 8, 1);
 
         static KotKlantbeeldKindModel Kind(string bsn) => KotKlantbeeldService.Instance.KotKlantbeeld.Burger.Beschikking.Kinderen.Single(k => k.BSN == bsn);
@@ -125,6 +127,39 @@ namespace SELRANEX.Tests.View
             Assert.Contains(string.Format(Resources.LA035, "01-09-2025"), summary);
             Assert.Contains(Resources.LA262, family.Tap("button \"Versturen\""));
             Assert.Equal(new DateTime(2025, 8, 31), Opvang(family, FamilyPhone.Emma).Last().Tot);
+        }
+
+        [Fact]
+        public async Task A_message_that_the_child_moves_to_another_provider_ends_the_old_care_where_the_new_begins()
+        {
+            await using var family = await FamilyPhone.StartAsync();
+            await family.Open(() => new InboxPage());
+            family.Tap("Emma gaat naar een andere BSO / ");
+            family.Tap($"button \"{Resources.KN014}\"");
+
+            // The stop date, the start date and the provider the message proposes.
+            family.Tap("button \"Voorstel overnemen\"");
+            Assert.Contains("date 01-02-2025", family.Screen);
+            family.Tap("button \"Volgende\"");
+            family.Tap("button \"Voorstel overnemen\"");
+            family.Tap("button \"Volgende\"");
+            Assert.Contains("BSO De Vlieger", family.Tap("button \"Voorstel overnemen\""));
+            family.Tap("button \"Volgende\"");
+            family.Type("entry \"\": \"\"", "70");
+            family.Type("entry \"\": \"\"", "8");
+            family.Type("entry \"\": \"\"", "25");
+
+            var summary = family.Tap("button \"Volgende\"");
+            Assert.Contains("BSO De Vlieger", summary);
+            Assert.Contains(string.Format(Resources.LA035, "01-02-2025"), summary);
+            Assert.Contains(Resources.LA262, family.Tap("button \"Versturen\""));
+            var opvang = Opvang(family, FamilyPhone.Emma);
+            Assert.Equal(new DateTime(2025, 1, 31), opvang.Last(o => o.IdKoi == Speelkwartier).Tot);
+            var vlieger = opvang.Single(o => o.IdKoi == Vlieger);
+            Assert.Equal((new DateTime(2025, 2, 1), 70, 8.25), (vlieger.Van, vlieger.Uren, vlieger.Uurprijs));
+
+            family.Tap("button \"Nee\"");
+            Assert.IsType<DetailViewModel>(FamilyPhone.Top());
         }
 
         [Fact]

@@ -29,22 +29,29 @@ namespace SELRANEX.Tests.View
             Assert.Contains("button \"Volgende\" (disabled)", amount);
             Assert.Contains("button \"Volgende\" (disabled)", family.Type("entry", "abc"));
 
-            var summary = family.Type("entry", "12.500") + family.Tap("button \"Volgende\"");
+            var summary = family.Type("entry", "30.000") + family.Tap("button \"Volgende\"");
             Assert.Contains(Resources.LA009, summary);
             Assert.Contains("Sanne De Vries-Jansen", summary);
-            Assert.Contains(12500.ToEuroString(), summary);
+            Assert.Contains(30000.ToEuroString(), summary);
 
+            var oud = (int)(await family.Read("inkomens?peildatum=2025-03-01"))["inkomens"]["jaarbedragen"]["kinderopvangtoeslag"];
             Assert.Contains(Resources.LA262, family.Tap("button \"Versturen\""));
-            var inkomens = (await family.Read("inkomens?peildatum=2025-12-31"))["inkomens"];
+            var inkomens = (await family.Read("inkomens?peildatum=2025-03-01"))["inkomens"];
             Assert.True((bool)inkomens["heeftMeldingenInBehandeling"]);
-            Assert.Equal(12500, (int)inkomens["betrokkenenOpPeildatum"].Single(p => (string)p["bsn"] == FamilyPhone.Sanne)["inkomen"]);
+            Assert.Equal(30000, (int)inkomens["betrokkenenOpPeildatum"].Single(p => (string)p["bsn"] == FamilyPhone.Sanne)["inkomen"]);
+            var nieuw = (int)inkomens["jaarbedragen"]["kinderopvangtoeslag"];
+            Assert.NotEqual(oud, nieuw);
 
+            // Waiting, the change is processed meanwhile: the confirmation shows the old and the new yearly amount.
             Assert.Contains(Resources.LA259, family.Tap("button \"Ja\""));
             family.WaitFor("button \"Volgende\"\n", 20);
-            Assert.Contains(Resources.IN108, family.Tap("button \"Volgende\""));
+            var bevestiging = family.Tap("button \"Volgende\"");
+            Assert.Contains(string.Format(Resources.LA256, 2025) + "\n   " + oud.ToEuroString() + "\n   " + Resources.LA257 + "\n   " + nieuw.ToEuroString(), bevestiging);
+            Assert.DoesNotContain(Resources.IN108, bevestiging);
             family.Tap("button \"Sluiten\"");
             Assert.Same(family.Overzicht, FamilyPhone.Top());
-            Assert.Contains(12500.ToEuroString(), family.WaitFor(Resources.IN030, 5));
+            Assert.Contains(30000.ToEuroString(), family.WaitFor(nieuw.ToEuroString(), 5));
+            Assert.DoesNotContain(Resources.IN030, family.Screen);
         }
 
         [Fact]

@@ -60,15 +60,15 @@ namespace SELRANEX.Tests.View
         }
 
         /// <summary>
-        /// Each action leads from the message into its own flow.
+        /// Each action leads from the message into its own flow, which starts with the message's values.
         /// </summary>
         [Theory]
-        [InlineData("Uw opvanguren in maart 2023 wijken af")]
-        [InlineData("Klopt uw inkomen over 2024?")]
-        [InlineData("Emma gaat naar een andere BSO")]
-        [InlineData("De opvang van Daan is gestopt")]
-        [InlineData("De opleiding van uw partner stopt")]
-        public async Task An_action_message_leads_into_its_change(string title)
+        [InlineData("Uw opvanguren in maart 2023 wijken af", "U heeft 100 uur per maand opgegeven. Volgens de opvang is dit 118 uur per maand.")]
+        [InlineData("Klopt uw inkomen over 2024?", "entry \"\": \"34.000\"")]
+        [InlineData("Emma gaat naar een andere BSO", "Volgens de opvang is de opvang gestopt op 01-02-2025.")]
+        [InlineData("De opvang van Daan is gestopt", "Volgens de opvang is de opvang gestopt op 01-06-2025.")]
+        [InlineData("De opleiding van uw partner stopt", "30-06-2025")]
+        public async Task An_action_message_leads_into_its_change(string title, string value)
         {
             await using var steps = await AppSteps.StartServerAsync();
             var phone = await steps.StartEnrolledPhoneAsync();
@@ -80,6 +80,7 @@ namespace SELRANEX.Tests.View
 
             Assert.DoesNotContain($"== < {Resources.LA003} ==", phone.Screen.Text);
             Assert.NotEqual(message, phone.Screen.Text);
+            Assert.Contains(value, phone.Screen.Text);
         }
 
         [Fact]
