@@ -70,9 +70,12 @@ namespace SELRANEX.Stubs.Device
                 screen.Line("   (another app is in front; back returns to the app)");
                 if (outside.Last().StartsWith("settings ", StringComparison.Ordinal))
                 {
-                    var allowed = StandIn.Device.IsGranted(StandIn.Device.PostNotifications);
                     screen._active = true;
-                    screen.Add($"switch notifications {(allowed ? "on" : "off")}", () => StandIn.Device.SetGranted(StandIn.Device.PostNotifications, !allowed));
+                    foreach (var (name, permission) in new[] { ("notifications", StandIn.Device.PostNotifications), ("photos", "android.permission.READ_EXTERNAL_STORAGE") })
+                    {
+                        var allowed = StandIn.Device.IsGranted(permission);
+                        screen.Add($"switch {name} {(allowed ? "on" : "off")}", () => StandIn.Device.SetGranted(permission, !allowed));
+                    }
                 }
             }
             else if (StandIn.Device.ForegroundActivity == null)

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials.AppInfo: the installed app as the device knows it, and the device's settings
-// screen for it (written to the device's output).
+// screen for it.
 using System;
 
 namespace Xamarin.Essentials
@@ -19,6 +19,9 @@ namespace Xamarin.Essentials
         /// </summary>
         public static string BuildString => Version.Build.ToString();
 
-        public static void ShowSettingsUI() => Console.WriteLine($"[settings] app info of {PackageName}");
+        /// <summary>
+        /// Opens the phone's settings for the app, where its permissions are switched.
+        /// </summary>
+        public static void ShowSettingsUI() => Platform.AppContext.StartActivity(new global::Android.Content.Intent("android.settings.APPLICATION_DETAILS_SETTINGS"));
     }
 }
