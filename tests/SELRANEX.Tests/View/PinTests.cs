@@ -1,6 +1,11 @@
+using System;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using SELRANEX.Net;
 using SELRANEX.Net.Resources;
+using SELRANEX.Net.Services.Security;
+using SELRANEX.Stubs.Device;
 using SELRANEX.Tests.BraroNix;
 using Xunit;
 
@@ -75,6 +80,32 @@ namespace SELRANEX.Tests.View
             AppSteps.TapButton(phone, Resources.KN010);
             Assert.Contains(Resources.LA001, phone.Screen.Text);
             Assert.Equal(registrations - 1, steps.Server.State.Pins.Count);
+        }
+
+        [Fact]
+        public async Task A_short_time_in_the_background_keeps_the_page_and_five_minutes_ask_the_pin_before_it_returns()
+        {
+            await using var steps = await AppSteps.StartServerAsync();
+            var phone = await steps.StartEnrolledPhoneAsync();
+            AppSteps.Tap(phone, phone.Screen.Find("tap \"Huurtoeslag"));
+            var page = phone.Screen.Text;
+
+            phone.Execute("sleep");
+            phone.Execute("resume");
+            Assert.Equal(page, phone.Screen.Text);
+
+            phone.Execute("sleep");
+            // Five minutes pass: the moment the app went to the background lies that far back.
+            Phone.Loop.Send(() =>
+            {
+                var security = ServiceContainer.Resolve<IAppSecurity>();
+                var entered = security.GetType().GetProperty("BackgroundEnteredTime", BindingFlags.NonPublic | BindingFlags.Instance);
+                entered.SetValue(security, ((DateTime?)entered.GetValue(security)).Value.AddMinutes(-5));
+            });
+            phone.Execute("resume");
+            Assert.Contains(Resources.PI010, phone.Screen.Text);
+            AppSteps.TypePin(phone, AppSteps.Pin);
+            Assert.Equal(page, phone.Screen.Text);
         }
     }
 }
