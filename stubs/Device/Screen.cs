@@ -71,7 +71,7 @@ namespace SELRANEX.Stubs.Device
                 if (outside.Last().StartsWith("settings ", StringComparison.Ordinal))
                 {
                     screen._active = true;
-                    foreach (var (name, permission) in new[] { ("notifications", StandIn.Device.PostNotifications), ("photos", "android.permission.READ_EXTERNAL_STORAGE") })
+                    foreach (var (name, permission) in new[] { ("notifications", StandIn.Device.PostNotifications), ("photos", StandIn.Device.ReadExternalStorage) })
                     {
                         var allowed = StandIn.Device.IsGranted(permission);
                         screen.Add($"switch {name} {(allowed ? "on" : "off")}", () => StandIn.Device.SetGranted(permission, !allowed));

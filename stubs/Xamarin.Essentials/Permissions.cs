@@ -37,7 +37,7 @@ namespace Xamarin.Essentials
         public class StorageRead : BasePlatformPermission
         {
             public override (string androidPermission, bool isRuntime)[] RequiredPermissions =>
-                new[] { ("android.permission.READ_EXTERNAL_STORAGE", true) };
+                new[] { (StandIn.Device.ReadExternalStorage, true) };
         }
 
         public abstract class BasePlatformPermission : BasePermission

@@ -18,6 +18,7 @@ namespace StandIn
     public static class Device
     {
         public const string PostNotifications = "android.permission.POST_NOTIFICATIONS";
+        public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
 
         /// <summary>
         /// Everything the device keeps lives under this folder; point it at a new folder for a fresh device.
@@ -845,7 +846,7 @@ namespace StandIn
         }
 
         static string Describe(string permission) =>
-            permission == PostNotifications ? "je meldingen te sturen" : permission == "android.permission.READ_EXTERNAL_STORAGE" ? "foto's en media op je apparaat te openen" : permission.Substring(permission.LastIndexOf('.') + 1);
+            permission == PostNotifications ? "je meldingen te sturen" : permission == ReadExternalStorage ? "foto's en media op je apparaat te openen" : permission.Substring(permission.LastIndexOf('.') + 1);
 
         /// <summary>
         /// The dialogs open over the activity, the front one last.
