@@ -40,8 +40,8 @@ namespace SELRANEX.Net.Services
         }
 
         /// <summary>
-        /// Only given and refused are told apart; a restricted or switched-off permission counts as
-        /// refused.
+        /// Given and not yet asked keep their meaning; anything else (refused, restricted, switched off)
+        /// counts as refused.
         /// </summary>
         private static PermissionStatus ToPermissionStatus(Xamarin.Essentials.PermissionStatus status)
         {
