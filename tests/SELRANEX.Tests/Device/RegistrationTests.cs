@@ -11,6 +11,7 @@ using SELRANEX.Net.Services;
 using SELRANEX.Net.Services.Data;
 using SELRANEX.Stubs.Device;
 using SELRANEX.Tests.BraroNix;
+using SELRANEX.Tests.View;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -18,7 +19,7 @@ namespace SELRANEX.Tests.Device
 {
     /// <summary>
     /// Issue 8: registration by DigiD (Tst) and by the datalab choice (Mock), and the outcomes of the first load.
-    /// Each test starts a fresh phone and passes the welcome page and the PIN set-up (13579) on the way.
+    /// Each test starts a fresh phone and passes the welcome page and the PIN set-up (AppSteps.Pin) on the way.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class RegistrationTests
@@ -163,22 +164,10 @@ namespace SELRANEX.Tests.Device
         /// </summary>
         static void Onboard(Phone phone)
         {
-            if (phone.Screen.Text.Contains(Resources.LA137))
-            {
-                Tap(phone, $"button \"{Resources.KN010}\"");
-            }
-
+            AppSteps.CloseUpdateNotice(phone);
             Tap(phone, $"button \"{Resources.KN007}\"");
-            EnterPin(phone);
-            EnterPin(phone);
-        }
-
-        static void EnterPin(Phone phone)
-        {
-            foreach (var digit in "13579")
-            {
-                Tap(phone, $"button \"{digit}\"");
-            }
+            AppSteps.TypePin(phone, AppSteps.Pin);
+            AppSteps.TypePin(phone, AppSteps.Pin);
         }
 
         /// <summary>
@@ -188,7 +177,7 @@ namespace SELRANEX.Tests.Device
         {
             Phone.Loop.Send(() => { App.Instance.RestartAppAsync(); });
             phone.Settle();
-            EnterPin(phone);
+            AppSteps.TypePin(phone, AppSteps.Pin);
             return phone.Screen.Text;
         }
 

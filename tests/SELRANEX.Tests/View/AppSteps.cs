@@ -46,12 +46,18 @@ namespace SELRANEX.Tests.View
                 await _phone.DisposeAsync();
             }
             var phone = _phone = await AppProcess.StartAsync("Tst", _folder);
+            CloseUpdateNotice(phone);
+            return phone;
+        }
+
+        /// <summary>Closes the update notice the lifecycle check shows over the start page, when it shows.</summary>
+        public static void CloseUpdateNotice(Phone phone)
+        {
             var close = phone.Screen.Find($"button \"{Resources.KN010}\"");
             if (close != 0 && phone.Screen.Text.Contains(Resources.LA137))
             {
                 Tap(phone, close);
             }
-            return phone;
         }
 
         /// <summary>
