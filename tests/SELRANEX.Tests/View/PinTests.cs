@@ -29,6 +29,9 @@ namespace SELRANEX.Tests.View
 
             AppSteps.TypePin(phone, "11111");
             Assert.Contains(Resources.PI006, phone.Screen.Text);
+            // The keypad's keys in key order walk the PIN table: a run of them is refused (issue 19).
+            AppSteps.TypePin(phone, "12345");
+            Assert.Contains(Resources.PI007, phone.Screen.Text);
 
             AppSteps.TypePin(phone, AppSteps.Pin);
             Assert.Contains(Resources.PI003, phone.Screen.Text);
