@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using SELRANEX.Net.Resources;
 using SELRANEX.Stubs.Device;
 using SELRANEX.Tests.BraroNix;
+using SELRANEX.Tests.View;
 using Xunit;
 
 namespace SELRANEX.Tests.Device
@@ -28,6 +29,24 @@ namespace SELRANEX.Tests.Device
             Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN012}\""));
             Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN007}\""));
             Assert.Empty(Phone.Loop.Crashes);
+        }
+
+        [Fact]
+        public async Task The_notice_shown_does_not_show_again_after_logging_out_and_another_message_shows()
+        {
+            await using var steps = await AppSteps.StartServerAsync();
+            var phone = await steps.StartEnrolledPhoneAsync();
+
+            AppSteps.Tap(phone, phone.Screen.Find("toolbar \"icon_settings\""));
+            AppSteps.Tap(phone, phone.Screen.Find($"tap \"{Resources.LA094}\""));
+            Assert.DoesNotContain(Resources.LA137, phone.Screen.Text);
+            Assert.Contains(Resources.PI010, phone.Screen.Text);
+
+            steps.Server.State.Lifecycle["message"] = "Versie 2 staat klaar.";
+            AppSteps.TypePin(phone, AppSteps.Pin);
+            AppSteps.Tap(phone, phone.Screen.Find("toolbar \"icon_settings\""));
+            AppSteps.Tap(phone, phone.Screen.Find($"tap \"{Resources.LA094}\""));
+            Assert.Contains("Versie 2 staat klaar.", phone.Screen.Text);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using BraroNix.Lifecycle;
 using BraroNix.Security;
-using Newtonsoft.Json;
 using SELRANEX.Net.Configuration;
 
 namespace SELRANEX.Net.Services.Notifications
@@ -31,8 +30,9 @@ namespace SELRANEX.Net.Services.Notifications
                 return result;
             }
 
-            // The last optional answer shown is kept, so the same notice is not shown at every start.
-            var resultAsString = JsonConvert.SerializeObject(result);
+            // The last optional answer shown is kept, so the same notice is not shown at every start. Its status,
+            // version and message are kept as plain text: Json.NET's process-wide defaults change with the data loaded.
+            var resultAsString = string.Join("\n", result.Status, result.LatestVersion, result.Message);
             if (HardwareValueStorage.TryGetValue(AppSettings.MnsLifecycleResultStorageKey, AppSettings.KeyChainPassword, out string handledResult)
                 && handledResult == resultAsString)
             {
