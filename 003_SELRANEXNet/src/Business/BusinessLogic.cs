@@ -445,6 +445,10 @@ namespace SELRANEX.Net.Business
 
         private async Task ShowStartPage()
         {
+            // The payment-date reminders follow their switch (on unless turned off) from the first start.
+            ServiceContainer.Resolve<IJsonStorage>().StoreBetaaldataPermission(Preferences.Get("NotificatieBetaalDatum", true));
+            new BetaaldataNotificationService(notificationPermissionService, ServiceContainer.Resolve<INotificationService>()).Register();
+
             Device.BeginInvokeOnMainThread(() =>
             {
                 try

@@ -56,6 +56,30 @@ namespace SELRANEX.Tests.Device
         }
 
         [Fact]
+        public async Task Reminders_follow_their_switch_from_a_start_with_notifications_allowed_also_after_a_reboot()
+        {
+            await using var phone = await AppProcess.StartAsync("Mock");
+            StandIn.Device.SetGranted(StandIn.Device.PostNotifications, true);
+            RegistrationTests.Onboard(phone);
+            RegistrationTests.ChooseScenario(phone, "554449201_KOOS_BASIS_01");
+            Assert.Equal(10, StandIn.Device.Alarms.Count);
+            phone.Execute("reboot");
+            Assert.Equal(10, StandIn.Device.Alarms.Count);
+
+            // Switched off in the settings, the next start sets none.
+            AppSteps.Tap(phone, phone.Screen.Find("toolbar \"icon_settings\""));
+            AppSteps.Tap(phone, phone.Screen.Find($"tap \"{Resources.LA057}\""));
+            // The payment-date switch is the page's last.
+            AppSteps.Tap(phone, phone.Screen.Targets.Last(t => t.Value.Description.StartsWith("switch")).Key);
+            Assert.Empty(StandIn.Device.Alarms);
+            Phone.Loop.Send(() => { App.Instance.RestartAppAsync(); });
+            phone.Settle();
+            AppSteps.TypePin(phone, AppSteps.Pin);
+            Assert.Contains("tab \"Toeslagen\" *", RegistrationTests.ChooseScenario(phone, "554449201_KOOS_BASIS_01"));
+            Assert.Empty(StandIn.Device.Alarms);
+        }
+
+        [Fact]
         public async Task Only_reminders_after_the_apps_now_are_scheduled_and_none_once_all_dates_have_passed()
         {
             await using var family = await FamilyPhone.StartAsync();

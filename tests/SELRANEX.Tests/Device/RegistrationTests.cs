@@ -31,13 +31,7 @@ namespace SELRANEX.Tests.Device
         public Task The_datalab_choice_of_date_dataset_and_scenario_opens_the_main_tabs_with_that_persons_allowances() => Run("Mock", phone =>
         {
             Onboard(phone);
-
-            Tap(phone, "date");
-            phone.Execute("type 1 01-03-2025");
-            Tap(phone, "button \"Gereed\"");
-            Tap(phone, "button \"Volgende\"");
-            Tap(phone, "demo.user@example.example");
-            var tabs = Tap(phone, "554449249_ZORG_01");
+            var tabs = ChooseScenario(phone, "554449249_ZORG_01");
 
             Assert.Contains("tab \"Toeslagen\" *", tabs);
             Assert.Contains("Zorgtoeslag", tabs);
@@ -162,12 +156,25 @@ namespace SELRANEX.Tests.Device
         /// <summary>
         /// From the start page (the lifecycle notice may show over it) past the welcome page and the PIN set-up.
         /// </summary>
-        static void Onboard(Phone phone)
+        internal static void Onboard(Phone phone)
         {
             AppSteps.CloseUpdateNotice(phone);
             Tap(phone, $"button \"{Resources.KN007}\"");
             AppSteps.TypePin(phone, AppSteps.Pin);
             AppSteps.TypePin(phone, AppSteps.Pin);
+        }
+
+        /// <summary>
+        /// The datalab choice (Mock): the date 1 March 2025, the dataset demo.user and the scenario.
+        /// </summary>
+        internal static string ChooseScenario(Phone phone, string scenario)
+        {
+            Tap(phone, "date");
+            phone.Execute("type 1 01-03-2025");
+            Tap(phone, "button \"Gereed\"");
+            Tap(phone, "button \"Volgende\"");
+            Tap(phone, "demo.user@example.example");
+            return Tap(phone, scenario);
         }
 
         /// <summary>
