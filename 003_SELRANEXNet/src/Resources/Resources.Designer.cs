@@ -303,7 +303,7 @@ namespace SELRANEX.Net.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to De uurprijs van € {0} is hoger dan de maximale uurprijs voor een ki....
+        ///   Looks up a localized string similar to Uw uurprijs is hoger dan de maximale uurprijs voor een kindercentru....
         /// </summary>
         internal static string AF001 {
             get {
@@ -321,7 +321,7 @@ namespace SELRANEX.Net.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Uw uren en uurprijs (€ {1}) bij een kindercentrum zijn hoger dan he....
+        ///   Looks up a localized string similar to Uw uren en uurprijs bij een kindercentrum zijn hoger dan het maximu....
         /// </summary>
         internal static string AF003 {
             get {
@@ -330,7 +330,7 @@ namespace SELRANEX.Net.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to De uurprijs van € {0} is hoger dan de maximale uurprijs voor gastou....
+        ///   Looks up a localized string similar to Uw uurprijs is hoger dan de maximale uurprijs voor gastouderopvang.....
         /// </summary>
         internal static string AF004 {
             get {
@@ -348,7 +348,7 @@ namespace SELRANEX.Net.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Uw uren en uurprijs (€ {1}) bij gastouderopvang zijn hoger dan het ....
+        ///   Looks up a localized string similar to Uw uren en uurprijs bij gastouderopvang zijn hoger dan het maximum.....
         /// </summary>
         internal static string AF006 {
             get {
