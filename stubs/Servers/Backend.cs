@@ -378,7 +378,9 @@ namespace SELRANEX.Stubs.Servers
                 {
                     Kind = kind.Bsn,
                     IdKoi = idKoi,
-                    Type = school == null ? vorige?.Type ?? instelling.KinderopvangType : school.Value ? "BuitenschoolseOpvang" : "Dagopvang",
+                    // A childcare centre keeps the register's type; the school answer decides only for a host parent.
+                    Type = instelling.Soort == "Kindercentrum" ? instelling.KinderopvangType ?? vorige?.Type
+                        : school == null ? vorige?.Type ?? instelling.KinderopvangType : school.Value ? "BuitenschoolseOpvang" : "Dagopvang",
                     Van = van,
                     Tot = tot,
                     Uren = uren,

@@ -56,6 +56,7 @@ namespace StandIn
         static readonly List<Dialog> DialogList = new List<Dialog>();
         internal static readonly List<PendingIntent> PendingIntents = new List<PendingIntent>();
         static bool _inBackground;
+        static int _pushes;
 
         /// <summary>
         /// The phone's main thread.
@@ -745,7 +746,7 @@ namespace StandIn
         /// <summary>
         /// A push message arrives through the phone's push service (Firebase) with a deep link: the service shows
         /// it in the shade (when notifications are allowed), and a tap opens the launcher activity with the link
-        /// in its "deeplink" extra.
+        /// in its "deeplink" extra (each message's with a request code of its own, so it opens its own link).
         /// </summary>
         public static void Push(string title, string body, string deeplink)
         {
@@ -760,7 +761,7 @@ namespace StandIn
                 }
                 var id = Shade.Count == 0 ? 1 : Shade.Max(n => n.Id) + 1;
                 Post(id, new Notification.Builder(Application.Context, "fcm_fallback_notification_channel").SetContentTitle(title)
-                    .SetContentText(body).SetAutoCancel(true).SetContentIntent(PendingIntent.GetActivity(Application.Context, id, intent, PendingIntentFlags.Immutable)).Build());
+                    .SetContentText(body).SetAutoCancel(true).SetContentIntent(PendingIntent.GetActivity(Application.Context, ++_pushes, intent, PendingIntentFlags.Immutable)).Build());
             }
         }
 

@@ -2,13 +2,15 @@
 // LoadApplication makes the app current, hands it an app link the activity was started with and shows its
 // MainPage (again whenever MainPage changes; while the activity is paused, once it resumes). The lifecycle is
 // passed on as Forms' platform does: Start after the first OnStart, Sleep when the activity stops after a pause,
-// Resume when it starts again after a restart; a new intent with an app link goes to the app; the back key goes to
-// the Forms pages first.
+// Resume when it starts again after a restart; the front page gets Disappearing on pause and Appearing when it
+// resumes again (unless the app turns the Android platform-specifics off); a new intent with an app link goes to
+// the app; the back key goes to the Forms pages first.
 using System;
 using System.ComponentModel;
 using Android.Content;
 using Android.OS;
 using AndroidX.AppCompat.App;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific.AppCompat;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -76,11 +78,16 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnResume()
         {
             base.OnResume();
+            var again = _previousState != State.OnCreate;
             ChangeState(State.OnResume);
             if (_needMainPageAssign)
             {
                 _needMainPageAssign = false;
                 SetMainPage();
+            }
+            if (again && _application != null && _application.On<PlatformConfiguration.Android>().GetSendAppearingEventOnResume())
+            {
+                _platform?.SendAppearing();
             }
         }
 
@@ -88,6 +95,10 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnPause();
             ChangeState(State.OnPause);
+            if (_application != null && _application.On<PlatformConfiguration.Android>().GetSendDisappearingEventOnPause())
+            {
+                _platform?.SendDisappearing();
+            }
         }
 
         protected override void OnStop()

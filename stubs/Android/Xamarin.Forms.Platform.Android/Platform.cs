@@ -150,6 +150,13 @@ namespace Xamarin.Forms.Platform.Android
             });
         }
 
+        /// <summary>
+        /// The front page comes on the screen again (the activity resumes) or leaves it (the activity pauses).
+        /// </summary>
+        internal void SendAppearing() => Appear(Top);
+
+        internal void SendDisappearing() => Disappear(Top);
+
         static void LayoutOnScreen(Page page) =>
             page.Layout(new Rectangle(0, 0, StandIn.Device.ScreenWidth / StandIn.Device.Density, StandIn.Device.ScreenHeight / StandIn.Device.Density));
 

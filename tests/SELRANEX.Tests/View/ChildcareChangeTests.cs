@@ -94,7 +94,8 @@ namespace SELRANEX.Tests.View
             var opvang = Opvang(family, FamilyPhone.Daan);
             Assert.Equal(new DateTime(2025, 5, 31), opvang.Last(o => o.IdKoi == Boomhut).Tot);
             var vlieger = opvang.Single(o => o.IdKoi == Vlieger);
-            Assert.Equal((Juni, (DateTime?)new DateTime(2025, 12, 31), 40, 8.5), (vlieger.Van, vlieger.Tot, vlieger.Uren, vlieger.Uurprijs));
+            // A childcare centre keeps the register's type (the app asks no school question here).
+            Assert.Equal((Juni, (DateTime?)new DateTime(2025, 12, 31), 40, 8.5, "BuitenschoolseOpvang"), (vlieger.Van, vlieger.Tot, vlieger.Uren, vlieger.Uurprijs, vlieger.Type));
         }
 
         [Fact]

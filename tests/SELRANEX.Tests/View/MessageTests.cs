@@ -93,6 +93,12 @@ namespace SELRANEX.Tests.View
             Assert.Contains("De opleiding van uw partner stopt", phone.Screen.Text);
             Assert.Contains($"== < {Resources.LA003} ==", phone.Screen.Text);
 
+            // A later push's notification opens its own link, not the earlier one's.
+            phone.Execute("back");
+            phone.Execute("push /personal-messages/3");
+            AppSteps.Tap(phone, phone.Screen.Find("/personal-messages/3"));
+            Assert.Contains("Emma gaat naar een andere BSO", phone.Screen.Text);
+
             phone = await steps.StartPhoneAsync();
             phone.Execute("push /personal-messages/3");
             AppSteps.Tap(phone, phone.Screen.Find("/personal-messages/3"));
