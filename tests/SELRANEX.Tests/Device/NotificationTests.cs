@@ -72,9 +72,7 @@ namespace SELRANEX.Tests.Device
             // The payment-date switch is the page's last.
             AppSteps.Tap(phone, phone.Screen.Targets.Last(t => t.Value.Description.StartsWith("switch")).Key);
             Assert.Empty(StandIn.Device.Alarms);
-            Phone.Loop.Send(() => { App.Instance.RestartAppAsync(); });
-            phone.Settle();
-            AppSteps.TypePin(phone, AppSteps.Pin);
+            RegistrationTests.Restart(phone);
             Assert.Contains("tab \"Toeslagen\" *", RegistrationTests.ChooseScenario(phone, "554449201_KOOS_BASIS_01"));
             Assert.Empty(StandIn.Device.Alarms);
         }

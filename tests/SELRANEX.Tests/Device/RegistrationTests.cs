@@ -180,7 +180,7 @@ namespace SELRANEX.Tests.Device
         /// <summary>
         /// The app starts again (as after it was closed) and the PIN opens it.
         /// </summary>
-        static string Restart(Phone phone)
+        internal static string Restart(Phone phone)
         {
             Phone.Loop.Send(() => { App.Instance.RestartAppAsync(); });
             phone.Settle();
