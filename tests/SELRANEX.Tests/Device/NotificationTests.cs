@@ -31,6 +31,7 @@ namespace SELRANEX.Tests.Device
             Assert.Contains($"== < {Resources.LA057} ==", family.Tap($"tap \"{Resources.LA057}\""));
             family.TapAfter(Resources.LA131, "switch");
             family.Tap("button \"Toestaan\"");
+            Assert.Equal(10, StandIn.Device.Alarms.Count);
             family.TapAfter(Resources.LA086, "switch");
             Assert.Empty(StandIn.Device.Alarms);
             family.TapAfter(Resources.LA086, "switch");

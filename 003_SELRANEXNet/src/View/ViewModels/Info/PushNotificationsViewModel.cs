@@ -151,6 +151,9 @@ namespace SELRANEX.Net.View.ViewModels.Info
         private async Task UpdatePermissionAsync()
         {
             NotificationsEnabledInApp = await _notificationPermissionService.IsNotificationPermissionGrantedAsync();
+            // With the permission given, the reminders whose switch is on are set at once.
+            if (NotificationsEnabledInApp)
+                _betaaldataNotificationService.Register();
         }
     }
 }
