@@ -100,6 +100,11 @@ namespace BraroNix.Database
             // version.
             CreateTables(sqliteConnectionWithLock);
 
+            // A new file already has the current schema, so it is stamped with the current version.
+            if (!dbExists)
+                using (sqliteConnectionWithLock.Lock())
+                    sqliteConnectionWithLock.InsertOrReplace(new DbVersion { Id = 1, Version = DatabaseVersion });
+
             // Close the connection since we are opening an async connection next
             sqliteConnectionWithLock.Close();
 
