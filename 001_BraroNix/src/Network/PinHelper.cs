@@ -186,9 +186,9 @@ namespace BraroNix.Network
             // Check if there is a direct pin configuration for the domain
             // If a a direct pin is not available, check if there is a config for a higher level domain
             // I.e. for 'this.app.something.com' first check if there is a config for that domain and if not check for 'app.something.com' and then 'something.com'
-            var pinEntryToCheck = pins.FirstOrDefault(x => x.Domain.Equals(domain));
+            var pinEntryToCheck = pins.FirstOrDefault(x => x.Domain.Equals(domain, System.StringComparison.OrdinalIgnoreCase));
 
-            var higherLevelPin = pins.Where(x => domain.EndsWith("." + x.Domain)).OrderByDescending(x => x.Domain.Length).FirstOrDefault();
+            var higherLevelPin = pins.Where(x => domain.EndsWith("." + x.Domain, System.StringComparison.OrdinalIgnoreCase)).OrderByDescending(x => x.Domain.Length).FirstOrDefault();
 
             if (pinEntryToCheck == null)
             {
