@@ -28,7 +28,7 @@ namespace SELRANEX.Droid.CustomRenderers
                 gd.SetColor(Color.Transparent);
                 Control.Background = gd;
 				// Turns off keyboard suggestions while leaving the input class as it is.
-				Control.SetRawInputType(InputTypes.TextFlagNoSuggestions);
+				Control.SetRawInputType(Control.InputType | InputTypes.TextFlagNoSuggestions);
 
                 // Hint text is always black, while typed text uses PrimaryTextColor.
                 Control.SetHintTextColor(Android.Content.Res.ColorStateList.ValueOf(Color.Black));
