@@ -85,7 +85,7 @@ namespace SELRANEX.Droid.DependencyServices
             {
                 SetFocusOnFirstChild(child);
             }
-            else
+            else if (first != null)
             {
                 var firstNativeChild = FormsPlatform.GetRenderer(first)?.View ?? FormsPlatform.CreateRendererWithContext(first, Platform.CurrentActivity.ApplicationContext).View;
                 SetFocusOnFoundChild(firstNativeChild);
