@@ -141,4 +141,20 @@ namespace Android.Runtime
             }
         }
     }
+
+    /// <summary>
+    /// What every bound Java object is: here a managed object with its handle.
+    /// </summary>
+    public interface IJavaObject : IDisposable
+    {
+        IntPtr Handle { get; }
+    }
+
+    public static class Extensions
+    {
+        /// <summary>
+        /// Java's cast: the same object seen as another type it implements (InvalidCastException if it does not).
+        /// </summary>
+        public static TResult JavaCast<TResult>(this IJavaObject instance) where TResult : class, IJavaObject => (TResult)instance;
+    }
 }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Java.Lang
 {
-    public class Object : IDisposable
+    public class Object : Android.Runtime.IJavaObject
     {
         IntPtr _handle;
 

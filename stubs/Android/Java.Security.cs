@@ -1,7 +1,7 @@
-// Stand-in for Java.Security (KeyStore, KeyPairGenerator, Signature, keys and certificates) and Javax.Crypto
-// (Cipher): the device's "AndroidKeyStore" provider makes EC P-256 and RSA 2048 key pairs with .NET crypto and
-// keeps them, one PKCS#8 file per alias, under the device's data folder; the default ("BKS") key store is an
-// in-memory store of secret entries that the app loads from and stores to its own stream, sealed with an HMAC
+// Stand-in for Java.Security (KeyStore, KeyPairGenerator, Signature, keys and certificates), Java.Math (BigInteger)
+// and Javax.Crypto (Cipher): the device's "AndroidKeyStore" provider makes EC P-256 and RSA 2048 key pairs with .NET
+// crypto and keeps them, one PKCS#8 file per alias, under the device's data folder; the default ("BKS") key store is
+// an in-memory store of secret entries that the app loads from and stores to its own stream, sealed with an HMAC
 // keyed by the store's password (a wrong password fails the load, as Java's integrity check does).
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ using Java.Security.Spec;
 
 namespace Java.Security
 {
-    public interface IKey
+    public interface IKey : Android.Runtime.IJavaObject
     {
         string Algorithm { get; }
         string Format { get; }
@@ -310,7 +310,7 @@ namespace Java.Security
     /// A key of the AndroidKeyStore: the public half encodes as X.509 SubjectPublicKeyInfo, the private
     /// half never leaves the store.
     /// </summary>
-    class DeviceKey : Java.Lang.Object, IPublicKey, IPrivateKey
+    class DeviceKey : Java.Lang.Object, IPublicKey, IPrivateKey, Java.Security.Interfaces.IRSAPublicKey
     {
         readonly bool _isPrivate;
 
@@ -329,6 +329,11 @@ namespace Java.Security
         public string Algorithm => Key is RSA ? KeyProperties.KeyAlgorithmRsa : KeyProperties.KeyAlgorithmEc;
         public string Format => _isPrivate ? null : "X.509";
         public byte[] GetEncoded() => _isPrivate ? null : Key.ExportSubjectPublicKeyInfo();
+
+        /// <summary>
+        /// The modulus both halves of an RSA pair share (an EC key has none: the cast to RSA throws).
+        /// </summary>
+        public Java.Math.BigInteger Modulus => new Java.Math.BigInteger(((RSA)Key).ExportParameters(false).Modulus);
     }
 
     /// <summary>
@@ -382,6 +387,39 @@ namespace Java.Security
                 ? Directory.GetFiles(Folder).Select(f => System.IO.Path.GetFileName(f).Split('.')[0])
                     .Select(hex => Encoding.UTF8.GetString(Convert.FromHexString(hex))).OrderBy(a => a, StringComparer.Ordinal).ToList()
                 : new List<string>();
+    }
+}
+
+namespace Java.Security.Interfaces
+{
+    public interface IRSAKey : Android.Runtime.IJavaObject
+    {
+        Java.Math.BigInteger Modulus { get; }
+    }
+
+    public interface IRSAPublicKey : IRSAKey, IPublicKey
+    {
+    }
+}
+
+namespace Java.Math
+{
+    /// <summary>
+    /// A non-negative big integer made from its big-endian bytes.
+    /// </summary>
+    public class BigInteger : Java.Lang.Object
+    {
+        readonly System.Numerics.BigInteger _value;
+
+        internal BigInteger(byte[] bigEndianMagnitude)
+        {
+            _value = new System.Numerics.BigInteger(bigEndianMagnitude, isUnsigned: true, isBigEndian: true);
+        }
+
+        /// <summary>
+        /// The number of bits of the value without a sign bit, e.g. 2048 for a 2048-bit modulus.
+        /// </summary>
+        public int BitLength() => (int)_value.GetBitLength();
     }
 }
 
@@ -448,6 +486,8 @@ namespace Javax.Crypto
             _mode == CipherMode.EncryptMode
                 ? _key.Encrypt(input, RSAEncryptionPadding.Pkcs1)
                 : _key.Decrypt(input, RSAEncryptionPadding.Pkcs1);
+
+        public byte[] DoFinal(byte[] input, int inputOffset, int inputLen) => DoFinal(input.AsSpan(inputOffset, inputLen).ToArray());
     }
 }
 

@@ -167,9 +167,26 @@ namespace SELRANEX.Droid.DependencyServices
             }
 
             _cipher.Init(CipherMode.EncryptMode, pubKey);
-            // RSA with PKCS1 padding takes at most the key size minus 11 bytes. For the default
-            // 2048-bit key that is 245 bytes of JSON; longer values make DoFinal throw.
-            return _cipher.DoFinal(data);
+            // RSA with PKCS1 padding takes at most the key size minus 11 bytes per block, so
+            // longer data is encrypted block by block and the results are concatenated.
+            int modulusBytes = (pubKey.JavaCast<Java.Security.Interfaces.IRSAPublicKey>().Modulus.BitLength() + 7) / 8;
+            return DoFinalInBlocks(data, modulusBytes - 11);
+        }
+
+        private byte[] DoFinalInBlocks(byte[] data, int blockLen)
+        {
+            if (data.Length <= blockLen)
+                return _cipher.DoFinal(data);
+
+            using (var output = new MemoryStream())
+            {
+                for (int offset = 0; offset < data.Length; offset += blockLen)
+                {
+                    var block = _cipher.DoFinal(data, offset, Math.Min(blockLen, data.Length - offset));
+                    output.Write(block, 0, block.Length);
+                }
+                return output.ToArray();
+            }
         }
 
         private byte[] DecryptData(byte[] data, string serviceId)
@@ -182,7 +199,8 @@ namespace SELRANEX.Droid.DependencyServices
             }
 
             _cipher.Init(CipherMode.DecryptMode, privKey);
-            return _cipher.DoFinal(data);
+            int modulusBytes = (privKey.JavaCast<Java.Security.Interfaces.IRSAKey>().Modulus.BitLength() + 7) / 8;
+            return DoFinalInBlocks(data, modulusBytes);
         }
 
         /// <summary>
