@@ -42,6 +42,10 @@ namespace SELRANEX.Net.Helpers
             }
             
             var stackTellerWaarVanafStoppen = page.Navigation.NavigationStack.Count();
+            if (stackTellerWaarVanafStoppen < 2)
+            {
+                return;
+            }
             // Index Count - 2 is the page directly beneath the top page.
             var stackItem = page.Navigation.NavigationStack[stackTellerWaarVanafStoppen - 2];
             // The type match is exact, so subclasses do not match; the count check keeps the root
