@@ -47,7 +47,7 @@ namespace SELRANEX.Net.Helpers
                     KinderopvangType = System.Enum.TryParse(gevondenInstelling.KinderopvangType, out Data.Enums.KinderopvangType t) ? t : Data.Enums.KinderopvangType.Unknown,
                 };
 
-                _cachedGevondenInstelling.Add(idKoi, model);
+                _cachedGevondenInstelling[idKoi] = model;
 
                 return model;
             }
