@@ -242,7 +242,7 @@ namespace SELRANEX.Net.Services
         public string GetSignedAppInstance()
         {
             // A NullReferenceException while signing is treated as a broken key pair. The pair is
-            // removed and the method recurses, and GetPublicKey then creates a new pair.
+            // removed and signing is tried once more, after GetPublicKey creates a new pair.
             try
             {
                 GetPublicKey(true);
@@ -255,8 +255,9 @@ namespace SELRANEX.Net.Services
                 // Remove key pair.
                 Signing.RemoveKeyPair(Key);
 
-                // Call function again.
-                return GetSignedAppInstance();
+                // Try once more with a new key pair.
+                GetPublicKey(true);
+                return Microsoft.AspNetCore.WebUtilities.WebEncoders.Base64UrlEncode(Signing.Sign(Key, GetAppInstanceId()));
             }
         }
 
