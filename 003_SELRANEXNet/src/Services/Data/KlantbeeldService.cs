@@ -10,6 +10,7 @@ using SELRANEX.Net.Services.Backend.ApiModel.KBD;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -60,6 +61,7 @@ namespace SELRANEX.Net.Services.Data
         private DateTime _startDatum;
         private DateTime _eindDatum;
         private IKlantBeeld _dataService;
+        private bool _ophalenMislukt;
 
         public async Task<bool> GetOrRefreshKlantbeeldForYear(int jaar)
         {
@@ -92,6 +94,10 @@ namespace SELRANEX.Net.Services.Data
                     }
 
                     await GetOrRefreshKlantbeeld(peildatum.ToString("dd-MM-yyyy"));
+                    if (_ophalenMislukt)
+                    {
+                        return false;
+                    }
                     GlobalAppSettings.Settings.ChosenYear = jaar;
                     // Subscribers are notified under the key "Klantbeeld" once a new model has
                     // been set.
@@ -111,6 +117,7 @@ namespace SELRANEX.Net.Services.Data
         /// <exception cref="IncompleteKlantbeeldException"></exception>
         public async Task GetOrRefreshKlantbeeld(string peildatum)
         {
+            _ophalenMislukt = false;
             if (!ConnectivityHelper.IsConnectedToInternet()) return;
 
             try
@@ -149,6 +156,7 @@ namespace SELRANEX.Net.Services.Data
                 // KlantbeeldException is passed on as well. All other failures are reported
                 // through HandleException with message FO023 and are not rethrown.
                 if (ex is KlantbeeldException) throw;
+                _ophalenMislukt = true;
                 HandleException(ex, Resources.Resources.FO023);
             }
         }
@@ -229,7 +237,9 @@ namespace SELRANEX.Net.Services.Data
         /// <returns></returns>
         private async Task<bool> ScanOtherYearsForRecht(string peildatum, Refit.ApiResponse<KotKlantbeeld> kotKlantbeeld)
         {
-            var year = DateTime.Parse(peildatum).Year;
+            var year = DateTime.TryParseExact(peildatum, "d-M-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var parsedPeildatum)
+                ? parsedPeildatum.Year
+                : DateTime.Parse(peildatum).Year;
 
             var firstYear = GlobalAppSettings.Settings.ParametersVoorApp.SelranexStartYear;
             var lastYear = GlobalAppSettings.Settings.ParametersVoorApp.SelranexEndYear;
