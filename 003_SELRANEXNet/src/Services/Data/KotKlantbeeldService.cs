@@ -22,6 +22,8 @@ namespace SELRANEX.Net.Services.Data
 
         private IKlantBeeld _dataService;
 
+        private bool _laadFout;
+
         private KotKlantbeeldService() { }
 
         public static KotKlantbeeldService Instance
@@ -66,9 +68,11 @@ namespace SELRANEX.Net.Services.Data
                         peildatum = new DateTime(jaar, 1, 1);
 
                     await GetOrRefreshKotKlantbeeld(peildatum.ToString("dd-MM-yyyy"));
+                    if (_laadFout)
+                        return false;
                     // Reached only if the load did not throw. KlantbeeldException and
                     // IncompleteKlantbeeldException skip this, so the same year is tried again
-                    // next time. Other errors are handled inside, so ChosenYear still moves on.
+                    // next time. Other errors are handled inside and also leave ChosenYear as it was.
                     GlobalAppSettings.Settings.ChosenYear =  jaar;
                     MessagingCenter.Send(this, "KotKlantbeeld");
                 }
@@ -85,6 +89,7 @@ namespace SELRANEX.Net.Services.Data
             {
                 try
                 {
+                    _laadFout = false;
                     // Rebuilt per call, so a changed KlantbeeldBaseUrl applies at once.
                     _dataService = AuthenticatedRestService.Instance.For<IKlantBeeld>(GlobalAppSettings.Settings.KlantbeeldBaseUrl);
                     var result =
@@ -111,6 +116,7 @@ namespace SELRANEX.Net.Services.Data
                     // show the FO023 alert.
                     if (ex is KlantbeeldException)
                         throw;
+                    _laadFout = true;
                     HandleException(ex,Resources.Resources.FO023);
                 }
             }
