@@ -23,9 +23,10 @@ namespace SELRANEX.Net.Services.Deeplinking.Handlers
             // FormatException.
             var messageId = Convert.ToInt32(deeplink.Replace(_personalMessagePath, string.Empty));
 
-            // Messages are loaded only when nothing has been loaded yet, so a message newer than
-            // the loaded list is not found.
-            if (BerichtenService.Instance.PersonalMessages is null)
+            // Messages are loaded when nothing has been loaded yet or when the message is not in
+            // the loaded list.
+            if (BerichtenService.Instance.PersonalMessages is null
+                || !BerichtenService.Instance.PersonalMessages.Any(x => x.Id == messageId))
             {
                 await BerichtenService.Instance.GetOrRefreshMessages();
             }
