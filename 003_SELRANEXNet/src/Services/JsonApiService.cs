@@ -31,11 +31,16 @@ namespace SELRANEX.Net.Services
             // A new client per call, disposed when the call ends.
             using (HttpClient client = GetHttpClient())
             {
-                // Each entry's value is added under the API-Authorization header name. The
-                // dictionary keys are not used.
+                // The token is sent under the API-Authorization header name. Each entry is
+                // added under its own key.
+                if (!string.IsNullOrEmpty(dataPowerToken))
+                {
+                    client.DefaultRequestHeaders.Add("API-Authorization", dataPowerToken);
+                }
+
                 foreach (var header in httpHeaders ?? new Dictionary<string, string>())
                 {
-                    client.DefaultRequestHeaders.Add("API-Authorization", header.Value);
+                    client.DefaultRequestHeaders.Add(header.Key, header.Value);
                 }
 
                 HttpResponseMessage response = await client.GetAsync(url);
