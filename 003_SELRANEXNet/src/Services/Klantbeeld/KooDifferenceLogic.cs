@@ -54,7 +54,7 @@ namespace SELRANEX.Net.Services.Klantbeeld
         {
             var deeljarenCount = chosenInstellingFromKlantbeeld?.Deeljaren?.Count;
 
-            if (deeljarenCount is null)
+            if (deeljarenCount is null or 0)
             {
                 return false;
             }
@@ -64,8 +64,8 @@ namespace SELRANEX.Net.Services.Klantbeeld
             var eindMaand = new DateTime(year, selectedMonthNumber, daysInMonth);
             var lastDeelJaarIndex = (int)deeljarenCount - 1;
             // This assumes the periods are sorted by date. The first period's start and the last
-            // period's end give the outer bounds. An empty period list would make index -1 fail
-            // here.
+            // period's end give the outer bounds. An empty period list has returned false
+            // above.
             return chosenInstellingFromKlantbeeld?.Deeljaren[0]?.IngangsDatum <= beginMaand &&
                 chosenInstellingFromKlantbeeld?.Deeljaren[lastDeelJaarIndex]?.EindDatum >= eindMaand;
 
@@ -260,8 +260,8 @@ namespace SELRANEX.Net.Services.Klantbeeld
             }
 
             // Takes the care type of the first period that spans the month, comparing month
-            // numbers only. This throws when no period matches.
-            var opvangTypeKlant = chosenInstellingFromKlantbeeld.Deeljaren.Where(x => x.IngangsDatum.Month <= kooMaandGegevens.Maandnummer && x.EindDatum.Month >= kooMaandGegevens.Maandnummer).FirstOrDefault().OpvangType;
+            // numbers only. When no period matches, the care type stays unknown.
+            var opvangTypeKlant = chosenInstellingFromKlantbeeld.Deeljaren.Where(x => x.IngangsDatum.Month <= kooMaandGegevens.Maandnummer && x.EindDatum.Month >= kooMaandGegevens.Maandnummer).FirstOrDefault()?.OpvangType;
 
             if (kooMaandGegevens.KinderopvangSoort == KinderopvangType.Dagopvang && opvangTypeKlant == KinderopvangType.BuitenschoolseOpvang)
             {
