@@ -219,8 +219,13 @@ namespace SELRANEX.Net.Services.Security
             // call.
             rng.NextBytes(pincode);
 
+            if (result.PincodeResultStatus != PincodeResultStatus.PincodeSuccess)
+            {
+                return false;
+            }
+
             // Must be set before IsBiometricsUseWanted and TouchIDSecuredDatabaseKey below, or the
-            // activity stamps are not written. It is set whatever the result status is.
+            // activity stamps are not written. It is only set when the result status is Success.
             IsAuthenticated = true;
 
             // Now store the returned encryption key locally
@@ -241,8 +246,7 @@ namespace SELRANEX.Net.Services.Security
             // Write a pincode check file
             EncryptLocalFile(result.DatabaseEncryptionKey);
 
-            // Local key, biometric key and check file have all been written before this status is
-            // tested.
+            // The status was already checked above, before any key or check file was written.
             return result.PincodeResultStatus == PincodeResultStatus.PincodeSuccess;
         }
 
