@@ -39,7 +39,7 @@ namespace SELRANEX.Net.Services
             // Picks the first match, so this relies on the list staying in ascending order. When
             // no date qualifies, as after the last 2025 entry, it returns default(DateTime), which
             // is DateTime.MinValue, not null.
-            return _uitbetaalData.FirstOrDefault(x => x.Date >= DateTimeService.Instance.Now);
+            return _uitbetaalData.FirstOrDefault(x => x.Date >= DateTimeService.Instance.Now.Date);
         }
     }
 }

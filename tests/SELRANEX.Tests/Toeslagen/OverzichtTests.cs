@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using SELRANEX.Net.Helpers;
 using SELRANEX.Net.Resources;
+using SELRANEX.Net.Services;
 using SELRANEX.Tests.BraroNix;
 using SELRANEX.Tests.View;
 using Xamarin.Forms;
@@ -61,6 +62,11 @@ namespace SELRANEX.Tests.Toeslagen
             var screen = family.Screen;
             Assert.Contains("tab \"Toeslagen\" *", screen);
             await AssertListed(family, screen, Nu);
+
+            // On a payment day after midnight the banner still names that day.
+            await FamilyPhone.On(() => Task.FromResult(DateTimeService.Instance.Now = new DateTime(2025, 3, 20, 10, 0, 0)));
+            await Pull();
+            Assert.Contains("20-03-2025", family.Execute("wait 1"));
 
             screen = family.Tap("button \"2023\"");
             Assert.Contains(string.Format(Resources.LA108, "31-12-2023"), screen);
