@@ -51,13 +51,16 @@ namespace SELRANEX.Net.View.Behaviors
         public void OnEntryTextChanged(object sender, TextChangedEventArgs e)
         {
             var customEntry = (CustomEntry)sender;
-            var text = Regex.Replace(e.NewTextValue, "\\D,", string.Empty);
+            var text = Regex.Replace(e.NewTextValue, "[^\\d.,]", string.Empty);
             // Empty input returns without clamping, leaving the field empty.
             if (string.IsNullOrEmpty(text))
             {
                 return;
             }
-            var number = Convert.ToDouble(text);
+            if (!double.TryParse(text, out var number))
+            {
+                return;
+            }
             // Writing Text raises TextChanged again. The re-entry sees normalised text, and
             // assigning an equal value raises nothing, which ends the loop. For example, "3.50"
             // becomes "3.5".
