@@ -58,8 +58,11 @@ namespace SELRANEX.Net.View.Behaviors
                 customEntry.Text = text;
                 return;
             }
-            // Digit strings beyond Int32.MaxValue make Convert.ToInt32 throw OverflowException.
-            var number = Convert.ToInt32(text);
+            // Digit strings beyond Int32.MaxValue are treated as Int32.MaxValue.
+            if (!int.TryParse(text, out var number))
+            {
+                number = int.MaxValue;
+            }
             // Rewriting Text re-raises TextChanged. The second pass sees normalised text and
             // stops, since an equal value raises no change.
             customEntry.Text = number.ToString();
