@@ -241,10 +241,12 @@ namespace SELRANEX.Net.View.Controls.Views
             {
                 case nameof(PrimaryButtonText):
                     PrimaryButton.Text = PrimaryButtonText;
+                    SetButtonsVisibility();
                     break;
 
                 case nameof(SecondaryButtonText):
                     SecondaryButton.Text = SecondaryButtonText;
+                    SetButtonsVisibility();
                     break;
 
                 case nameof(PrimaryButtonCommand):
