@@ -548,9 +548,17 @@ namespace SELRANEX.Net.View.Controls.Views
                                   WidthRequest = 210
                               };
 
-            // The command is copied when the row is built. A KoiTappedCommand set later takes
-            // effect only after the next Render.
-            var recognizer = new TapGestureRecognizer { Command = KoiTappedCommand };
+            // The command is read when the tap happens, so a KoiTappedCommand set after rendering
+            // is still used.
+            var recognizer = new TapGestureRecognizer();
+            recognizer.Tapped += (s, e) =>
+                                 {
+                                     var command = KoiTappedCommand;
+                                     if (command != null && command.CanExecute(null))
+                                     {
+                                         command.Execute(null);
+                                     }
+                                 };
 
             var childStack = new StackLayout {Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.CenterAndExpand, Margin = new Thickness(0, 10)};
 
