@@ -297,15 +297,16 @@ namespace SELRANEX.Net.View.Controls.Views
         }
 
         /// <summary>
-        /// Maps a date range onto half-month columns. Only the month number is used, so ranges
-        /// crossing a year end give a negative or zero span. Example: 10 March to 20 May gives
-        /// start 6 and span 4, which is columns 6 to 9.
+        /// Maps a date range onto half-month columns. Months of a later year count on after
+        /// December, so ranges crossing a year end run past the last month column. Example:
+        /// 10 March to 20 May gives start 6 and span 4, which is columns 6 to 9.
         /// </summary>
         private void CalculateRange(SwimlaneRangeViewModel range, out int startIndex, out int colspan)
         {
             // Default: start in the first half of the start month, one column wide.
             startIndex = range.StartDate.Month * 2 - 1;
             colspan = 1;
+            var endMonth = range.EndDate.Month + (range.EndDate.Year - range.StartDate.Year) * 12;
 
             // Inside one month: days 1-7 to 16 or later fill both halves, days 8 or later to 16 or
             // later use only the second half, and anything else stays as one column in the first
@@ -323,7 +324,7 @@ namespace SELRANEX.Net.View.Controls.Views
                     startIndex++;
                 }
             }
-            else if (range.EndDate.Month == range.StartDate.Month + 1 && range.StartDate.Day >= 23 &&
+            else if (endMonth == range.StartDate.Month + 1 && range.StartDate.Day >= 23 &&
                      range.StartDate.Day <= 31)
             {
                 startIndex += 2;
@@ -336,7 +337,7 @@ namespace SELRANEX.Net.View.Controls.Views
             {
                 // Base span is two columns per month crossed, then the partial halves at both ends
                 // adjust it.
-                colspan = (range.EndDate.Month - range.StartDate.Month) * 2;
+                colspan = (endMonth - range.StartDate.Month) * 2;
                 if (range.StartDate.Day <= 7)
                 {
                     // An end day of 7 matches this branch and not the first test, so days 1-6 add
@@ -496,8 +497,8 @@ namespace SELRANEX.Net.View.Controls.Views
     }
 
     /// <summary>
-    /// Start and end dates are used only for their month and day; the year is ignored when placing
-    /// a period.
+    /// Start and end dates are used for their month and day; the year only matters when a period
+    /// ends in a later year than it starts.
     /// </summary>
     public class SwimlaneRangeViewModel
     {
