@@ -187,6 +187,32 @@ namespace Rg.Plugins.Popup.Services
         }
 
         /// <summary>
+        /// Takes this one page off the stack, wherever it lies, and lets it leave the screen.
+        /// </summary>
+        public Task RemovePageAsync(PopupPage page, bool animate = true)
+        {
+            return OnMainThread(async () =>
+            {
+                lock (_popupStack)
+                {
+                    if (!_popupStack.Remove(page))
+                    {
+                        throw new InvalidOperationException("The page is not on the popup stack.");
+                    }
+                }
+
+                if (animate && page.Animation != null)
+                {
+                    await page.Animation.Disappearing(page);
+                }
+
+                page.SendDisappearing();
+                Popup.Detach(page);
+                page.Parent = null;
+            });
+        }
+
+        /// <summary>
         /// Runs the step at once on the main thread, and posts it there from any other thread.
         /// </summary>
         private static Task OnMainThread(Func<Task> step)

@@ -29,7 +29,7 @@ namespace SELRANEX.Net.View.Pages.Framework
         /// </summary>
         public static async Task AlertAsync(string message, string title, string closeButtonText, Action action = null)
         {
-            GenericPopupPage queuedPage;
+            GenericPopupPage queuedPage = null;
             // The lock makes the stack check, history check and history add one step, so two
             // callers cannot both queue the same alert. The push stays outside because await is
             // not allowed inside a lock.
@@ -72,11 +72,11 @@ namespace SELRANEX.Net.View.Pages.Framework
                         Text = message,
                         CloseCommand = new Command(async (obj) =>
                         {
-                            // PopAllAsync closes every popup, not only this one, and the action
-                            // runs only after they are closed.
-                            if (PopupNavigation.Instance.PopupStack.Count > 0)
+                            // Only this popup is closed, and the action runs only after it is
+                            // closed.
+                            if (PopupNavigation.Instance.PopupStack.Contains(queuedPage))
                             {
-                                await PopupNavigation.Instance.PopAllAsync();
+                                await PopupNavigation.Instance.RemovePageAsync(queuedPage);
                             }
 
                             action?.Invoke();
@@ -105,7 +105,7 @@ namespace SELRANEX.Net.View.Pages.Framework
                             await PopupNavigation.Instance.PopAllAsync();
                         }
 
-                        result.SetResult(false);
+                        result.TrySetResult(false);
                     }),
                     OkButtonText = okButtonText,
                     OkCommand = new Command(async (obj) =>
@@ -115,7 +115,7 @@ namespace SELRANEX.Net.View.Pages.Framework
                             await PopupNavigation.Instance.PopAllAsync();
                         }
 
-                        result.SetResult(true);
+                        result.TrySetResult(true);
                     })
                 });
 
