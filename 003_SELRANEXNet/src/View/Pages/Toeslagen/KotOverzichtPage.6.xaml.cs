@@ -96,9 +96,8 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
         private async void OnBackButtonClicked(object sender, EventArgs e)
         {
             CallToActionButton.IsEnabled = false;
-            // A new page built with the parameterless constructor is pushed, so it loads with
-            // client index 0.
-            await Navigation.PushModalAsync(new KotOverzichtPage());
+            // Returns to the previous page on the modal stack.
+            await Navigation.PopModalAsync();
             CallToActionButton.IsEnabled = true;
         }
         #endregion
