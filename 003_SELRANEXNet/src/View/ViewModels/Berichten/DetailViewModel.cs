@@ -95,6 +95,7 @@ namespace SELRANEX.Net.View.ViewModels.Berichten
                     await LoadMessage();
                     if (HasAction)
                         {
+                        _parameters = new Dictionary<string, string>(Bericht.Parameters);
                         await ValidateMessageParameters();
                         }
 
@@ -294,6 +295,7 @@ namespace SELRANEX.Net.View.ViewModels.Berichten
                 _inkomen = Convert.ToInt32(_parameters["inkomen"]);   
                 } 
                 
+            _naam = string.Empty;
             if (InkomenService.Instance.Inkomens.IngelogdeBurger.BSN.Equals(_parameters[_bsnKey]))
                 {
                 _naam = InkomenService.Instance.Inkomens.IngelogdeBurger.VolledigeNaam;
