@@ -304,9 +304,9 @@ namespace SELRANEX.Net.View.ViewModels.DoelgroepStatus
             {
                 SubmitAction = async () =>
                 {
-                    // MinValue means no start-of-work date was chosen, so the income belongs to
-                    // the end date's year. Example: end date in 2023 and no work gives year 2023.
-                    var year = _startWerkDatum != DateTime.MinValue ? _startWerkDatum.Year : _ingangsdatum.Year;
+                    // When the person does not work, the income belongs to the end date's year.
+                    // Example: end date in 2023 and no work gives year 2023.
+                    var year = _doelgroeperWerkt ? _startWerkDatum.Year : _ingangsdatum.Year;
 
                     var result = await PoortInMapperService.Instance.UpdateInkomen(_selectedPerson.BSN, year, _newInkomen);
                     return result;
