@@ -36,8 +36,8 @@ namespace SELRANEX.Net.View.ViewModels.Inkomen
         {
             _flow = EditFlow.InkomenWijzigen;
             _peildatum = peildatum;
-            // The summary year comes from the reference date, while the person list uses
-            // GlobalAppSettings.Settings.ChosenYear.
+            // The summary year comes from the reference date, and the person list uses
+            // the same year.
             _year = peildatum.Year;
             _cancelAction = CancelInkomenWijzigingFromToeslagenOverzicht;
             _finishAction = FinishInkomenWijzigingFromToeslagenOverzicht;
@@ -90,7 +90,7 @@ namespace SELRANEX.Net.View.ViewModels.Inkomen
             {
                 InkomenWijzigenPage inkomenWijzigenPage = new InkomenWijzigenPage
                 {
-                    BindingContext = new InkomenWijzigenViewModel(GlobalAppSettings.Settings.ChosenYear, InkomenService.Instance.Inkomens, PersonSelected, _cancelAction)
+                    BindingContext = new InkomenWijzigenViewModel(_year, InkomenService.Instance.Inkomens, PersonSelected, _cancelAction)
                 };
                 await GetCurrentPage().Navigation.PushAsync(inkomenWijzigenPage);
             }
