@@ -343,7 +343,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT
                                 {"Method", "FillAfgenomenOpvangData"}, {"ExceptionMessage", ex.Message ?? ""}
                             });
                     }
-                    else
+                    else if (afgenomenOpvangForKind.Instellingen != null)
                     {
                         foreach (var kooInstelling in afgenomenOpvangForKind.Instellingen)
                         {
