@@ -426,8 +426,8 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT {
                 // The child and provider are matched on BSN and provider id. FirstOrDefault yields
                 // null when the decision does not contain them.
                 KlantbeeldKind = KlantbeeldModel.Burger.Beschikking.Kinderen.FirstOrDefault(x => x.BSN.Equals(AfgenomenUrenKooPeriodeInfo.ChildBsn));
-                KlantbeeldInstelling = KlantbeeldKind.Instellingen.FirstOrDefault(x => x.Id.Equals(AfgenomenUrenKooPeriodeInfo.KooId));
-                NaamKind = KlantbeeldKind.VolledigeNaam;
+                KlantbeeldInstelling = KlantbeeldKind?.Instellingen.FirstOrDefault(x => x.Id.Equals(AfgenomenUrenKooPeriodeInfo.KooId));
+                NaamKind = KlantbeeldKind?.VolledigeNaam;
                 PageTitle = string.Format(Resources.Resources.LA022, NaamKind);
 
                 AfgenomenOpvanggegevens = await AfgenomenOpvangDataService.Instance.GetAfgenomenOpvangAsync(AfgenomenUrenKooPeriodeInfo.Year);
@@ -571,7 +571,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT {
             }
 
             // When no reported data exists, 0 is passed as the last received month.
-            KooDifferenceTable = new KooDifferenceYearTable(instellingInOpvanggegevens, klantbeeldHoursInMonths, afgenomenOpvanggegevens?.LaatstOntvangenMaandnummer ?? 0, KlantbeeldKind.BSN);
+            KooDifferenceTable = new KooDifferenceYearTable(instellingInOpvanggegevens, klantbeeldHoursInMonths, afgenomenOpvanggegevens?.LaatstOntvangenMaandnummer ?? 0, KlantbeeldKind?.BSN ?? AfgenomenUrenKooPeriodeInfo.ChildBsn);
             // Button visibility is derived from the new table each time, so it follows the latest
             // data.
             SetVisibilityShowWhatToDoButton(KooDifferenceTable);
