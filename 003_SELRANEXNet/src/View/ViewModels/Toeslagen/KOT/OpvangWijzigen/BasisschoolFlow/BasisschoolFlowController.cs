@@ -183,6 +183,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.BasisschoolF
                 Flow = EditFlow.GaatNaarBasisschool
             };
 
+            string huidigIdKoi = _huidigIdKoi;
             _completedChangesEdit.Add(new DeelWijzigingViewModel()
             {
                 ChangeId = IntHelper.ToGuid(_kinderCentraIndex + _stoppenId),
@@ -194,7 +195,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.BasisschoolF
                 },
                 SubmitAction = () =>
                     PoortInMapperService.Instance.UpdateOpvang(0, _lastKinderopvang.BSN, _ingangsDatum, default,
-                        _huidigIdKoi, default, 0)
+                        huidigIdKoi, default, 0)
             });
 
             EditStep2Page settigsPage = new EditStep2Page()
@@ -219,7 +220,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.BasisschoolF
             {
                 // _huidigIdKoi must be set before the page is pushed. The placeholder record and
                 // its SubmitAction in EditKindercentrumStep2 read the field at that point.
-                _huidigIdKoi = _kinderCentra[index].Id;
+                _huidigIdKoi = _kinderCentra[index - _gastouderCount].Id;
                 _kinderCentraIndex = index + 1;
 
                 NewStep1Page step1Page = new NewStep1Page()
