@@ -45,9 +45,9 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit
                 Step1SelectorOptions.Add(item);
             }
 
-            // When there is only one provider it is preselected, even if disabled, so Next can be
+            // When there is only one provider it is preselected, unless disabled, so Next can be
             // enabled without a tap.
-            if (Step1SelectorOptions.Count == 1)
+            if (Step1SelectorOptions.Count == 1 && !Step1SelectorOptions[0].Disabled)
             {
                 Step1SelectorOptions[0].Selected = true;
             }
