@@ -287,11 +287,11 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit
             ErrorText = string.Empty;
             if (EindDatum != null)
             {
-                // voorUitschrijving is true only when the provider has a deregistration date and
+                // voorUitschrijving is true when the provider has no deregistration date, or when
                 // the end date falls before it.
-                var voorUitschrijving = _currentOpvang.DatumUitschrijving != DateTime.MinValue && EindDatum < _currentOpvang.DatumUitschrijving;
-                // The end date fails when it is not before deregistration, which includes the case
-                // where no deregistration date is set, or when it falls before the start date.
+                var voorUitschrijving = _currentOpvang.DatumUitschrijving == DateTime.MinValue || EindDatum < _currentOpvang.DatumUitschrijving;
+                // The end date fails when it is not before a set deregistration date, or when it
+                // falls before the start date.
                 // Only the first case sets a message; the second fails without text.
                 if (!voorUitschrijving || EindDatum < IngangsDatum)
                 {
