@@ -211,10 +211,10 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Edit
         {
             if (EindDatum.HasValue)
             {
-                // An end date is valid only if the Instelling has a DatumUitschrijving set (not
-                // MinValue) and the date lies strictly before it. With DatumUitschrijving
+                // An end date is valid if the Instelling has no DatumUitschrijving set (MinValue)
+                // or the date lies strictly before it. With DatumUitschrijving
                 // 2024-07-01, 2024-06-30 is valid and 2024-07-01 is not.
-                IsValidEinddatum = _currentOpvang.DatumUitschrijving != DateTime.MinValue && EindDatum.Value < _currentOpvang.DatumUitschrijving;
+                IsValidEinddatum = _currentOpvang.DatumUitschrijving == DateTime.MinValue || EindDatum.Value < _currentOpvang.DatumUitschrijving;
                 ErrorText = IsValidEinddatum ? string.Empty : string.Format(Resources.Resources.FO040, EindDatum.Value.ToAppDateFormat());
                 // These are raised again even though the setters notify, because an unchanged
                 // value returns early without notification.
