@@ -84,6 +84,8 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.New
             // IsBuitenland keeps its default (false) when there is none. In that flow the caller's
             // flag is used.
             IsBuitenland = _flow != EditFlow.ActieberichtOpvanglocatie ? _huidigeOpvang?.IsBuitenlandseInstelling ?? IsBuitenland : isBuitenland;
+            BuitenlandSelectorOptions.ForEach(x => x.Selected = false);
+            BuitenlandSelectorOptions.Find(x => x.Option == (IsBuitenland ? 0 : 1)).Selected = true;
 
             var registratieNummerLabelTekst = BepaalRegistratienummerLabelTekst(IsBuitenland);
             var registratieNummerAfkortingTekst = BepaalRegistratienummerAfkortingTekst(IsBuitenland);
