@@ -70,11 +70,13 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Samenvatting
             for (var i = 0; i < Wijzigingen.Count; i++)
             {
                 // Rows with neither a value nor an info title are removed; if all are removed,
-                // Last() throws on the empty list.
+                // no row is marked as the last one.
                 if (Wijzigingen[i].Regels != null && Wijzigingen[i].Regels.Any())
                     Wijzigingen[i].Regels = Wijzigingen[i].Regels.Where(x => (!string.IsNullOrEmpty(x.Waarde) || !string.IsNullOrEmpty(x.InfoBlokTitle))).ToList();
                 // Marks the final visible row so the view can style the list end.
-                Wijzigingen[i].Regels.Last().IsLastListItem = true;
+                var laatsteRegel = Wijzigingen[i].Regels.LastOrDefault();
+                if (laatsteRegel != null)
+                    laatsteRegel.IsLastListItem = true;
             }
         }
 
@@ -231,9 +233,10 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Samenvatting
             if (!ConnectivityHelper.IsConnectedToInternet())
                 return;
 
+            IDisposable lro = null;
             try
             {
-                var lro = await LongRunningOperation.Start();
+                lro = await LongRunningOperation.Start();
                 _submitting = true;
                 OnPropertyChanged(nameof(SubmitCommand));
                 // After a failed try, parts already accepted are removed so a retry does not send
@@ -276,9 +279,14 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Samenvatting
             }
             catch (Exception ex)
             {
-                // An exception after _submitting was set leaves it true, keeping the button
-                // disabled.
+                // An exception releases the progress operation, shows an error and enables the
+                // button again for a retry of the remaining parts.
                 Analytics.TrackHandledException(ex);
+                lro?.Dispose();
+                _submitting = false;
+                _versturenMislukt = true;
+                OnPropertyChanged(nameof(SubmitCommand));
+                await Dialogs.AlertAsync(Resources.Resources.FO008, Resources.Resources.FO006, Resources.Resources.KN005);
             }
         }
     }
