@@ -168,9 +168,9 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Edit
         {
             if (EindDatum.HasValue)
             {
-                // An unset uitschrijving date counts as invalid, and the end date must fall
+                // An unset uitschrijving date sets no limit; otherwise the end date must fall
                 // strictly before it; equal dates fail.
-                IsValidEinddatum = _currentOpvang.DatumUitschrijving != DateTime.MinValue && EindDatum.Value < _currentOpvang.DatumUitschrijving;
+                IsValidEinddatum = _currentOpvang.DatumUitschrijving == DateTime.MinValue || EindDatum.Value < _currentOpvang.DatumUitschrijving;
                 ErrorText = !IsValidEinddatum ? string.Format(Resources.Resources.FO040, EindDatum.Value.ToAppDateFormat()) : string.Empty;
                 OnPropertyChanged(nameof(ShowErrorText));
                 OnPropertyChanged(nameof(EntryBorderColor));
