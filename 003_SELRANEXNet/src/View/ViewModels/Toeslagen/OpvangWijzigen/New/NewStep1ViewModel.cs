@@ -415,7 +415,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.New
 
             // Nine digits are at most 999,999,999, which fits in Int32, so TryParse only fails on
             // non-numeric input.
-            bool valid = Int32.TryParse(registratienummer, out int registratieGetal);
+            bool valid = Int32.TryParse(registratienummer, out int registratieGetal) && registratienummer.All(c => c >= '0' && c <= '9');
 
             // All zeros is rejected explicitly because its sum is 0 and 0 % 11 equals the check
             // digit 0, so the checksum alone would accept it.
