@@ -172,10 +172,13 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.New
 
         public async void StopHuidigeOpvangAndGoToSamenvatting(int index, List<DeelWijzigingViewModel> completedChanges)
         {
-            // Find returns null when the current id is not among the child's locations, and the
-            // mapping below dereferences it.
+            // Find returns null when the current id is not among the child's locations; then no
+            // stop change is added.
             var instelling = _lastKinderopvang.Instellingen.Find(x => x.Id == _huidigIdKoi);
-            completedChanges.Add(MapDefinitieveStopWijziging(instelling));
+            if (instelling != null)
+            {
+                completedChanges.Add(MapDefinitieveStopWijziging(instelling));
+            }
             // After removing duplicates, changes with more lines are listed first, putting the
             // detailed new location ahead of the three-line stop.
             var sorted = completedChanges.GroupBy(x => x.ChangeId).Select(y => y.FirstOrDefault()).OrderByDescending(x => x.Regels.Count).ToList();
