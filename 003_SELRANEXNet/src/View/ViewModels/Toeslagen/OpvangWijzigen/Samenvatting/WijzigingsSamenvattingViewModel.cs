@@ -71,9 +71,10 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
                     Wijzigingen[i].Regels = Wijzigingen[i].Regels.Where(x => !string.IsNullOrEmpty(x.Waarde) || !string.IsNullOrEmpty(x.InfoBlokTitle)).ToList();
                 }
 
-                // Last() throws if filtering left no lines; the item would then need removing
-                // before this.
-                Wijzigingen[i].Regels.Last().IsLastListItem = true;
+                // Items that filtering left without lines get no last list item.
+                var laatsteRegel = Wijzigingen[i].Regels?.LastOrDefault();
+                if (laatsteRegel != null)
+                    laatsteRegel.IsLastListItem = true;
             }
         }
 
@@ -267,11 +268,12 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
             }
             else if (ConnectivityHelper.IsConnectedToInternet())
             {
+                IDisposable lro = null;
                 try
                 {
                     // The busy indicator must be disposed before a dialog is shown, on both the
                     // failure path and the success path.
-                    var lro = await LongRunningOperation.Start();
+                    lro = await LongRunningOperation.Start();
                     _submitting = true;
                     OnPropertyChanged("SubmitCommand");
 
@@ -310,9 +312,14 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.OpvangWijzigen.Samenvatting
                 }
                 catch (Exception ex)
                 {
-                    // After an exception _submitting stays true, so the submit button remains
-                    // disabled.
+                    // After an exception the busy indicator is closed and the submit button is
+                    // enabled again.
                     Analytics.TrackHandledException(ex);
+                    lro?.Dispose();
+                    _submitting = false;
+                    _versturenMislukt = true;
+                    OnPropertyChanged("SubmitCommand");
+                    await Dialogs.AlertAsync(Resources.Resources.FO008, Resources.Resources.FO006, Resources.Resources.KN005);
                 }
             }
         }
