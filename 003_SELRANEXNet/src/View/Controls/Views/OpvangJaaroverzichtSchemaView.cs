@@ -435,13 +435,14 @@ namespace SELRANEX.Net.View.Controls.Views
 
         /// <summary>
         /// Maps a date range onto half-month columns. Column 0 holds the titles, and month m fills
-        /// columns 2m-1 and 2m. Only the month and day are used, never the year.
+        /// columns 2m-1 and 2m. Months of a later year count on after December.
         /// </summary>
         private void CalculateRange(SwimlaneRangeViewModel range, out int startIndex, out int colspan)
         {
             // This is the first half of the start month. For example, March gives 3 * 2 - 1 = 5.
             startIndex = range.StartDate.Month * 2 - 1;
             colspan = 1;
+            var endMonth = range.EndDate.Month + (range.EndDate.Year - range.StartDate.Year) * 12;
 
             if (range.StartDate.Month == range.EndDate.Month)
             {
@@ -461,7 +462,7 @@ namespace SELRANEX.Net.View.Controls.Views
                     startIndex = startIndex + 1;
                 }
             }
-            else if (range.EndDate.Month == range.StartDate.Month + 1 && range.StartDate.Day >= 23 &&
+            else if (endMonth == range.StartDate.Month + 1 && range.StartDate.Day >= 23 &&
                      range.StartDate.Day <= 31)
             {
                 // This moves to the first half of the following month. For example, 25 March to 28
@@ -485,7 +486,7 @@ namespace SELRANEX.Net.View.Controls.Views
                 // Other ranges start from two columns per month of difference. The adjustments
                 // below then trim or extend both ends. For example, 1 January to 20 March gives 4,
                 // and the end day 20 adds 1, so the range covers columns 1-5.
-                colspan = (range.EndDate.Month - range.StartDate.Month) * 2;
+                colspan = (endMonth - range.StartDate.Month) * 2;
 
                 if (range.StartDate.Day >= 1 && range.StartDate.Day <= 7)
                 {
