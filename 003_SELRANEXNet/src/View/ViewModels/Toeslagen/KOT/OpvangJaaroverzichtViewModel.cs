@@ -437,7 +437,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT {
                         x.Bsn.Equals(AfgenomenUrenKooPeriodeInfo.ChildBsn));
 
                     if (AfgenomenOpvanggegevensKindModel != null) {
-                        AfgenomenOpvanggevensInstellingModel = AfgenomenOpvanggegevensKindModel.Instellingen.FirstOrDefault(x =>
+                        AfgenomenOpvanggevensInstellingModel = AfgenomenOpvanggegevensKindModel.Instellingen?.FirstOrDefault(x =>
                             x.IdKoi.Equals(AfgenomenUrenKooPeriodeInfo.KooId));
                     }
 
