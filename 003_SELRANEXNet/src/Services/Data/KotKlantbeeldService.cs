@@ -167,10 +167,10 @@ namespace SELRANEX.Net.Services.Data
                 {
                     // Same interface against KinderopvangOrganisatieBaseUrl. Errors are logged
                     // only and give null, as being offline does.
-                    var xoxo = AuthenticatedRestService.Instance.For<IKlantBeeld>(GlobalAppSettings.Settings
+                    var instellingService = AuthenticatedRestService.Instance.For<IKlantBeeld>(GlobalAppSettings.Settings
                         .KinderopvangOrganisatieBaseUrl);
 
-                    var result = await xoxo.GetInstellingAsync(koiId, isBuitenland);
+                    var result = await instellingService.GetInstellingAsync(koiId, isBuitenland);
 
                     return result;
                 }
