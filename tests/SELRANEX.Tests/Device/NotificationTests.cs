@@ -16,7 +16,7 @@ using Xunit;
 namespace SELRANEX.Tests.Device
 {
     /// <summary>
-    /// Issue 16: the payment-date reminders (alarms to AlarmHandler, again after a reboot) and the push service's
+    /// The payment-date reminders (alarms to AlarmHandler, again after a reboot) and the push service's
     /// token, on the stand-in phone.
     /// </summary>
     [Collection(DeviceCollection.Name)]

@@ -18,7 +18,7 @@ using Xunit;
 namespace SELRANEX.Tests.Device
 {
     /// <summary>
-    /// Issue 8: registration by DigiD (Tst) and by the datalab choice (Mock), and the outcomes of the first load.
+    /// Registration by DigiD (Tst) and by the datalab choice (Mock), and the outcomes of the first load.
     /// Each test starts a fresh phone and passes the welcome page and the PIN set-up (AppSteps.Pin) on the way.
     /// </summary>
     [Collection(DeviceCollection.Name)]

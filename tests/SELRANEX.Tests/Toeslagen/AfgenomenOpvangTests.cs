@@ -10,7 +10,7 @@ using Xunit;
 namespace SELRANEX.Tests.Toeslagen
 {
     /// <summary>
-    /// Issue 14: the hours the childcare providers reported (MPO) beside those of the childcare allowance, and the
+    /// The hours the childcare providers reported (MPO) beside those of the childcare allowance, and the
     /// advice on a month where they differ, on the phone with the family scenario (MPO pilot year 2023).
     /// </summary>
     [Collection(DeviceCollection.Name)]

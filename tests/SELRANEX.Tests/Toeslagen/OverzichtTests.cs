@@ -14,7 +14,7 @@ using Xunit;
 namespace SELRANEX.Tests.Toeslagen
 {
     /// <summary>
-    /// Issue 9: the main tabs, the list of all allowances with the year switch, each allowance's overview and the
+    /// The main tabs, the list of all allowances with the year switch, each allowance's overview and the
     /// payment schedule, on the phone with the family scenario; the figures shown are those of the server's data.
     /// </summary>
     [Collection(DeviceCollection.Name)]

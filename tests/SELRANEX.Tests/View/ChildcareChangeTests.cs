@@ -17,7 +17,7 @@ using Xunit;
 namespace SELRANEX.Tests.View
 {
     /// <summary>
-    /// Issue 11: the childcare changes, each started as the childcare overview or a message starts it, through to
+    /// The childcare changes, each started as the childcare overview or a message starts it, through to
     /// the change the server receives and keeps pending.
     /// </summary>
     [Collection(DeviceCollection.Name)]

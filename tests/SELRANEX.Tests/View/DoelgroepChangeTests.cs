@@ -10,7 +10,7 @@ using Xunit;
 namespace SELRANEX.Tests.View
 {
     /// <summary>
-    /// Issue 12: the partner's course stops and she starts working, with a new income.
+    /// The partner's course stops and she starts working, with a new income.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class DoelgroepChangeTests

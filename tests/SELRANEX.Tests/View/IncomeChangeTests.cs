@@ -12,7 +12,7 @@ using Xunit;
 namespace SELRANEX.Tests.View
 {
     /// <summary>
-    /// Issue 10: changing an income, through the summary, the submit to PIM, the wait and the confirmation.
+    /// Changing an income, through the summary, the submit to PIM, the wait and the confirmation.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class IncomeChangeTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace SELRANEX.Tests.View
 {
     /// <summary>
-    /// Issue 13, with the family scenario the DigiD stand-in logs in: the inbox, reading a message, acting on an
+    /// With the family scenario the DigiD stand-in logs in: the inbox, reading a message, acting on an
     /// action message and opening a message from a notification.
     /// </summary>
     [Collection(DeviceCollection.Name)]

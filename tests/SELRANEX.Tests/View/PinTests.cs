@@ -12,7 +12,7 @@ using Xunit;
 namespace SELRANEX.Tests.View
 {
     /// <summary>
-    /// Issue 7: the PIN is chosen on first use (registered at the pin server stand-in) and asked on every later
+    /// The PIN is chosen on first use (registered at the pin server stand-in) and asked on every later
     /// start; wrong PINs count towards the reset.
     /// </summary>
     [Collection(DeviceCollection.Name)]
@@ -29,7 +29,7 @@ namespace SELRANEX.Tests.View
 
             AppSteps.TypePin(phone, "11111");
             Assert.Contains(Resources.PI006, phone.Screen.Text);
-            // The keypad's keys in key order walk the PIN table: a run of them is refused (issue 19).
+            // The keypad's keys in key order walk the PIN table: a run of them is refused.
             AppSteps.TypePin(phone, "12345");
             Assert.Contains(Resources.PI007, phone.Screen.Text);
 

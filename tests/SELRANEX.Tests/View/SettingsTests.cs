@@ -14,7 +14,7 @@ using Application = Xamarin.Forms.Application;
 namespace SELRANEX.Tests.View
 {
     /// <summary>
-    /// Issue 15: the settings reached from the overview's settings button; deactivating the app and the
+    /// The settings reached from the overview's settings button; deactivating the app and the
     /// notification switches, seen from the servers.
     /// </summary>
     [Collection(DeviceCollection.Name)]

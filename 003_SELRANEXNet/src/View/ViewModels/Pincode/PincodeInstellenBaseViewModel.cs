@@ -365,7 +365,7 @@ namespace SELRANEX.Net.View.ViewModels.Pincode {
 
             using (await LongRunningOperation.Start()) {
                 try {
-                    // Scenario: User heeft code opnieuw maar goed ingevuld: ct 26 = OK
+                    // Scenario: User heeft code opnieuw maar goed ingevuld = OK
                     if (await this._authenticator.RegisterPin(Digits, this._isAuthenticationWithBiometrics.Value)) {
                         OnAuthenticationSucceeded();
 
@@ -378,7 +378,7 @@ namespace SELRANEX.Net.View.ViewModels.Pincode {
                     this.UpdateState(false);
                 }
 
-                // Catch exceptions indien app op achtergrond staat op moment van komen terug uit authenticatie scherm. Zie ct165
+                // Catch exceptions indien app op achtergrond staat op moment van komen terug uit authenticatie scherm.
                 catch (Exception e) {
                     this.State = PincodeInstellenState.ErIsIetsMisGegaan;
 
@@ -387,7 +387,7 @@ namespace SELRANEX.Net.View.ViewModels.Pincode {
 
                     // Wacht evt tot popup gesloten is, en ga dan terug naar pincode pagina
                     Device.BeginInvokeOnMainThread(() => {
-                        // Dit heeft naast het basis scenario ook tot gevolg dat HandleRepeatPincodeKey() vanuit ct165 eerder wordt aangeroepen in ct141. Dit is vervolgens van invloed op het resultaat van PincodeInstellenPage_Appearing()
+                        // Dit heeft naast het basis scenario ook tot gevolg dat HandleRepeatPincodeKey() eerder wordt aangeroepen. Dit is vervolgens van invloed op het resultaat van PincodeInstellenPage_Appearing()
                         Application.Current.MainPage = pincodeInstellenPage;
                     });
 

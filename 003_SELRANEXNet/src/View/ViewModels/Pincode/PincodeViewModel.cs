@@ -302,7 +302,7 @@ namespace SELRANEX.Net.View.ViewModels.Pincode {
                     });
                 }
 
-                // Catch exceptions als appstatus terugkomt uit authenticate scherm maar niet op voorgrond is (ct99). Dit scenario: zie pm104.2
+                // Catch exceptions als appstatus terugkomt uit authenticate scherm maar niet op voorgrond is.
                 catch (Exception) {
                     EnteredDigits = 0;
 
