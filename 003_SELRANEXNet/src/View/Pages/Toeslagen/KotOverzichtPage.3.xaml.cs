@@ -19,8 +19,8 @@ private sealed partial class KindTemplate
 		KindLayout.SetDynamicResource(VisualElement.BackgroundColorProperty, "BlockBackgroundColor");
 		KindLayout.Spacing = 0;
 
-		var row1 = new StackLayout {Orientation=StackOrientation.Horizontal};
-		row1.SetDynamicResource(VisualElement.BackgroundColorProperty, "BlockBackgroundColor");
+		var kopLayout = new StackLayout {Orientation=StackOrientation.Horizontal};
+		kopLayout.SetDynamicResource(VisualElement.BackgroundColorProperty, "BlockBackgroundColor");
 
 		var fotoLayout = new StackLayout {Orientation=StackOrientation.Horizontal};
 		fotoLayout.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
@@ -34,38 +34,38 @@ private sealed partial class KindTemplate
 		fotoTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
 		fotoLayout.GestureRecognizers.Add(fotoTap);
 
-		var row2 = new Image {Source=ImageSource.FromFile("button_edit.png")};
-		// The edit icon shows only when there is no photo, and row3 only when there is one, so
+		var bewerkImage = new Image {Source=ImageSource.FromFile("button_edit.png")};
+		// The edit icon shows only when there is no photo, and fotoImage only when there is one, so
 		// exactly one of them fills the tap area.
-		row2.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasFoto", converter: (IValueConverter)FindStaticResource("InverseBoolConverter")));
+		bewerkImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasFoto", converter: (IValueConverter)FindStaticResource("InverseBoolConverter")));
 		// The negative right margin of -5 pulls the name grid closer to the icon.
-		row2.Margin = new Thickness(15,15,-5,15);
-		row2.HorizontalOptions = LayoutOptions.Center;
-		row2.VerticalOptions = LayoutOptions.CenterAndExpand;
-		row2.Aspect = Aspect.AspectFit;
-		fotoLayout.Children.Add(row2);
+		bewerkImage.Margin = new Thickness(15,15,-5,15);
+		bewerkImage.HorizontalOptions = LayoutOptions.Center;
+		bewerkImage.VerticalOptions = LayoutOptions.CenterAndExpand;
+		bewerkImage.Aspect = Aspect.AspectFit;
+		fotoLayout.Children.Add(bewerkImage);
 
-		var row3 = new Image();
-		row3.SetBinding(Image.SourceProperty, new Binding("Foto"));
-		row3.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasFoto"));
-		row3.WidthRequest = 40;
-		row3.HeightRequest = 40;
-		row3.Margin = new Thickness(20,15,0,15);
-		row3.HorizontalOptions = LayoutOptions.Center;
-		row3.VerticalOptions = LayoutOptions.CenterAndExpand;
-		row3.Aspect = Aspect.AspectFill;
+		var fotoImage = new Image();
+		fotoImage.SetBinding(Image.SourceProperty, new Binding("Foto"));
+		fotoImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasFoto"));
+		fotoImage.WidthRequest = 40;
+		fotoImage.HeightRequest = 40;
+		fotoImage.Margin = new Thickness(20,15,0,15);
+		fotoImage.HorizontalOptions = LayoutOptions.Center;
+		fotoImage.VerticalOptions = LayoutOptions.CenterAndExpand;
+		fotoImage.Aspect = Aspect.AspectFill;
 		// The clip ellipse must match the 40x40 request: centre (20,20) with radius 20 gives a
 		// full circle. Resizing the image without updating these values crops the photo
 		// off-centre.
 		var ellipseGeometry = new global::Xamarin.Forms.Shapes.EllipseGeometry {Center=new Point(20,20),RadiusX=20,RadiusY=20};
-		row3.Clip = ellipseGeometry;
-		fotoLayout.Children.Add(row3);
-		row1.Children.Add(fotoLayout);
+		fotoImage.Clip = ellipseGeometry;
+		fotoLayout.Children.Add(fotoImage);
+		kopLayout.Children.Add(fotoLayout);
 
-		var row2_5 = new Grid {HorizontalOptions=LayoutOptions.FillAndExpand,Padding=new Thickness(5,15,20,15),ColumnDefinitions={new ColumnDefinition{Width=GridLength.Star},new ColumnDefinition{Width=GridLength.Auto}}};
-		row2_5.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
-		row2_5.SetBinding(AutomationProperties.NameProperty, new Binding("A11YVolledigeNaam"));
-		row2_5.SetValue(global::SELRANEX.Net.View.Effects.Accessibility.AccessibilityTraitsProperty, global::SELRANEX.Net.View.Effects.Accessibility.AccessibilityTrait.Header);
+		var naamGrid = new Grid {HorizontalOptions=LayoutOptions.FillAndExpand,Padding=new Thickness(5,15,20,15),ColumnDefinitions={new ColumnDefinition{Width=GridLength.Star},new ColumnDefinition{Width=GridLength.Auto}}};
+		naamGrid.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
+		naamGrid.SetBinding(AutomationProperties.NameProperty, new Binding("A11YVolledigeNaam"));
+		naamGrid.SetValue(global::SELRANEX.Net.View.Effects.Accessibility.AccessibilityTraitsProperty, global::SELRANEX.Net.View.Effects.Accessibility.AccessibilityTrait.Header);
 
 		var KindNaam = new Label {StyleId="KindNaam",LineBreakMode=LineBreakMode.WordWrap,HorizontalOptions=LayoutOptions.Start,VerticalTextAlignment=TextAlignment.Center};
 		Grid.SetColumn(KindNaam, 0);
@@ -74,70 +74,70 @@ private sealed partial class KindTemplate
 		KindNaam.SetValue(AutomationProperties.IsInAccessibleTreeProperty, false);
 		KindNaam.Style = (Style)FindStaticResource("HeaderTextStyle");
 		KindNaam.SetBinding(Label.TextProperty, new Binding("VolledigeNaam"));
-		row2_5.Children.Add(KindNaam);
+		naamGrid.Children.Add(KindNaam);
 
 		var KindBsn = new Label {StyleId="KindBsn",HorizontalTextAlignment=TextAlignment.End,HorizontalOptions=LayoutOptions.EndAndExpand,VerticalTextAlignment=TextAlignment.Center};
 		Grid.SetColumn(KindBsn, 1);
 		KindBsn.SetValue(AutomationProperties.IsInAccessibleTreeProperty, false);
 		KindBsn.Style = (Style)FindStaticResource("FadedText");
 		KindBsn.SetBinding(Label.TextProperty, new Binding("StarredBSN"));
-		row2_5.Children.Add(KindBsn);
-		row1.Children.Add(row2_5);
-		KindLayout.Children.Add(row1);
+		naamGrid.Children.Add(KindBsn);
+		kopLayout.Children.Add(naamGrid);
+		KindLayout.Children.Add(kopLayout);
 
-		var row7 = new StackLayout();
+		var geenActueleKotLayout = new StackLayout();
 		// The notice is only in the accessibility tree while it is visible. Its label is excluded
 		// so the text is not read twice.
-		row7.SetBinding(VisualElement.IsVisibleProperty, new Binding("GeenActueleKot"));
-		row7.SetBinding(AutomationProperties.IsInAccessibleTreeProperty, new Binding("GeenActueleKot"));
-		row7.SetBinding(AutomationProperties.NameProperty, new Binding("GeenActueleKotTekst"));
-		row7.Margin = new Thickness(20,0,0,0);
-		row7.Spacing = 0;
-		var row6 = new BoxView {HeightRequest=1,HorizontalOptions=LayoutOptions.FillAndExpand,Margin=new Thickness(0),VerticalOptions=LayoutOptions.CenterAndExpand};
-		row6.SetDynamicResource(VisualElement.BackgroundColorProperty, "BorderColor");
-		row7.Children.Add(row6);
-		var row8 = new Label();
-		row8.SetDynamicResource(Label.FontFamilyProperty, "ItalicFont");
-		row8.SetValue(AutomationProperties.IsInAccessibleTreeProperty, false);
-		row8.HorizontalOptions = LayoutOptions.StartAndExpand;
-		row8.Margin = new Thickness(0,18);
-		row8.SetBinding(Label.TextProperty, new Binding("GeenActueleKotTekst"));
-		row8.VerticalOptions = LayoutOptions.Center;
-		row7.Children.Add(row8);
-		KindLayout.Children.Add(row7);
+		geenActueleKotLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("GeenActueleKot"));
+		geenActueleKotLayout.SetBinding(AutomationProperties.IsInAccessibleTreeProperty, new Binding("GeenActueleKot"));
+		geenActueleKotLayout.SetBinding(AutomationProperties.NameProperty, new Binding("GeenActueleKotTekst"));
+		geenActueleKotLayout.Margin = new Thickness(20,0,0,0);
+		geenActueleKotLayout.Spacing = 0;
+		var geenActueleKotDivider = new BoxView {HeightRequest=1,HorizontalOptions=LayoutOptions.FillAndExpand,Margin=new Thickness(0),VerticalOptions=LayoutOptions.CenterAndExpand};
+		geenActueleKotDivider.SetDynamicResource(VisualElement.BackgroundColorProperty, "BorderColor");
+		geenActueleKotLayout.Children.Add(geenActueleKotDivider);
+		var geenActueleKotLabel = new Label();
+		geenActueleKotLabel.SetDynamicResource(Label.FontFamilyProperty, "ItalicFont");
+		geenActueleKotLabel.SetValue(AutomationProperties.IsInAccessibleTreeProperty, false);
+		geenActueleKotLabel.HorizontalOptions = LayoutOptions.StartAndExpand;
+		geenActueleKotLabel.Margin = new Thickness(0,18);
+		geenActueleKotLabel.SetBinding(Label.TextProperty, new Binding("GeenActueleKotTekst"));
+		geenActueleKotLabel.VerticalOptions = LayoutOptions.Center;
+		geenActueleKotLayout.Children.Add(geenActueleKotLabel);
+		KindLayout.Children.Add(geenActueleKotLayout);
 
-		var row4 = new StackLayout {Spacing=0};
-		// row4 and row15 are switched by the same page flag, inverted here, so exactly one list of
-		// providers shows. Both read ActueleInstellingen, and keeping the two bindings in step
-		// avoids showing the list twice or not at all.
-		row4.SetBinding(VisualElement.IsVisibleProperty, new Binding("BindingContext.IsMpoPilotEnabled", converter: (IValueConverter)FindStaticResource("InverseBoolConverter"), source: root));
+		var instellingenLayout = new StackLayout {Spacing=0};
+		// instellingenLayout and pilotInstellingenLayout are switched by the same page flag,
+		// inverted here, so exactly one list of providers shows. Both read ActueleInstellingen,
+		// and keeping the two bindings in step avoids showing the list twice or not at all.
+		instellingenLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("BindingContext.IsMpoPilotEnabled", converter: (IValueConverter)FindStaticResource("InverseBoolConverter"), source: root));
 		// The accessibility tree follows visibility so a screen reader does not read the hidden
 		// branch.
-		row4.SetBinding(AutomationProperties.IsInAccessibleTreeProperty, new Binding("BindingContext.IsMpoPilotEnabled", converter: (IValueConverter)FindStaticResource("InverseBoolConverter"), source: root));
+		instellingenLayout.SetBinding(AutomationProperties.IsInAccessibleTreeProperty, new Binding("BindingContext.IsMpoPilotEnabled", converter: (IValueConverter)FindStaticResource("InverseBoolConverter"), source: root));
 
-		var row10 = new StackLayout {Margin=new Thickness(20,0,0,0),Spacing=0};
-		row10.SetBinding(VisualElement.IsVisibleProperty, new Binding("HeeftActueleKot"));
-		row10.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ActueleInstellingen"));
-		var row11 = root.LoadDataTemplate();
-		BindableLayout.SetItemTemplate(row10, row11);
-		row4.Children.Add(row10);
+		var actueleInstellingenLayout = new StackLayout {Margin=new Thickness(20,0,0,0),Spacing=0};
+		actueleInstellingenLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("HeeftActueleKot"));
+		actueleInstellingenLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ActueleInstellingen"));
+		var instellingTemplate = root.LoadDataTemplate();
+		BindableLayout.SetItemTemplate(actueleInstellingenLayout, instellingTemplate);
+		instellingenLayout.Children.Add(actueleInstellingenLayout);
 
-		var row11_5 = new BoxView {HeightRequest=1,HorizontalOptions=LayoutOptions.FillAndExpand,Margin=new Thickness(20,0,0,0),VerticalOptions=LayoutOptions.CenterAndExpand};
-		row11_5.SetDynamicResource(VisualElement.BackgroundColorProperty, "BorderColor");
+		var maandoverzichtDivider = new BoxView {HeightRequest=1,HorizontalOptions=LayoutOptions.FillAndExpand,Margin=new Thickness(20,0,0,0),VerticalOptions=LayoutOptions.CenterAndExpand};
+		maandoverzichtDivider.SetDynamicResource(VisualElement.BackgroundColorProperty, "BorderColor");
 		// The divider and the month-overview link depend on KotGehadDitJaar, not HeeftActueleKot,
 		// so the link stays available for childcare earlier this year.
-		row11_5.SetBinding(VisualElement.IsVisibleProperty, new Binding("KotGehadDitJaar"));
-		row4.Children.Add(row11_5);
+		maandoverzichtDivider.SetBinding(VisualElement.IsVisibleProperty, new Binding("KotGehadDitJaar"));
+		instellingenLayout.Children.Add(maandoverzichtDivider);
 
-		var row12 = new StackLayout {Margin=new Thickness(0),Orientation=StackOrientation.Horizontal,Spacing=0};
-		row12.SetBinding(AutomationProperties.NameProperty, new Binding("BindingContext.MaandoverzichtLabel", source: root));
-		row12.SetBinding(AutomationProperties.IsInAccessibleTreeProperty, new Binding("KotGehadDitJaar"));
-		row12.SetBinding(VisualElement.IsVisibleProperty, new Binding("KotGehadDitJaar"));
-		row12.SetValue(global::SELRANEX.Net.View.Effects.Accessibility.AccessibilityTraitsProperty, global::SELRANEX.Net.View.Effects.Accessibility.AccessibilityTrait.Button);
+		var maandoverzichtLayout = new StackLayout {Margin=new Thickness(0),Orientation=StackOrientation.Horizontal,Spacing=0};
+		maandoverzichtLayout.SetBinding(AutomationProperties.NameProperty, new Binding("BindingContext.MaandoverzichtLabel", source: root));
+		maandoverzichtLayout.SetBinding(AutomationProperties.IsInAccessibleTreeProperty, new Binding("KotGehadDitJaar"));
+		maandoverzichtLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("KotGehadDitJaar"));
+		maandoverzichtLayout.SetValue(global::SELRANEX.Net.View.Effects.Accessibility.AccessibilityTraitsProperty, global::SELRANEX.Net.View.Effects.Accessibility.AccessibilityTrait.Button);
 		var jaaroverzichtTap = new TapGestureRecognizer {StyleId="JaaroverzichtID"};
 		jaaroverzichtTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.JaaroverzichtCommand", source: root));
 		jaaroverzichtTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
-		row12.GestureRecognizers.Add(jaaroverzichtTap);
+		maandoverzichtLayout.GestureRecognizers.Add(jaaroverzichtTap);
 
 		var maandoverzichtKindLabel = new Label();
 		maandoverzichtKindLabel.SetValue(AutomationProperties.IsInAccessibleTreeProperty, false);
@@ -147,30 +147,30 @@ private sealed partial class KindTemplate
 		maandoverzichtKindLabel.Margin = new Thickness(20,18,0,18);
 		maandoverzichtKindLabel.SetBinding(Label.TextProperty, new Binding("BindingContext.MaandoverzichtLabel", source: root));
 		maandoverzichtKindLabel.VerticalOptions = LayoutOptions.Center;
-		row12.Children.Add(maandoverzichtKindLabel);
+		maandoverzichtLayout.Children.Add(maandoverzichtKindLabel);
 
-		var row14 = new Image {HorizontalOptions=LayoutOptions.End,Margin=new Thickness(20,0,20,0),Source=ImageSource.FromFile("icon_next_grey.png")};
-		row14.SetValue(AutomationProperties.IsInAccessibleTreeProperty, false);
-		row12.Children.Add(row14);
-		row4.Children.Add(row12);
-		KindLayout.Children.Add(row4);
+		var maandoverzichtImage = new Image {HorizontalOptions=LayoutOptions.End,Margin=new Thickness(20,0,20,0),Source=ImageSource.FromFile("icon_next_grey.png")};
+		maandoverzichtImage.SetValue(AutomationProperties.IsInAccessibleTreeProperty, false);
+		maandoverzichtLayout.Children.Add(maandoverzichtImage);
+		instellingenLayout.Children.Add(maandoverzichtLayout);
+		KindLayout.Children.Add(instellingenLayout);
 
-		var row15 = new StackLayout {Spacing=0};
-		row15.SetBinding(VisualElement.IsVisibleProperty, new Binding("BindingContext.IsMpoPilotEnabled", source: root));
-		row15.SetBinding(AutomationProperties.IsInAccessibleTreeProperty, new Binding("BindingContext.IsMpoPilotEnabled", source: root));
+		var pilotInstellingenLayout = new StackLayout {Spacing=0};
+		pilotInstellingenLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("BindingContext.IsMpoPilotEnabled", source: root));
+		pilotInstellingenLayout.SetBinding(AutomationProperties.IsInAccessibleTreeProperty, new Binding("BindingContext.IsMpoPilotEnabled", source: root));
 
-		var row16 = new StackLayout {Margin=new Thickness(20,0,0,0),Spacing=0};
-		row16.SetBinding(VisualElement.IsVisibleProperty, new Binding("HeeftActueleKot"));
-		row16.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ActueleInstellingen"));
+		var pilotActueleInstellingenLayout = new StackLayout {Margin=new Thickness(20,0,0,0),Spacing=0};
+		pilotActueleInstellingenLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("HeeftActueleKot"));
+		pilotActueleInstellingenLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ActueleInstellingen"));
 		// Each row reads the child's BSN from this card's context.
-		var row17 = new DataTemplate(() => root.CreateActueleInstellingLayout(KindLayout));
-		BindableLayout.SetItemTemplate(row16, row17);
-		row15.Children.Add(row16);
-		KindLayout.Children.Add(row15);
+		var pilotInstellingTemplate = new DataTemplate(() => root.CreateActueleInstellingLayout(KindLayout));
+		BindableLayout.SetItemTemplate(pilotActueleInstellingenLayout, pilotInstellingTemplate);
+		pilotInstellingenLayout.Children.Add(pilotActueleInstellingenLayout);
+		KindLayout.Children.Add(pilotInstellingenLayout);
 
-		var row18 = new BoxView {HeightRequest=1,HorizontalOptions=LayoutOptions.FillAndExpand,Margin=new Thickness(0),VerticalOptions=LayoutOptions.CenterAndExpand};
-		row18.SetDynamicResource(VisualElement.BackgroundColorProperty, "BorderColor");
-		KindLayout.Children.Add(row18);
+		var kindDivider = new BoxView {HeightRequest=1,HorizontalOptions=LayoutOptions.FillAndExpand,Margin=new Thickness(0),VerticalOptions=LayoutOptions.CenterAndExpand};
+		kindDivider.SetDynamicResource(VisualElement.BackgroundColorProperty, "BorderColor");
+		KindLayout.Children.Add(kindDivider);
 
 		var wijzigOpvangKnop = new global::SELRANEX.Net.View.Controls.Buttons.MinSizeButton();
 		// The text is translated once, when the template is built, and the service provider is
