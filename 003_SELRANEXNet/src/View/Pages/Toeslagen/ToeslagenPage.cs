@@ -10,7 +10,7 @@ namespace SELRANEX.Net.View.Pages.Toeslagen
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ToeslagenPage : Framework.MasterPage
     {
-        private sealed partial class mm
+        private sealed partial class KindTemplate
         {
             /// <summary>
             /// Builds the template for one child's block. Every visual is made here, so each child
