@@ -81,7 +81,7 @@ namespace SELRANEX.Net.View.ViewModels.Toeslagen.KOT.OpvangWijzigen.Stop
                 return false;
             }
 
-            if (_opvangen.Any(x => EindDatum > x.DatumUitschrijving))
+            if (_opvangen.Any(x => x.DatumUitschrijving != DateTime.MinValue && EindDatum > x.DatumUitschrijving))
             {
                 ErrorText = string.Format(Resources.Resources.FO040, EindDatum.Value.ToAppDateFormat());
                 return false;
