@@ -172,17 +172,7 @@ namespace Rg.Plugins.Popup.Services
                     _popupStack.Clear();
                 }
 
-                return Task.WhenAll(pages.Select(async page =>
-                {
-                    if (animate && page.Animation != null)
-                    {
-                        await page.Animation.Disappearing(page);
-                    }
-
-                    page.SendDisappearing();
-                    Popup.Detach(page);
-                    page.Parent = null;
-                }));
+                return Task.WhenAll(pages.Select(page => LeaveScreen(page, animate)));
             });
         }
 
@@ -191,7 +181,7 @@ namespace Rg.Plugins.Popup.Services
         /// </summary>
         public Task RemovePageAsync(PopupPage page, bool animate = true)
         {
-            return OnMainThread(async () =>
+            return OnMainThread(() =>
             {
                 lock (_popupStack)
                 {
@@ -201,15 +191,23 @@ namespace Rg.Plugins.Popup.Services
                     }
                 }
 
-                if (animate && page.Animation != null)
-                {
-                    await page.Animation.Disappearing(page);
-                }
-
-                page.SendDisappearing();
-                Popup.Detach(page);
-                page.Parent = null;
+                return LeaveScreen(page, animate);
             });
+        }
+
+        /// <summary>
+        /// A page taken off the stack is animated out, sent Disappearing and loses its renderer.
+        /// </summary>
+        private static async Task LeaveScreen(PopupPage page, bool animate)
+        {
+            if (animate && page.Animation != null)
+            {
+                await page.Animation.Disappearing(page);
+            }
+
+            page.SendDisappearing();
+            Popup.Detach(page);
+            page.Parent = null;
         }
 
         /// <summary>
