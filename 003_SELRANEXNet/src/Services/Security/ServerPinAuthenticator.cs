@@ -247,7 +247,7 @@ namespace SELRANEX.Net.Services.Security
             EncryptLocalFile(result.DatabaseEncryptionKey);
 
             // The status was already checked above, before any key or check file was written.
-            return result.PincodeResultStatus == PincodeResultStatus.PincodeSuccess;
+            return true;
         }
 
         /// <summary>
