@@ -16,10 +16,9 @@ namespace SELRANEX.Net.Configuration
 			// constructing a second instance leaves the earlier pins in place instead of failing.
 			try
             {
-                // Two pins are registered for the same host, so the connection to it is checked
-                // against both.
-                AppSettings.CertificatePinning.AddPinningDomain("fed01.portal.example", "n3XsvZbO+ptSBOiGVovYPA2rO9YdHbWQPMdTuhc3V1M=", null, true);
-                AppSettings.CertificatePinning.AddPinningDomain("fed01.portal.example", "sha256/goLLGY6zgs6z5STCKme6vVeL64FfsVVtE4xlkzHqZiw=", null, true);
+                // Two pins are registered for the same host in one entry, so the connection to it
+                // is checked against both.
+                AppSettings.CertificatePinning.AddPinningDomain("fed01.portal.example", new[] { "n3XsvZbO+ptSBOiGVovYPA2rO9YdHbWQPMdTuhc3V1M=", "sha256/goLLGY6zgs6z5STCKme6vVeL64FfsVVtE4xlkzHqZiw=" }, null, true);
             }
             catch (ArgumentException)
             {
