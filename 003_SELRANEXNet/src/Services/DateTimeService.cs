@@ -9,13 +9,13 @@ namespace SELRANEX.Net.Services
     {
         private static DateTimeService _instance;
 
+        private DateTime? _now;
+
         /// <summary>
-        /// Now is captured once here and does not advance. It changes only when a caller or test
-        /// assigns it.
+        /// Until a caller or test assigns Now, it is the clock's current time.
         /// </summary>
         private DateTimeService()
         {
-            Now = DateTime.Now;
         }
 
         /// <summary>
@@ -36,6 +36,6 @@ namespace SELRANEX.Net.Services
         /// <summary>
         /// Gets or sets the current DateTime. Use this instead of DateTime.Now!
         /// </summary>
-        public DateTime Now { get; set; }
+        public DateTime Now { get => _now ?? DateTime.Now; set => _now = value; }
     }
 }
