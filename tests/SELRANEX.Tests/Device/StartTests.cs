@@ -1,5 +1,8 @@
+using System.Linq;
 using System.Threading.Tasks;
+using SELRANEX.Net.Configuration;
 using SELRANEX.Net.Resources;
+using SELRANEX.Net.Services;
 using SELRANEX.Stubs.Device;
 using SELRANEX.Tests.BraroNix;
 using SELRANEX.Tests.View;
@@ -29,6 +32,12 @@ namespace SELRANEX.Tests.Device
             Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN012}\""));
             Assert.NotEqual(0, welcome.Find($"button \"{Resources.KN007}\""));
             Assert.Empty(Phone.Loop.Crashes);
+
+            // The production settings pin both keys of the sign-in host, and with no datalab date the app's time runs.
+            Assert.Equal(2, AppSettings.CertificatePinning.Pins.Single(p => p.Domain == "fed01.portal.example").Thumbprints.Count);
+            var now = DateTimeService.Instance.Now;
+            await Task.Delay(20);
+            Assert.True(DateTimeService.Instance.Now > now);
         }
 
         [Fact]
