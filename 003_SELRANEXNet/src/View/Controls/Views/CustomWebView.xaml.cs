@@ -35,9 +35,9 @@ namespace SELRANEX.Net.View.Controls.Views
             if (navigated != null)
             {
                 navigated(this, args);
-                // Cookies update only when a Navigated handler exists, after handlers run.
-                Cookies = args.Cookies;
             }
+            // Cookies update after any handlers run, also when none is subscribed.
+            Cookies = args.Cookies;
         }
 
         public virtual void OnNavigating(CookieNavigationEventArgs args)
