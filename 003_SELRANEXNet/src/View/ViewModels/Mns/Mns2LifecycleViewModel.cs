@@ -199,10 +199,9 @@ namespace SELRANEX.Net.View.ViewModels.Mns
         public Command ClosePageCommand => new Command(async () =>
         {
             // The modal is popped before the result is set, so code waiting on the task runs after
-            // the page is gone. A second tap would call SetResult again on a completed source,
-            // which throws.
+            // the page is gone. A second run leaves the completed source as it is.
             await Navigation.PopModalAsync();
-            _taskCompletionSource.SetResult(true);
+            _taskCompletionSource.TrySetResult(true);
         });
 
         public Command UpdateAppCommand => new Command(() =>
