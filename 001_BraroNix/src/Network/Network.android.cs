@@ -103,10 +103,9 @@ namespace BraroNix.Network
             // DefaultHttpClient keeps using the same handler and cookie container.
             UpdateDefaultNetworkConfigurationForNativeHandler(networkConfiguration);
 
-            // HttpClient throws InvalidOperationException if Timeout is changed after it has sent
-            // its first request. In that case the handler has already been updated but the stored
-            // default configuration has not.
-            DefaultHttpClient.Timeout = networkConfiguration.Timeout;
+            // HttpClient refuses a new Timeout once it has sent its first request, so a new default
+            // client on the same handler takes the new timeout.
+            DefaultHttpClient = CreateHttpClient(networkConfiguration, DefaultHttpMessageHandler);
 
             // Assigned last, so it is only stored once the handler and the client accepted the new
             // settings.
